@@ -1,0 +1,51 @@
+using System;
+using System.Threading;
+using System.Threading.Tasks;
+using Serilog;
+
+namespace Belrofen.Common
+{
+    public static class AppMutex
+    {
+        private static readonly TimeSpan StartupTimeout = TimeSpan.FromMinutes(5);
+
+        public static async Task Initialise(string id, Func<Task> action)
+        {
+            // The Global\ prefix makes the mutex visible across sessions, so services that share
+            // an id initialise one at a time.
+            using var mutex = new Mutex(false, @"Global\" + id);
+            try
+            {
+                // Waits up to five minutes for whichever service holds the mutex.
+                if (!mutex.WaitOne(StartupTimeout))
+                {
+                    var msg = "Timeout waiting for other service(s) to initialise on startup";
+                    Log.Error(msg);
+                    throw new ApplicationException(msg);
+                }
+
+                try
+                {
+                    Log.Information("Initialise start");
+
+                    await action();
+
+                    Log.Information("Initialise end");
+                }
+                finally
+                {
+                    // Released even if the action throws, so the next waiting service can go
+                    // ahead.
+                    mutex.ReleaseMutex();
+                }
+            }
+            catch (AbandonedMutexException ex)
+            {
+                // WaitOne throws this when the last owner ended without releasing; startup is then
+                // failed.
+                Log.Error(ex, "Abandoned Mutex on application initialise. Please restart service.");
+                throw new ApplicationException("Abandoned Mutex on application initialise", ex);
+            }
+        }
+    }
+}

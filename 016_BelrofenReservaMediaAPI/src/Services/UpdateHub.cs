@@ -1,0 +1,11 @@
+using Microsoft.AspNetCore.SignalR;
+
+namespace Belrofen.Reserva.MediaAPI.Services
+{
+    /// <summary>
+    /// SignalR hub. The content is not important, we only need the type.
+    /// </summary>
+    public class UpdateHub : Hub
+    {
+    }
+}
