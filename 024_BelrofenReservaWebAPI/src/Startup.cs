@@ -1,7 +1,6 @@
 using AutoMapper;
 using IdentityServer4;
 using IdentityServer4.AccessTokenValidation;
-using LazyCache.AspNetCore;
 using Microsoft.AspNetCore.Authentication;
 using Microsoft.AspNetCore.Authentication.JwtBearer;
 using Microsoft.AspNetCore.Authorization;
@@ -39,7 +38,7 @@ namespace Belrofen.Reserva.WebAPI
     /// </summary>
     public class Startup
     {
-        static readonly Regex UrlRegex = new Regex(@"^(?<Protocol>\w+):\/\/(?<Domain>[\w+.@]+):?(?<Port>.+)?$", RegexOptions.Compiled);
+        static readonly Regex UrlRegex = new Regex(@"^(?<Protocol>\w+):\/\/(?<Domain>[\w+.@*]+|\[[\w:]*\]):?(?<Port>.+)?$", RegexOptions.Compiled);
 
         /// <summary>
         /// Filled on first call to GetIdServerBaseUrl and reused, so the host name lookup runs at
@@ -106,7 +105,6 @@ namespace Belrofen.Reserva.WebAPI
 
             var idSVrBuilder = services.AddIdentityServer()
                 .AddInMemoryIdentityResources(IdentityServer.Config.Ids)
-                .AddInMemoryApiScopes(Definitions.ApiScopes)
                 .AddInMemoryApiResources(IdentityServer.Config.Apis)
                 .AddInMemoryClients(IdentityServer.Config.Clients)
                 .AddProfileService<ProfileService>();
@@ -155,7 +153,7 @@ namespace Belrofen.Reserva.WebAPI
 
                 options.Authority = idServerBaseUrl;
                 options.ApiName = "api";
-                options.ApiSecret = "<api-secret>";
+                options.ApiSecret = Definitions.ApiSecret;
                 // Introspection results are cached for 10 minutes, so a revoked token can still
                 // pass for up to that long.
                 options.EnableCaching = true;
@@ -381,8 +379,8 @@ namespace Belrofen.Reserva.WebAPI
                     c.SwaggerEndpoint("connection-manager-v1.0/swagger.json", "Reserva Connection Manager Web API");
                     c.SwaggerEndpoint("room-analytics-v1.0/swagger.json", "Reserva Room Analytics Web API");
                     c.RoutePrefix = "api/swagger";
-                    c.OAuthClientId("<swagger-client-id>");
-                    c.OAuthClientSecret("<swagger-client-secret>");
+                    c.OAuthClientId(Definitions.ClientId);
+                    c.OAuthClientSecret(Definitions.ClientSecret);
                 })
                 .UseResponseCaching();
 

@@ -1,6 +1,6 @@
 using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
-using Belrofen.Common.DateUtils;
+using static Belrofen.Common.DateUtils;
 using System;
 using System.Collections.Generic;
 

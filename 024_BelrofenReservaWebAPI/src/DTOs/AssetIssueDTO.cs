@@ -2,7 +2,7 @@ using IdentityServer4.Models;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
 using Belrofen.Common;
-using Belrofen.Common.DateUtils;
+using static Belrofen.Common.DateUtils;
 using Belrofen.Reserva.Model.RoomFacilities;
 using System;
 using System.ComponentModel;

@@ -1,4 +1,4 @@
-using Belrofen.Common.DateUtils;
+using static Belrofen.Common.DateUtils;
 
 using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;

@@ -2,7 +2,6 @@ using Belrofen.Common;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
 using Belrofen.Model;
-using Belrofen.Reserva.Model.Contacts;
 using Belrofen.Reserva.Model.RoomFacilities;
 using System.ComponentModel.DataAnnotations;
 

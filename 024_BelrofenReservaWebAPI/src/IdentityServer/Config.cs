@@ -2,6 +2,7 @@ using IdentityServer4.Models;
 using IdentityServer4.Test;
 
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Belrofen.Reserva.WebAPI.IdentityServer
 {
@@ -27,7 +28,7 @@ namespace Belrofen.Reserva.WebAPI.IdentityServer
                 new ApiResource(Definitions.Api, "API")
                 {
                     ApiSecrets = { new Secret(Definitions.ApiSecret.Sha256()) },
-                    Scopes = Definitions.ApiScopeNames,
+                    Scopes = Definitions.ApiScopes.Select(s => new IdentityServer4.Models.Scope(s.Name, s.DisplayName)).ToList(),
                     UserClaims = { "role" }
                  }
             };

@@ -65,15 +65,15 @@ namespace Belrofen.Reserva.WebAPI.IdentityServer
         /// <summary>
         /// The API secret need only be unique between different security tokens.
         /// </summary>
-        public const string ApiSecret = "<api-secret>";
+        public const string ApiSecret = "webapi-secret";
 
         /// Client ID unique per customer. Web-API to check this is present in access tokens.
-        public const string ClientId = "<client-id>";
+        public const string ClientId = "webclient";
 
         /// <summary>
         /// Matching password for client ID
         /// </summary>
-        public const string ClientSecret = "<client-secret>";
+        public const string ClientSecret = "webclient-secret";
 
         /// <summary>
         /// Description of each scope available
@@ -82,13 +82,13 @@ namespace Belrofen.Reserva.WebAPI.IdentityServer
         /// Grant rights to different roles of user. Again if roles specified the API will enforce these rights. 
         /// Platform will not enforce these.
         /// </remarks>
-        public static readonly IList<ApiScope> ApiScopes = new List<ApiScope>
+        public static readonly IList<Scope> ApiScopes = new List<Scope>
         {
-            new ApiScope { Name = Api, DisplayName = "Basic API access without user" },
-            new ApiScope { Name = Policies.ApiUser, DisplayName = "Basic API authenticated access" },
-            new ApiScope { Name = Policies.AnalyticsRead, DisplayName = "Read only access to Analytics API" },
-            new ApiScope { Name = Policies.ManagerRead, DisplayName = "Read only access to Connection Manager API" },
-            new ApiScope { Name = Policies.ManagerReadWrite, DisplayName = "Read-write access to Connection Manager API" }
+            new Scope { Name = Api, DisplayName = "Basic API access without user" },
+            new Scope { Name = Policies.ApiUser, DisplayName = "Basic API authenticated access" },
+            new Scope { Name = Policies.AnalyticsRead, DisplayName = "Read only access to Analytics API" },
+            new Scope { Name = Policies.ManagerRead, DisplayName = "Read only access to Connection Manager API" },
+            new Scope { Name = Policies.ManagerReadWrite, DisplayName = "Read-write access to Connection Manager API" }
         };
 
         /// <summary>

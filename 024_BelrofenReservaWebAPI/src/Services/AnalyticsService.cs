@@ -41,7 +41,7 @@ namespace Belrofen.Reserva.WebAPI.Services
 
         public bool IsAvailable => Instance != null && Instance.IsAvailable;
 
-        public bool IsLicensed => LicenceHelper.IsFeatureLicensed(LicenseProperty.AnalyticsEnabled, LicenceManager);
+        public bool IsLicensed => LicenceHelper.IsFeatureLicensed(LicenseProperty.RoomAnalytics, LicenceManager);
 
         private readonly object _lock = new();
         /// <summary>
@@ -119,7 +119,7 @@ namespace Belrofen.Reserva.WebAPI.Services
 
                 // An initialise failure returns null rather than throwing, so IsAvailable reports
                 // false.
-                if (!analytics.Initialise(analyticsDataStore.DataStoreType, Analytics.Analytics.Scope.Web, overrideCustomerIdCsv, analyticsDataStore.DataStoreName))
+                if (!analytics.Initialise(analyticsDataStore.DataStoreType, Analytics.Analytics.Scope.Read, overrideCustomerIdCsv, analyticsDataStore.DataStoreName))
                 {
                     Log.Error("Cannot currently initialise Analytics");
                     return null;

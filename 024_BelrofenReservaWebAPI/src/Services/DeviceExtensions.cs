@@ -59,7 +59,7 @@ namespace Belrofen.Reserva.WebAPI.Services
             return string.IsNullOrEmpty(device.Media) ||
                 !device.Media.StartsWith("OutsideRoom") ||
                 mediaVersion == null ||
-                mediaVersion < MediaWithFFRFix ||
+                Semver.SemVersion.ComparePrecedence(mediaVersion, MediaWithFFRFix) < 0 ||
                 !string.IsNullOrEmpty(device.ResourceId);
 
         }

@@ -179,7 +179,7 @@ namespace Belrofen.Reserva.WebAPI.Services
 
         private LicenceDTO LicenceDTOfromRecord(ILicenseRecord licenceRecord)
         {
-            var expiryFeature = licenceRecord.GetLicensedFeature(LicenseProperty.ExpiresOn);
+            var expiryFeature = licenceRecord.GetLicensedFeature(LicenseProperty.Expiry);
             // ToDictionary throws ArgumentException if two features map to the same presentation
             // name.
             var features = licenceRecord.AllLicensedFeatures

@@ -4,14 +4,11 @@ using Newtonsoft.Json;
 using Belrofen.Common;
 using Belrofen.Model;
 using Belrofen.Reserva.Common;
-using Belrofen.Reserva.Model.LegacyModel;
 using Belrofen.Reserva.Model.MediaProfiles;
 using Belrofen.Reserva.Model.MediaThemes;
 using Belrofen.Reserva.Model.RoomFacilities;
 using Belrofen.Reserva.WebAPI.Controllers;
 using Belrofen.Reserva.WebAPI.DTOs;
-using Belrofen.Reserva.WebAPI.Hubs;
-using Belrofen.Reserva.WebAPI.Middleware;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Http;
@@ -28,9 +25,6 @@ using System.IO;
 using System.Threading;
 using System.Threading.Tasks;
 using AutoMapper.Execution;
-using Belrofen.CredentialsData;
-using DbCommon = Belrofen.Reserva.Common.DbCommon;
-using Enums = Belrofen.Reserva.Model.Enums;
 using System.Net.Http;
 using Microsoft.Net.Http.Headers;
 using Microsoft.AspNetCore.Authentication;
@@ -182,16 +176,15 @@ namespace Belrofen.Reserva.WebAPI.Services
         #region Group
 
         /// <summary>
-        /// The page number is zero-based in the skip, but page 0 turns paging off. For example,
-        /// page 2 with 10 items per page returns items 20–29, so items 0–9 can never be requested
-        /// as a page.
+        /// Pages are 1-based, as for rooms; page 0 turns paging off. For example, page 2 with 10
+        /// items per page returns items 10–19.
         /// </summary>
         public IEnumerable<GroupDTO> GetGroups(string connectionId = null, string parentGroupId = null, bool asHierarchy = true, string query = "", int page = 0, int itemsPerPage = 0)
         {
             var groups = _mapper.Map<IEnumerable<GroupDTO>>(RoomFacilitiesData.GetGroups(connectionId, parentGroupId, asHierarchy, query));
             if (page > 0 && itemsPerPage > 0)
             {
-                groups = groups.Skip(page * itemsPerPage).Take(itemsPerPage);
+                groups = groups.Skip(itemsPerPage * (page - 1)).Take(itemsPerPage);
             }
             return groups;
         }

@@ -3,8 +3,6 @@ using System.Linq;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
-using Belrofen.Analytics.Clients;
-using Belrofen.Analytics.Model.Dtos;
 using Belrofen.Model;
 using Belrofen.Reserva.Model.Analytics;
 using Belrofen.Reserva.WebAPI.DTOs;

@@ -224,7 +224,7 @@ namespace Belrofen.Reserva.WebAPI.Controllers.Manager
                     Message = ex.Message
                 });
             }
-            catch (Model.ConnectionNotEnabledException ex)
+            catch (ConnectionNotEnabledException ex)
             {
                 return StatusCode(503, new ErrorBody
                 {

@@ -12,7 +12,6 @@ using Belrofen.Common;
 using Belrofen.Model;
 using Belrofen.Reserva.Common;
 using Belrofen.Reserva.WebAPI.DTOs;
-using Belrofen.Reserva.WebAPI.Hubs;
 using Belrofen.Reserva.WebAPI.Services;
 
 namespace Belrofen.Reserva.WebAPI.Controllers.Manager

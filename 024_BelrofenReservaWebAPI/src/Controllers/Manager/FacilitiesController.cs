@@ -4,7 +4,7 @@ using Microsoft.Net.Http.Headers;
 using Belrofen.Common;
 using Belrofen.Model;
 using Belrofen.Reserva.Common;
-using Belrofen.Reserva.Model.RoomFacilities.AssetIssue;
+using static Belrofen.Reserva.Model.RoomFacilities.AssetIssue;
 using Belrofen.Reserva.WebAPI.DTOs;
 using Belrofen.Reserva.WebAPI.Services;
 

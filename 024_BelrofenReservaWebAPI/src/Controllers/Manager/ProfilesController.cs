@@ -157,11 +157,11 @@ namespace Belrofen.Reserva.WebAPI.Controllers.Manager
 
                 return StatusCode(StatusCodes.Status500InternalServerError, new ErrorBody { Code = StatusCodes.Status500InternalServerError, Message = "Failed to create profile" });
             }
-            catch (Common.ItemExistsException ex)
+            catch (ItemExistsException ex)
             {
                 return Conflict(new ErrorBody { Code = StatusCodes.Status409Conflict, Message = ex.Message });
             }
-            catch (Common.ItemNotFoundException ex)
+            catch (ItemNotFoundException ex)
             {
                 return NotFound(new ErrorBody { Code = StatusCodes.Status404NotFound, Message = ex.Message });
             }
@@ -210,11 +210,11 @@ namespace Belrofen.Reserva.WebAPI.Controllers.Manager
 
                 return StatusCode(StatusCodes.Status500InternalServerError, new ErrorBody { Code = StatusCodes.Status500InternalServerError, Message = "Failed to update profile" });
             }
-            catch (Common.ItemNotFoundException ex)
+            catch (ItemNotFoundException ex)
             {
                 return NotFound(new ErrorBody { Code = StatusCodes.Status404NotFound, Message = ex.Message });
             }
-            catch (Common.ItemExistsException ex)
+            catch (ItemExistsException ex)
             {
                 return Conflict(new ErrorBody { Code = StatusCodes.Status409Conflict, Message = ex.Message });
             }
@@ -247,7 +247,7 @@ namespace Belrofen.Reserva.WebAPI.Controllers.Manager
 
                 return NoContent();
             }
-            catch (Common.ItemNotFoundException ex)
+            catch (ItemNotFoundException ex)
             {
                 return NotFound(new ErrorBody { Code = StatusCodes.Status404NotFound, Message = ex.Message });
             }

@@ -6,7 +6,6 @@ using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Net.Http.Headers;
 using Belrofen.Common;
-using Belrofen.Common.Models;
 using Belrofen.Model;
 using Belrofen.Reserva.Common;
 using Belrofen.Reserva.WebAPI.DTOs;

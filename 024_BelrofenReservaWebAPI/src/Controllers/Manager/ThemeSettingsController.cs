@@ -395,7 +395,7 @@ namespace Belrofen.Reserva.WebAPI.Controllers.Manager
         [HttpPost("reset")]
         [ProducesResponseType(204)]
         [Authorize(Policy = "manager.readwrite")]
-        public ActionResult ResetThemeSettings([FromRoute] bool all, [FromServices] RoomFacilitiesService roomFacilitiesService)
+        public ActionResult ResetThemeSettings([FromQuery] bool all, [FromServices] RoomFacilitiesService roomFacilitiesService)
         {
             // The service decides what is reset from the flag; the reply is always 204 unless the
             // call throws.

@@ -10,7 +10,7 @@ using Microsoft.AspNetCore.Authorization;
 using Belrofen.Model;
 using Belrofen.Common;
 using Belrofen.Reserva.WebAPI.DTOs;
-using Belrofen.Reserva.WebAPI.IdentityServer.Definitions;
+using static Belrofen.Reserva.WebAPI.IdentityServer.Definitions;
 using Belrofen.Reserva.WebAPI.Services;
 
 namespace Belrofen.Reserva.WebAPI.Controllers.Manager
