@@ -33,10 +33,18 @@ namespace Belrofen.Model
     }
 
     /// <summary>
+    /// Any stored entity by its Id, whatever its entity type (lists of mixed subclasses are searched by Id).
+    /// </summary>
+    public interface IEntity<TKey>
+    {
+        TKey Id { get; set; }
+    }
+
+    /// <summary>
     /// Base of the model classes that are stored by Id (LiteDB maps Id to _id). Equality and hash
     /// rest on the Id; subclasses add their own fields.
     /// </summary>
-    public abstract class Entity<T, TKey> : IEquatable<T> where T : Entity<T, TKey>
+    public abstract class Entity<T, TKey> : IEntity<TKey>, IEquatable<T> where T : Entity<T, TKey>
     {
         protected Entity()
         { }
