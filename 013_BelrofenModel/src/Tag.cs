@@ -38,7 +38,8 @@ namespace Belrofen.Model
 
         public override int GetHashCode()
         {
-            return HashCode.Combine(base.GetHashCode(), Name, Description, CreationDate, ModifiedDate);
+            // Name is hashed ignoring case to agree with the comparison in Equals.
+            return HashCode.Combine(base.GetHashCode(), Name == null ? 0 : StringComparer.OrdinalIgnoreCase.GetHashCode(Name), Description, CreationDate, ModifiedDate);
         }
     }
 }

@@ -67,7 +67,11 @@ namespace Belrofen.Model.Notifications
 
 		public override int GetHashCode()
 		{
-			return HashCode.Combine(base.GetHashCode(), ItemId, NotificationType, Description, RetryCount, Contacts, CreationDate, ModifiedDate);
+			var hash = new HashCode();
+			hash.Add(HashCode.Combine(base.GetHashCode(), ItemId, NotificationType, Description, RetryCount, CreationDate, ModifiedDate));
+			// Contacts are hashed in list order, as Equals compares them. A null list adds nothing.
+			if (Contacts != null) foreach (var contact in Contacts) hash.Add(contact);
+			return hash.ToHashCode();
 		}
 
 		#endregion equality implementation
