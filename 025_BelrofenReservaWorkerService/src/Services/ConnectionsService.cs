@@ -344,9 +344,8 @@ namespace Belrofen.Reserva.WorkerService.Services
             {
                 //Clear local errors (ResourceSync and Initialise, leave Sync errors)  
                 data.LastError = data.LastResourceSyncError;
-                // The error time is cleared only when a resource sync error is carried over, so
-                // that error has no timestamp; with no error the old time is kept.
-                if (!string.IsNullOrEmpty(data.LastError))
+                // The error time is cleared when no resource sync error is carried over.
+                if (string.IsNullOrEmpty(data.LastError))
                 {
                     data.LastErrorTime = null;
                 }

@@ -537,9 +537,11 @@ namespace Belrofen.Reserva.WorkerService.Services
                 if (contacts != null)
                 {
                     // A contact must have an e-mail address and be subscribed to General
-                    // notifications to be kept.
+                    // notifications, or be a System contact (as the web API's test mail sends),
+                    // to be kept.
                     contacts = contacts.Where(c => !string.IsNullOrEmpty(c.Email) && 
-                                                   c.NotificationTypes.HasFlag(NotificationType.General));
+                                                   (c.NotificationTypes.HasFlag(NotificationType.General) ||
+                                                    c.NotificationTypes.HasFlag(NotificationType.System)));
                 }
 
                 if (contacts == null || !contacts.Any())
@@ -748,16 +750,13 @@ namespace Belrofen.Reserva.WorkerService.Services
                     // One notification can carry both service desk and organiser contacts. Each
                     // group gets its own template and its own send, and either failure leads to
                     // RetryNotification.
+                    var sent = true;
                     var serviceDeskContacts =
                         facilityNotification.Contacts.Where(c => c.ContactType == ContactType.ServiceDesk);
                     if (serviceDeskContacts != null && serviceDeskContacts.Any())
                     {
-                        var result = await SendMailFromTemplate(mailer, serviceDeskTemplate, sender, 
+                        sent = await SendMailFromTemplate(mailer, serviceDeskTemplate, sender, 
                             facilityNotification, serviceDeskContacts, token);
-                        if (!result)
-                        {
-                            RetryNotification(facilityNotification, retryList);
-                        }
                     }
 
                     var organiserContacts =
@@ -765,12 +764,14 @@ namespace Belrofen.Reserva.WorkerService.Services
                     
                     if (organiserContacts != null && organiserContacts.Any())
                     {
-                        var result = await SendMailFromTemplate(mailer, organiserTemplate, sender, 
+                        sent &= await SendMailFromTemplate(mailer, organiserTemplate, sender, 
                             facilityNotification, organiserContacts, token);
-                        if (!result)
-                        {
-                            RetryNotification(facilityNotification, retryList);
-                        }
+                    }
+
+                    // Retried once however many of its sends failed.
+                    if (!sent)
+                    {
+                        RetryNotification(facilityNotification, retryList);
                     }
                 }
             }
@@ -870,9 +871,17 @@ namespace Belrofen.Reserva.WorkerService.Services
                 subject = $"Notification from {ProductInfo.ProductName}";
             }
 
-            var result = await mailer.Send(contacts, sender, subject, renderedHtml, null, token);
-            // Send reports success only by returning a non-null result.
-            return result != null;
+            // Send throws on failure; that is reported as false so the caller retries the item.
+            try
+            {
+                var result = await mailer.Send(contacts, sender, subject, renderedHtml, null, token);
+                return result != null;
+            }
+            catch (Exception e) when (!token.IsCancellationRequested)
+            {
+                Log.Warning(e, "Failed to send notification {Id} - {Message}", notification.Id, e.Message);
+                return false;
+            }
         }
 
         private static string ProcessGeneralTemplate(string template, NotificationBase notification)

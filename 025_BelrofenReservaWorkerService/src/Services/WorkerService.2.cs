@@ -290,8 +290,8 @@ public class WorkerService : IDisposable
             // beside it.
             Log.Warning("Waiting tasks already contains task: {Task} - {Id}", t.Task.Description, t.Task.Id);
 
-            // removal cannot fail here
-            if (!_waitingTasks.Remove(t))
+            // removal by Id cannot fail here; Remove(t) would search by due time and miss it
+            if (_waitingTasks.RemoveWhere(i => i.Id == t.Id) == 0)
             {
                 Log.Warning("Failed to remove existing waiting task when re-adding same task: {Task} - {Id}",
                     t.Task.Description, t.Id);

@@ -47,4 +47,35 @@ namespace Belrofen.Reserva.WorkerService.Services
             return this.Any(i => i.Id == item.Id);
         }
     }
+
+    static class TaskListExtensions
+    {
+        /// <summary>
+        /// Marks the given waiting tasks removed, cancels them and takes them out of the list; null
+        /// means all. The selection may be a query over this list, so it is read out first.
+        /// </summary>
+        public static void RemoveTasks(this SortedTasks tasks, IEnumerable<ManagedTask>? which)
+        {
+            foreach (var t in (which ?? tasks).ToList())
+            {
+                t.Removed = true;
+                t.CTS?.Cancel();
+                tasks.Remove(t);
+            }
+        }
+
+        /// <summary>
+        /// Marks the given running tasks removed, so they are not requeued, cancels them and takes
+        /// them out of the list; null means all.
+        /// </summary>
+        public static void RemoveTasks(this Dictionary<string, ManagedTask> tasks, IEnumerable<ManagedTask>? which)
+        {
+            foreach (var t in (which ?? tasks.Values).ToList())
+            {
+                t.Removed = true;
+                t.CTS?.Cancel();
+                tasks.Remove(t.Id);
+            }
+        }
+    }
 }

@@ -118,7 +118,7 @@ namespace Belrofen.Reserva.WorkerService.Tasks
         // The window starts one second after the last run so bookings on that boundary are not
         // logged twice. For example, with LastRun 10:00:00 the next window runs from 10:00:01 to
         // now. On the first run LastRun is DateTime.MinValue, so every ended booking is included.
-        var events = _eventDataStore.GetEvents(null, LastRun.AddSeconds(1), now, EventFilter.Ended);
+        var events = _eventDataStore.GetEvents((string)null, LastRun.AddSeconds(1), now, EventFilter.Ended);
 
         _analyticsService.LogBookings(events);
 
