@@ -21,6 +21,7 @@ namespace Belrofen.Reserva.MediaAPI.DTOs
             CreateMap<Reserva.Model.RoomFacilities.RoomFacility, RoomFacilityDTO>();
             CreateMap<AssetIssue, AssetIssueDTO>();
 
+            CreateMap<string, Semver.SemVersion>().ConvertUsing(s => s == null ? null : Semver.SemVersion.Parse(s, Semver.SemVersionStyles.Any));
             CreateMap<MediaDTO, Reserva.Model.MediaThemes.Media>();
             CreateMap<ThemeDTO, Reserva.Model.MediaThemes.Theme>();
             CreateMap<ImageRequirementsDTO, Reserva.Model.MediaThemes.ImageRequirements>();

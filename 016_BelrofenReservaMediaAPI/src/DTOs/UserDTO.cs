@@ -1,5 +1,4 @@
 using Newtonsoft.Json;
-using Belrofen.UserAuth.Base.Services;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -144,7 +144,7 @@ namespace Belrofen.Reserva.MediaAPI.Services
                     Cache = _cache
                 };
 
-                if (!analytics.Initialise(dataStore.DataStoreType, Analytics.Analytics.Scope.Local, customerId, dataStore.DataStoreName))
+                if (!analytics.Initialise(dataStore.DataStoreType, Analytics.Analytics.Scope.ReadWrite, customerId, dataStore.DataStoreName))
                 {
                     Log.Error("Cannot currently initialise Analytics");
                     return null;

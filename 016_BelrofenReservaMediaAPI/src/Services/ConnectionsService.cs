@@ -147,8 +147,8 @@ namespace Belrofen.Reserva.MediaAPI.Services
         public bool ConnectorSupportsUserAuthentication(string connectionId)
         {
             var connection = GetConnection(connectionId);
-            var descriptor = _connectorFactory.GetDescriptor(connection.ConnectionTypeGuid);
-            return descriptor.SupportsUserAuthentication;
+            var descriptor = connection == null ? null : _connectorFactory.GetDescriptor(connection.ConnectionTypeGuid);
+            return descriptor?.SupportsUserAuthentication ?? false;
         }
 
         public bool IsConnectorAvailable(string connectionId)

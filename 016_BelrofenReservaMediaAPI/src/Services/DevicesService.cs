@@ -56,7 +56,7 @@ namespace Belrofen.Reserva.MediaAPI.Services
 
             try
             {
-                _deviceUpdates[device.Id] = _mapper.Map<Device>(device);
+                QueueUpdate(_mapper.Map<Device>(device));
 
                 CheckFlush();
             }
@@ -141,7 +141,7 @@ namespace Belrofen.Reserva.MediaAPI.Services
                     throw new DeviceNotFoundException("Device not found", null);
 
                 dbDevice.LastSeen = DateTime.UtcNow;
-                _deviceUpdates[serial] = dbDevice;
+                QueueUpdate(dbDevice);
 
                 var device = _mapper.Map<DeviceDTO>(dbDevice);
 
@@ -168,7 +168,7 @@ namespace Belrofen.Reserva.MediaAPI.Services
             var passhasher = CredentialsHelper.HashPassword(secret);
 
             // The returned value is the stored hash itself; the raw secret is not kept.
-            _credentialsData.AddCredentials(new Common.Credentials.UserHashCredentials { Username = device.Id, PasswordHash = passhasher });
+            _credentialsData.AddCredentials(new Belrofen.Common.Credentials.UserHashCredentials { Username = device.Id, PasswordHash = passhasher });
 
             return passhasher;
         }
@@ -197,6 +197,19 @@ namespace Belrofen.Reserva.MediaAPI.Services
                     _lock.Release();
                 }
             }
+        }
+
+        /// <summary>
+        /// Callers must hold _lock. Replaces the pending update of the device, but keeps a MAC
+        /// address that is still waiting to be written.
+        /// </summary>
+        private void QueueUpdate(Device device)
+        {
+            if (string.IsNullOrEmpty(device.MacAddress) && _deviceUpdates.TryGetValue(device.Id, out var pending))
+            {
+                device.MacAddress = pending.MacAddress;
+            }
+            _deviceUpdates[device.Id] = device;
         }
 
         /// <summary>

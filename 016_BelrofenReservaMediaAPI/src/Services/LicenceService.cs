@@ -44,7 +44,7 @@ namespace Belrofen.Reserva.MediaAPI.Services
       public void Initialise()
       {
          var mgr =
-            new BelrofenLicensingManagerReservaImplementation(_licencePath, readContents: true)
+            new BelrofenLicensingManagerReservaImplementation(_licencePath, true)
                {
                   IsDevelopmentEnvironment = _isDevelopmentEnv
                };

@@ -1,10 +1,8 @@
-using Analytics;
 using AutoMapper;
 using LazyCache;
 using Belrofen;
 using Belrofen.Common;
 using Belrofen.Common.Licensing;
-using Belrofen.Logging;
 using Belrofen.Model;
 using Belrofen.Reserva.Common;
 using Belrofen.Reserva.MediaAPI.DTOs;
@@ -300,7 +298,8 @@ namespace Belrofen.Reserva.MediaAPI.Services
             var settings = profile.Settings;
             if (readOnly)
             {
-                // ReadOnly acts on profile.Settings itself, not on a copy made here.
+                // ReadOnly acts on a copy: the profile may be the cached instance shared by other rooms.
+                settings = Newtonsoft.Json.JsonConvert.DeserializeObject<MediaSettings>(Newtonsoft.Json.JsonConvert.SerializeObject(settings));
                 settings.ReadOnly();
             }
 

@@ -125,8 +125,8 @@ namespace Belrofen.Reserva.MediaAPI.Services
             var themeSetting = settings
                 // Return settings if we match a specific media version
                 .Where(s => !string.IsNullOrEmpty(s.MediaName) && s.MediaName.Equals(mediaName, StringComparison.OrdinalIgnoreCase) && 
-                            s.MediaVersion != null && s.MediaVersion <= mediaVersion)
-                .OrderByDescending(s => s.MediaVersion)
+                            s.MediaVersion != null && SemVersion.ComparePrecedence(s.MediaVersion, mediaVersion) <= 0)
+                .OrderByDescending(s => s.MediaVersion, SemVersion.PrecedenceComparer)
                 .FirstOrDefault();
             if (themeSetting != null)
             {
@@ -154,7 +154,9 @@ namespace Belrofen.Reserva.MediaAPI.Services
         public Theme GetThemeResponse(string roomListId, string mediaName, SemVersion mediaVersion)
         {
             // the service isn't a singleton but the cache is and the config won't change, so we can cache these passive responses
-            return CacheGetOrAdd($"GetLegacyThemeResponse-{roomListId}-{mediaName}-{mediaVersion}", () => GetLegacyThemeResponse(roomListId, mediaName, mediaVersion));
+            // Each caller gets its own copy, as the controller writes the checksum and image data into it.
+            var cached = CacheGetOrAdd($"GetLegacyThemeResponse-{roomListId}-{mediaName}-{mediaVersion}", () => GetLegacyThemeResponse(roomListId, mediaName, mediaVersion));
+            return JsonConvert.DeserializeObject<Theme>(JsonConvert.SerializeObject(cached));
         }
         
         private Theme GetLegacyThemeResponse(string roomListId, string mediaName, SemVersion mediaVersion)
@@ -200,7 +202,7 @@ namespace Belrofen.Reserva.MediaAPI.Services
                 }
 
                 // old clients only understands the legacy language codes
-                if (mediaVersion < Mediav2)
+                if (mediaVersion.ComparePrecedenceTo(Mediav2) < 0)
                 {
                     FixLegacyLangs(themeResponse.Language);
                 }

@@ -4,7 +4,6 @@ using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Caching.Memory;
 using Belrofen.Model;
 using Belrofen.Reserva.Common;
-using Belrofen.Reserva.MediaAPI.Common;
 using Belrofen.Reserva.MediaAPI.Responses.v1;
 using Belrofen.Reserva.MediaAPI.Services;
 using Serilog;
