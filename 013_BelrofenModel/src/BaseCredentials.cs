@@ -1,6 +1,7 @@
 using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
 using System;
+using System.Collections.Generic;
 
 namespace Belrofen.Model
 {
@@ -19,12 +20,18 @@ namespace Belrofen.Model
             Context = other.Context;
             CreationDate = other.CreationDate;
             ModifiedDate = other.ModifiedDate;
+            if (other.Roles != null) Roles = new List<string>(other.Roles);
         }
 
         /// <summary>
         /// What the credentials belong to (e.g. a connection or the mail server).
         /// </summary>
         public string Context { get; set; }
+
+        /// <summary>
+        /// Roles assigned to the credentials (kept by older releases).
+        /// </summary>
+        public IList<string> Roles { get; set; }
 
         [JsonProperty("cdate")]
         public DateTime CreationDate { get; set; } = DateTime.UtcNow;

@@ -20,6 +20,11 @@ namespace Belrofen.Model
         public T Data { get; set; }
 
         public int Count { get; set; }
+
+        /// <summary>
+        /// All matches before paging, where a list is paged (Count is then the page's items).
+        /// </summary>
+        public int? TotalCount { get; set; }
     }
 
     /// <summary>
