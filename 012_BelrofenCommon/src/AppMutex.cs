@@ -9,7 +9,7 @@ namespace Belrofen.Common
     {
         private static readonly TimeSpan StartupTimeout = TimeSpan.FromMinutes(5);
 
-        public static async Task Initialise(string id, Func<Task> action)
+        public static Task Initialise(string id, Func<Task> action)
         {
             // The Global\ prefix makes the mutex visible across sessions, so services that share
             // an id initialise one at a time.
@@ -28,7 +28,10 @@ namespace Belrofen.Common
                 {
                     Log.Information("Initialise start");
 
-                    await action();
+                    // A mutex belongs to the thread that took it, so the action runs to its end on
+                    // this thread: after an await the release could run on another thread and
+                    // throw.
+                    action().GetAwaiter().GetResult();
 
                     Log.Information("Initialise end");
                 }
@@ -46,6 +49,7 @@ namespace Belrofen.Common
                 Log.Error(ex, "Abandoned Mutex on application initialise. Please restart service.");
                 throw new ApplicationException("Abandoned Mutex on application initialise", ex);
             }
+            return Task.CompletedTask;
         }
     }
 }

@@ -15,14 +15,12 @@ namespace Belrofen.Common
         /// <returns></returns>
         public static DataStore ExpandPaths(this DataStore storeConfig, string appDataPath)
         {
-            // Only the file-backed stores get their name expanded; other types pass through
+            // Only the file and folder stores get their name expanded; other types pass through
             // unchanged. The given instance is changed and then returned for chaining.
-            switch (storeConfig.DataStoreType)
+            // Sqlite and LiteDB name one value (a database file); FileStore is a folder of files.
+            if (storeConfig.DataStoreType == DataStoreType.LiteDB || storeConfig.DataStoreType == DataStoreType.FileStore)
             {
-                case DataStoreType.Sqlite:
-                case DataStoreType.LiteDB:
-                    storeConfig.DataStoreName = FileUtils.ExpandPath(appDataPath, storeConfig.DataStoreName);
-                    break;
+                storeConfig.DataStoreName = FileUtils.ExpandPath(appDataPath, storeConfig.DataStoreName);
             }
             return storeConfig;
         }

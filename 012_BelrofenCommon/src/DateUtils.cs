@@ -225,7 +225,7 @@ namespace Belrofen.Common
                 return DateTime.Today;
             }
 
-            return TimeZoneInfo.ConvertTime(DateTime.Today, tzi);
+            return TimeZoneInfo.ConvertTime(DateTime.UtcNow, tzi).Date;
         }
 
         // http://stackoverflow.com/a/232621/314291
@@ -240,7 +240,7 @@ namespace Belrofen.Common
         }
 
         // http://x-team.com/2012/08/an-opinionated-guide-to-c-datetime-and-timezones-part-5/
-        public static DateTime StartOfDay(DateTime dateTime, DateTimeKind kind = DateTimeKind.Unspecified)
+        public static DateTime StartOfDay(this DateTime dateTime, DateTimeKind kind = DateTimeKind.Unspecified)
         {
             // Converts only when the requested kind differs; Unspecified keeps the date as given.
             // The result is midnight with that kind.
@@ -255,7 +255,7 @@ namespace Belrofen.Common
             return new DateTime(dateTime.Year, dateTime.Month, dateTime.Day, 0, 0, 0, kind);
         }
 
-        public static DateTime EndOfDay(DateTime dateTime, DateTimeKind kind = DateTimeKind.Unspecified)
+        public static DateTime EndOfDay(this DateTime dateTime, DateTimeKind kind = DateTimeKind.Unspecified)
         {
             if (kind == DateTimeKind.Utc)
             {
@@ -283,7 +283,7 @@ namespace Belrofen.Common
         /// <param name="tzi"></param>
         /// <param name="kind">The kind the time is to be represented as before conversion</param>
         /// <returns></returns>
-        public static DateTime GetTimeRepresentedAsKind(DateTime dateTime, TimeZoneInfo tzi, DateTimeKind kind)
+        public static DateTime GetTimeRepresentedAsKind(this DateTime dateTime, TimeZoneInfo tzi, DateTimeKind kind)
         {
             if (dateTime.Kind != DateTimeKind.Unspecified && tzi != null)
             {

@@ -33,4 +33,43 @@ namespace Belrofen.Common
     {
         public ConnectorInitialiseException(string message, Exception innerException = null) : base(message, innerException) { }
     }
+    public class TagAssignedException : Exception
+    {
+        public TagAssignedException(string message, Exception innerException = null) : base(message, innerException) { }
+    }
+
+    public class UsersDataStoreException : Exception
+    {
+        public UsersDataStoreException(string message, Exception innerException = null) : base(message, innerException) { }
+    }
+
+    public class DeviceDataStoreException : Exception
+    {
+        public DeviceDataStoreException(string message, Exception innerException = null) : base(message, innerException) { }
+    }
+
+    public class DeviceNotFoundException : Exception
+    {
+        public DeviceNotFoundException(string message, Exception innerException = null) : base(message, innerException) { }
+    }
+
+    public class CredentialsException : Exception
+    {
+        public CredentialsException(string message, Exception innerException = null) : base(message, innerException) { }
+    }
+
+    public class CredentialsExistsException : CredentialsException
+    {
+        public CredentialsExistsException(string message, Exception innerException = null) : base(message, innerException) { }
+    }
+
+    public class CredentialsNotFoundException : CredentialsException
+    {
+        public CredentialsNotFoundException(string message, Exception innerException = null) : base(message, innerException) { }
+    }
+
+    public class CredentialsDataStoreException : CredentialsException
+    {
+        public CredentialsDataStoreException(string message, Exception innerException = null) : base(message, innerException) { }
+    }
 }

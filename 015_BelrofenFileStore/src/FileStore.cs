@@ -22,7 +22,7 @@ namespace Belrofen.FileStore
         /// </summary>
         /// <param name="dataStoreType">The type of data store to use.</param>
         /// <param name="name">Name of the collection to save in</param>
-        public FileStore(DataStoreType dataStoreType = DataStoreType.File, string name = default)
+        public FileStore(DataStoreType dataStoreType = DataStoreType.FileStore, string name = default)
         {
             _fileStore = FileStoreFactory.Create(dataStoreType, name);
 

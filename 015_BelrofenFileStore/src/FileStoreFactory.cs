@@ -18,7 +18,9 @@ namespace Belrofen.FileStore
         public static IFileStore Create(DataStoreType dataStoreType, string name, bool readOnly= false) =>
             dataStoreType switch
             {
-                DataStoreType.File => new FileStoreFileFolder(name),
+                // FileStore is the folder store's own name (024 backup and snapshot); File is kept
+                // for configurations that name it so.
+                DataStoreType.FileStore or DataStoreType.File => new FileStoreFileFolder(name),
                 _ => throw new ArgumentException("invalid data store type", nameof(dataStoreType))
             };
     }

@@ -682,7 +682,7 @@ namespace Belrofen.Common.Licensing
             // again afterwards.
             recordList.Remove(licenceToRemove);
 
-            var checkSum = licenceToRemove.GetLicensedFeature(LicenseProperty.Checksum).StringValue;
+            var checkSum = licenceToRemove.GetLicensedFeature(LicenseProperty.Checksum)?.StringValue;
             _validChecksums.Remove(checkSum);
         }
 

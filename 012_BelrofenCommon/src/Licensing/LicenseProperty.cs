@@ -49,5 +49,28 @@ namespace Belrofen.Common.Licensing
         AmadeusCredentials,
         RoomAnalytics,
         Dynamic,
+        FacilityManagementApp,
+        ReservaApiV1FobPairing,
+        ReservaAllowFacilityErrorReporting,
+        Devices,
+        ConnectorLookups,
+        RoomListTags,
+        GroupResourceLookups,
+        RoomLogo,
+        GroupLimit,
+        WakeUp,
+
+        // Other names the callers use for the properties above.
+        ExpiresOn = Expiry,
+        SIS = DemoConnector,
+        ConnectorExchangeGraph = ExchangeConnector,
+        OutputsWebService = WebServiceOutput,
+        ReservaAllowNfcAuthorisation = NfcAuthorisation,
+        ReservaAllowFindFreeRoom = FindFreeRoom,
+        Analytics = RoomAnalytics,
+        AnalyticsEnabled = RoomAnalytics,
+        ModuleAnalytics = RoomAnalytics,
+        ReportingBookingAndAssets = RoomAnalytics,
+        LicensedResourceLimit = RoomAnalytics,
     }
 }
