@@ -80,7 +80,7 @@ namespace Belrofen.Common
         /// <param name="sourceId"></param>
         /// <param name="email"></param>
         /// <returns></returns>
-        User FindUser(string sourceId, string email);
+        User FindUser(string sourceId = null, string email = null);
 
         /// <summary>
         /// Find user by username
