@@ -433,8 +433,9 @@ namespace Belrofen.Credentials.Data
         private static IEnumerable<BaseUserCredentials> FindUserCredentials(string username, string context, LiteDatabase db)
         {
             // Username comparison ignores case. An empty context acts as a wildcard, and the
-            // result is lazy, so it must be enumerated before db is disposed.
-            return string.IsNullOrEmpty(username) ? Enumerable.Empty<BaseUserCredentials>() : db.GetCollection<BaseUserCredentials>(CredentialsCollection).Find(c => username.Equals(c.Username, StringComparison.OrdinalIgnoreCase) && (string.IsNullOrEmpty(context) || context.Equals(c.Context, StringComparison.OrdinalIgnoreCase)));
+            // result is lazy, so it must be enumerated before db is disposed. Entries are read as
+            // BaseCredentials, as a UserDomainCredentials entry is not a BaseUserCredentials.
+            return string.IsNullOrEmpty(username) ? Enumerable.Empty<BaseUserCredentials>() : db.GetCollection<BaseCredentials>(CredentialsCollection).FindAll().OfType<BaseUserCredentials>().Where(c => username.Equals(c.Username, StringComparison.OrdinalIgnoreCase) && (string.IsNullOrEmpty(context) || context.Equals(c.Context, StringComparison.OrdinalIgnoreCase)));
         }
     }
 }

@@ -233,7 +233,7 @@ namespace Belrofen.Reserva.Events.Data
             {
                 try
                 {
-                    EventChangeLists changeLists = new();
+                    EventChangeLists changeLists = new() { New = new List<EventDetail>(), Updated = new List<EventDetail>(), Deleted = new List<EventDetail>() };
                     Database.BeginTrans();
                     ILiteCollection<EventDetail> realTimeEvents = Database.GetCollection<EventDetail>(EventsCollection, BsonAutoId.ObjectId);
 
@@ -324,13 +324,13 @@ namespace Belrofen.Reserva.Events.Data
 
                     switch (eventFilter)
                     {
-                        case EventFilter.InProgress:
+                        case EventFilter.NotEnded:
                             // Only the end is checked, so events that have not started yet also
-                            // count. An event ending exactly at now matches both InProgress and
-                            // Completed.
+                            // count. An event ending exactly at now matches both NotEnded and
+                            // Ended.
                             query = query.Where(e => e.EndTime == null || e.EndTime.Value.ToUniversalTime() >= now);
                             break;
-                        case EventFilter.Completed:
+                        case EventFilter.Ended:
                             query = query.Where(e => e.EndTime != null && e.EndTime.Value.ToUniversalTime() <= now);
                             break;
                     }

@@ -90,7 +90,7 @@ namespace Belrofen.Users.Data
             _usersDataStore.DeleteUsers(usersToDelete);
         }
 
-        public User? FindUser(string sourceId, string email)
+        public User? FindUser(string sourceId = null, string email = null)
         {
             if (_usersDataStore is null)
             {

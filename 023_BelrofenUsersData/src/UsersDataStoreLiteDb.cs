@@ -155,8 +155,7 @@ internal class UsersDataStoreLiteDb : IUsersDataStore, IDisposable
             throw new ArgumentNullException(nameof(user));
         }
 
-        // One of SourceId or Email is enough here, but AddUsers and UpdateUsers need both, because
-        // CheckDuplicates lower-cases each.
+        // One of SourceId or Email is enough.
         if (string.IsNullOrEmpty(user.SourceId) && string.IsNullOrEmpty(user.Email))
         {
             throw new ArgumentNullException("Must provide either SourceId or Email", nameof(user));
@@ -277,13 +276,14 @@ internal class UsersDataStoreLiteDb : IUsersDataStore, IDisposable
 
     private static void CheckDuplicates(IEnumerable<User> usersToAdd)
     {
-        // Check for duplicate SourceIds
-        var usersCount = usersToAdd.Count();
-        if (usersToAdd.Select(u => u.SourceId.ToLowerInvariant()).Distinct().Count() != usersCount)
+        // Check for duplicate SourceIds (a user without one clashes with nobody)
+        var sourceIds = usersToAdd.Where(u => u.SourceId != null).Select(u => u.SourceId.ToLowerInvariant()).ToList();
+        if (sourceIds.Distinct().Count() != sourceIds.Count)
             throw new ItemExistsException("Duplicate SourceIds in users", null);
 
         // Check for duplicate emails
-        if (usersToAdd.Select(u => u.Email.ToLowerInvariant()).Distinct().Count() != usersCount)
+        var emails = usersToAdd.Where(u => u.Email != null).Select(u => u.Email.ToLowerInvariant()).ToList();
+        if (emails.Distinct().Count() != emails.Count)
             throw new ItemExistsException("Duplicate Emails in users", null);
 
         // Check for duplicate tags
@@ -551,6 +551,7 @@ internal class UsersDataStoreLiteDb : IUsersDataStore, IDisposable
                 {
                     if (!users.Exists(u => u.Id == user.Id))
                     {
+                        Database.Rollback();
                         throw new ItemNotFoundException("User '" + user.Id + "' not found", null);
                     }
 
@@ -596,7 +597,7 @@ internal class UsersDataStoreLiteDb : IUsersDataStore, IDisposable
         }
     }
 
-    public User? FindUser(string? sourceId, string? email)
+    public User? FindUser(string? sourceId = null, string? email = null)
     {
         try
         {
