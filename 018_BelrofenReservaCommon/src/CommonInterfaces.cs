@@ -9,10 +9,12 @@ using Belrofen.Reserva.Model;
 using Belrofen.Reserva.Model.MediaProfiles;
 using Belrofen.Reserva.Model.MediaThemes;
 using Semver;
-using RoomFacilities = Belrofen.Reserva.Model.RoomFacilities;
 
 namespace Belrofen.Reserva.Common
 {
+    // Declared inside the namespace so that it wins over the namespace Belrofen.Reserva.RoomFacilities.
+    using RoomFacilities = Belrofen.Reserva.Model.RoomFacilities;
+
     /// <summary>
     /// Filter events by current and future or current and historical
     /// </summary>
@@ -23,7 +25,11 @@ namespace Belrofen.Reserva.Common
         /// </summary>
         None,
         NotEnded,
-        Ended
+        Ended,
+        /// <summary>
+        /// A store with no branch for this value applies no filter by end time.
+        /// </summary>
+        LastOccurrenceOrCurrentMeetings
     }
 
     /// <summary>

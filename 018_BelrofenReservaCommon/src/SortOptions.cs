@@ -14,4 +14,10 @@ public enum SortOptions
     ZA,
     MostRecent,
     LeastRecent,
+    None = AZ,
+    Name = AZ,
+    Order = AZ,
+    Descending = ZA,
+    ModifiedDesc = MostRecent,
+    ModifiedAsc = LeastRecent,
 }

@@ -47,8 +47,9 @@ namespace Belrofen.Reserva.Common.ImportExport
                         }
                         else
                         {
+                            // A short data row comes without HeaderNames, so the header at that index is named.
                             throw new ImportDevicesException(
-                                $"Missing field(s) ['{string.Join("', '", args.HeaderNames)}'] at index '{args.Index}'");
+                                $"Missing field(s) ['{string.Join("', '", args.HeaderNames ?? new[] { args.Context.Reader.HeaderRecord[args.Index] })}'] at index '{args.Index}'");
                         }
                     }
                 };
@@ -100,9 +101,9 @@ namespace Belrofen.Reserva.Common.ImportExport
                                 throw new ItemNotFoundException(
                                     "Could not find matching tag for room_list value: " +
                                     importDeviceRecord.room_list);
+                            // Rooms carry tag names, not tag ids.
                             rooms = roomData.GetRooms(
-                                tagId: roomListId,
-                                onlyDisplayable: true);
+                                tag: tagName);
                         }
                         else
                         {
@@ -117,8 +118,8 @@ namespace Belrofen.Reserva.Common.ImportExport
                                 throw new ItemNotFoundException("Could not find matching group for room_list value: " +
                                                                 importDeviceRecord.room_list);
                             rooms = roomData.GetRooms(
-                                groupId: roomListId,
-                                onlyDisplayable: true);
+                                parentGroupId: roomListId,
+                                childGroups: true);
                         }
 
                         // look up room, if specified
@@ -256,7 +257,7 @@ namespace Belrofen.Reserva.Common.ImportExport
                         }
                         else
                         {
-                            var group = roomData.FindGroup(device.RoomListId, false, includeGroupNamePath: true);
+                            var group = roomData.FindGroup(device.RoomListId, false, populateAllParents: true);
                             if (group != null)
                             {
                                 // A group path such as "Site -> Floor" is written as "Site>Floor";

@@ -50,7 +50,8 @@ namespace Belrofen.Reserva.Common.ImportExport
                             throw new ImportUserInvalidHeaderException(
                                 "Invalid or missing header. Expecting 'id', 'email', 'full_name', 'tag', 'tag_type'");
                         }
-                        throw new ImportUserException($"Missing field(s) ['{string.Join("', '", args.HeaderNames)}'] at index '{args.Index}'");
+                        // A short data row comes without HeaderNames, so the header at that index is named.
+                        throw new ImportUserException($"Missing field(s) ['{string.Join("', '", args.HeaderNames ?? new[] { args.Context.Reader.HeaderRecord[args.Index] })}'] at index '{args.Index}'");
                     }
                 };
 

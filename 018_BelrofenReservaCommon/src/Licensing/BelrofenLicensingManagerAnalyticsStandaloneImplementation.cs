@@ -40,7 +40,7 @@ namespace Belrofen.Reserva.Common.Licensing
             switch (property)
             {
                 case LicenseProperty.Devices:
-                    return new LicenseFeature(property, LicensePropertyType.String, "unlimited");
+                    return new LicenseFeature(property, LicensePropertyType.STRING, "unlimited");
             }
             return base.GetLicensedFeature(property);
         }

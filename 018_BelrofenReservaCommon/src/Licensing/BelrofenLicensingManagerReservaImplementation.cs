@@ -51,21 +51,21 @@ namespace Belrofen.Reserva.Common.Licensing
 					(d) when a customer's plan is "downgraded" by the removal of a license key, 
 						the functionality of the service must be adjusted to comply.
 					*/
-					if (IsDevelopmentEnvironment || Version >= new SemVersion(4, 1))
-						return new LicenseFeature(property, LicensePropertyType.True);
+					if (IsDevelopmentEnvironment || Version.ComparePrecedenceTo(new SemVersion(4, 1)) >= 0)
+						return new LicenseFeature(property, LicensePropertyType.BOOLEAN, "true");
 					// Below 4.1 and outside development, the base licence decides.
 					break;
 				case LicenseProperty.RoomListTags:
 				case LicenseProperty.GroupResourceLookups:
 				case LicenseProperty.RoomLogo:
-					return new LicenseFeature(property, LicensePropertyType.True);
+					return new LicenseFeature(property, LicensePropertyType.BOOLEAN, "true");
 				case LicenseProperty.GroupLimit:
 					// spaces.io currently supports unlimited number of groups
-					return new LicenseFeature(property, LicensePropertyType.Unsigned, "unlimited");
+					return new LicenseFeature(property, LicensePropertyType.NUMBER, "unlimited");
 				case LicenseProperty.WakeUp:
 					// keep the device state on screen (never fall asleep)
 					if (IsDevelopmentEnvironment)
-						return new LicenseFeature(property, LicensePropertyType.True);
+						return new LicenseFeature(property, LicensePropertyType.BOOLEAN, "true");
 					// Outside development, WakeUp is left to the base licence.
 					break;
 			}

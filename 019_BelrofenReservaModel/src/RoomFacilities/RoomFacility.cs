@@ -94,6 +94,13 @@ namespace Belrofen.Reserva.Model.RoomFacilities
             [EnumMember(Value = "other")]
             [Description("Other")]
             Other,
+
+            /// <summary>
+            /// The room itself: one hidden facility per room, so issues can be reported against the room
+            /// </summary>
+            [EnumMember(Value = "roomtype")]
+            [Description("Room")]
+            RoomType,
         }
 
         /// <summary>
@@ -169,6 +176,10 @@ namespace Belrofen.Reserva.Model.RoomFacilities
                         AssetIssue.IssueType.Other,
                     },
                     FacilityType.Seat => new AssetIssue.IssueType[]
+                    {
+                        AssetIssue.IssueType.Other,
+                    },
+                    FacilityType.RoomType => new AssetIssue.IssueType[]
                     {
                         AssetIssue.IssueType.Other,
                     },
