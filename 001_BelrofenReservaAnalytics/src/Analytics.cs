@@ -171,7 +171,7 @@ namespace Belrofen.Reserva.Analytics
                         e.TimeStamp = e.NoShow ? DateTime.UtcNow : e.EndUtc;
                     }
 
-                    Impl.LogEvents(Data.Collection.Room, historicalEvents);
+                    Impl.LogEvents(Data.Collection.Booking, historicalEvents);
                 }
             }
             catch (Exception e)
@@ -195,7 +195,7 @@ namespace Belrofen.Reserva.Analytics
 
             try
             {
-                Impl.LogEvent(Data.Collection.Room, bookingEvent);
+                Impl.LogEvent(Data.Collection.Booking, bookingEvent);
             }
             catch (Exception e)
             {

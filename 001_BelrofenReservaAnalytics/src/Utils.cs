@@ -8,7 +8,6 @@ using Belrofen.Reserva.Model.Analytics;
 using Belrofen.Reserva.Model;
 using AnalyticsRoom = Belrofen.Reserva.Model.Analytics.AnalyticsRoom;
 using AnalyticsGroup = Belrofen.Reserva.Model.Analytics.AnalyticsGroup;
-using AnalyticsTag = Belrofen.Reserva.Model.Analytics.AnalyticsTag;
 using System.Text.RegularExpressions;
 using Belrofen.Common;
 using static Belrofen.Common.DateUtils;

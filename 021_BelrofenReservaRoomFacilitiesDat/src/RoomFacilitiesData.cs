@@ -662,7 +662,7 @@ namespace Belrofen.Reserva.RoomFacilities.Data
                 Description = "Default theme",
                 SelectedTheme = "Light",
                 PrimaryLanguage = "en-GB",
-                ClockPosition = Position.TopRight,
+                ClockPosition = ThemeSettingsDefaults.DefaultClockPosition,
                 StatusColours = ThemeSettingsDefaults.DefaultStatusColors,
                 IsDefault = isDefault,
                 Groups = groups,

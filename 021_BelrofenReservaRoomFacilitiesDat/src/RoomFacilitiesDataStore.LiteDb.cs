@@ -3,11 +3,11 @@ using Belrofen.Common;
 using Belrofen.Model;
 using Belrofen.Reserva.Common;
 using Belrofen.Reserva.Model;
-using Belrofen.Reserva.Model.Common;
 using Belrofen.Reserva.Model.RoomFacilities;
 using Serilog;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using Tag = Belrofen.Model.Tag;
 
@@ -91,9 +91,9 @@ namespace Belrofen.Reserva.RoomFacilities.Data
                     {
                         // Recursing into child groups needs the whole group list, so all groups
                         // are loaded once and passed down rather than queried per level.
-                        var allGroups = GetGroups(db, null, null, "");
+                        var allGroups = GetGroups(db, null, null, "").ToList();
                         if (allGroups.Any(g => g.ParentGroup != null && g.ParentGroup.Id == parentGroupId))
-                            items = GetRoomsInChildGroups(parentGroupId, allGroups, items);
+                            items = GetRoomsInChildGroups(parentGroupId, allGroups, items.ToList());
                         else
                             items = items.Where(r => r.ParentGroup != null && r.ParentGroup.Id == parentGroupId);
                     }
@@ -104,7 +104,7 @@ namespace Belrofen.Reserva.RoomFacilities.Data
 
             // Rooms are always first ordered by display name with an alphanumeric comparer; only
             // Descending reverses it, every other option including None gives ascending names.
-            var sortedRooms = sortBy == SortOptions.Descending ? items.OrderByDescending(r => r.DisplayName, new AlphaNumericComparator()) : items.OrderBy(r => r.DisplayName, new AlphaNumericComparator());
+            var sortedRooms = sortBy == SortOptions.Descending ? items.OrderByDescending(r => r.DisplayName, new AlphaNumericComparator(CultureInfo.CurrentUICulture)) : items.OrderBy(r => r.DisplayName, new AlphaNumericComparator(CultureInfo.CurrentUICulture));
             switch (sortBy)
             {
                 case SortOptions.ModifiedAsc:

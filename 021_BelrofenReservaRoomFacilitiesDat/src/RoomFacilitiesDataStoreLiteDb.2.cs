@@ -2,7 +2,6 @@ using LiteDB;
 using Belrofen.Common;
 using Belrofen.Model;
 using Belrofen.Reserva.Common;
-using Belrofen.Reserva.LiteDbSupport;
 using Belrofen.Reserva.Model.MediaProfiles;
 using Belrofen.Reserva.Model.MediaThemes;
 using Belrofen.Reserva.Model.RoomFacilities;
@@ -406,7 +405,7 @@ namespace Belrofen.Reserva.RoomFacilities.Data
             if (string.IsNullOrEmpty(roomFacility.RoomId)) throw new ArgumentNullException(nameof(roomFacility.RoomId));
             // Only generic facilities may have a quantity other than 1. For example, a non-generic
             // type with quantity 2 is rejected, and so is a non-generic type with quantity 0.
-            if (roomFacility.Type != RoomFacility.FacilityType.Generic && roomFacility.Quantity != 1)
+            if (roomFacility.Type != RoomFacility.FacilityType.Other && roomFacility.Quantity != 1)
                 throw new QuantityInvalidException("Type specified cannot have a quantity other than 1");
 
             try

@@ -5,7 +5,6 @@ using System.Linq;
 using Belrofen.Common;
 using Belrofen.Model;
 using Belrofen.Reserva.Common;
-using Belrofen.Reserva.LiteDbSupport;
 using Belrofen.Reserva.Model;
 using Belrofen.Reserva.Model.MediaProfiles;
 using Belrofen.Reserva.Model.MediaThemes;
@@ -308,7 +307,7 @@ namespace Belrofen.Reserva.RoomFacilities.Data
         private static void RemoveGroupFromItems<T>(ILiteCollection<T> collection, string groupId)
             where T : IGroupAssignedItem
         {
-            foreach (var i in collection.Find(i => i.Groups != null))
+            foreach (var i in collection.Find(i => i.Groups != null).ToList())
             {
                 bool isUpdated = i.Groups.RemoveById(groupId);
                 if (isUpdated)
@@ -529,7 +528,7 @@ namespace Belrofen.Reserva.RoomFacilities.Data
         private static void RemoveTagFromResource<T>(ILiteCollection<T> collection, string tagName)
             where T : Resource
         {
-            foreach (var i in collection.Find(i => i.Tags != null))
+            foreach (var i in collection.Find(i => i.Tags != null).ToList())
             {
                 // This matches tag names case-insensitively
                 var tagToRemove = i.Tags.FirstOrDefault(t => t.Equals(tagName, StringComparison.OrdinalIgnoreCase));

@@ -7,7 +7,6 @@ using Belrofen.Reserva.Common;
 using Belrofen.Model;
 using Belrofen.Reserva.Model.RoomFacilities;
 using Serilog;
-using ExtensionMethods = LiteDbSupport.ExtensionMethods;
 
 namespace Belrofen.Reserva.RoomFacilities.Data
 {
@@ -342,9 +341,8 @@ namespace Belrofen.Reserva.RoomFacilities.Data
             var col = db.GetCollection<AssetIssue>(IssuesCollection);
             var issues = col.Query()
                 .Where(x => x.Resolved && x.ModifiedDate <= resolvedDateThreshold)
-                .ToEnumerable();
+                .ToList();
 
-            // The query is lazy and the issues are deleted while they are being enumerated.
             DeleteIssues(db, issues);
         }
     }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using LiteDB;
 using Belrofen.Common;
-using Belrofen.Common.LiteDBExtensions;
 using Serilog;
 using Semver;
 using Belrofen.Model;

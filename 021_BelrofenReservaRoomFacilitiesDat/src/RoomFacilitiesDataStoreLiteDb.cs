@@ -49,9 +49,9 @@ internal partial class RoomFacilitiesDataStoreLiteDb : IRoomFacilitiesDataStore,
         (
             ver => new BsonDocument()
             {
-                ["Major"] = ver.Major,
-                ["Minor"] = ver.Minor,
-                ["Patch"] = ver.Patch
+                ["Major"] = (int)ver.Major,
+                ["Minor"] = (int)ver.Minor,
+                ["Patch"] = (int)ver.Patch
             },
             bson =>
             {
@@ -201,15 +201,15 @@ internal partial class RoomFacilitiesDataStoreLiteDb : IRoomFacilitiesDataStore,
                     // half-applied.
                     db.BeginTrans();
                     // Need to trigger a re-save of all rooms, tags and groups so they will be written with Localised names.
-                    foreach (var room in roomCollection.FindAll())
+                    foreach (var room in roomCollection.FindAll().ToList())
                     {
                         roomCollection.Update(room);
                     }
-                    foreach (var group in groupCollection.FindAll())
+                    foreach (var group in groupCollection.FindAll().ToList())
                     {
                         groupCollection.Update(group);
                     }
-                    foreach (var tag in tagCollection.FindAll())
+                    foreach (var tag in tagCollection.FindAll().ToList())
                     {
                         tagCollection.Update(tag);
                     }

@@ -105,6 +105,11 @@ namespace Belrofen.Reserva.RoomFacilities.Data
 
 
 
+		/// <summary>
+		/// The system profiles are seeded by RoomFacilitiesData, which wraps this store and resets them itself.
+		/// </summary>
+		public void ResetProfiles(bool all) => throw new NotSupportedException("Reset profiles through RoomFacilitiesData");
+
 		#endregion
 
 		#region Media
@@ -266,6 +271,11 @@ namespace Belrofen.Reserva.RoomFacilities.Data
 				throw new RoomFacilitiesDataStoreException("Failed to delete theme settings entry in database: " + e.Message, e);
 			}
 		}
+
+		/// <summary>
+		/// The default theme is seeded by RoomFacilitiesData, which wraps this store and resets it itself.
+		/// </summary>
+		public void ResetThemeSettings(bool all) => throw new NotSupportedException("Reset theme settings through RoomFacilitiesData");
 
 
 
