@@ -1,0 +1,122 @@
+using Belrofen.Common;
+using Belrofen.Common.Licensing;
+using Belrofen.Model.Configuration;
+using Belrofen.Reserva.Model.Analytics;
+using LazyCache;
+using LazyCache.Providers;
+using Microsoft.Extensions.Caching.Memory;
+using AnalyticsApi = Belrofen.Reserva.Analytics.Analytics;
+
+namespace RoomFacilities.Tests;
+
+public class AnalyticsTests : IDisposable
+{
+    private static readonly DateTime Day = new DateTime(2025, 3, 4, 0, 0, 0, DateTimeKind.Utc);
+    private readonly string _dir = Path.Combine(Path.GetTempPath(), "analytics-tests-" + Guid.NewGuid());
+
+    public AnalyticsTests() => Directory.CreateDirectory(_dir);
+
+    public void Dispose() => Directory.Delete(_dir, true);
+
+    // Opens the store as the worker does, past the licence check with the test's own licence manager.
+    private AnalyticsApi Open(TestLicences licences)
+    {
+        var analytics = new AnalyticsApi(new CachingService(new MemoryCacheProvider(new MemoryCache(new MemoryCacheOptions())))) { LicensingManager = licences };
+        analytics.Initialise(DataStoreType.LiteDb, AnalyticsApi.Scope.ReadWrite, "customer-1", Path.Combine(_dir, "analytics.db"));
+        return analytics;
+    }
+
+    private static AnalyticsRoom Room(string id)
+    {
+        var hours = Enum.GetValues<DayOfWeek>().ToDictionary(d => d, _ => new DateUtils.StartEndHours { Start = TimeSpan.FromHours(9), End = TimeSpan.FromHours(17) });
+        return new AnalyticsRoom { Id = id, Name = "Room " + id, AnalyticsEnabled = true, TimeZone = "UTC", EffectiveTimeZone = "UTC", WorkHours = hours, EffectiveWorkHours = hours };
+    }
+
+    [Fact]
+    public void UsageAndUtilisationOfRoomWithBookings()
+    {
+        using var analytics = Open(new TestLicences(true, 9999999));
+        Assert.True(analytics.IsAvailable);
+        analytics.SetRooms(new[] { Room("r1") });
+        analytics.LogBookings(new[]
+        {
+            new BookingEvent { EventUid = "b1", RoomUid = "r1", Organiser = "ann", StartUtc = Day.AddHours(10), EndUtc = Day.AddHours(12) },
+            new BookingEvent { EventUid = "b2", RoomUid = "r1", Organiser = "bob", StartUtc = Day.AddHours(14), EndUtc = Day.AddHours(15), Cancelled = true },
+        });
+
+        var rooms = new[] { "r1" };
+        var usage = analytics.GetRoomUsage(rooms, fromDate: Day, toDate: Day).ToList();
+        var ann = Assert.Single(usage, u => u.Organiser == "ann");
+        Assert.Equal(120, ann.SumDuration);
+        Assert.Equal(1, ann.EventCount);
+        Assert.Equal(0, Assert.Single(usage, u => u.Organiser == "bob").EventCount);
+
+        var summary = analytics.GetRoomMetricsSummary(rooms, fromDate: Day, toDate: Day);
+        Assert.Equal(1, summary.TotalBookings);
+        Assert.Equal(1, summary.CancelledBookings);
+        Assert.Equal(25m, summary.Utilisation); // 2 of 8 work hours
+
+        var byHour = analytics.GetAvgUtilisationByHour(rooms, fromDate: Day, toDate: Day).ToDictionary(h => h.Hour, h => h.AvgUtilisation);
+        Assert.Equal(100m, byHour[10]);
+        Assert.Equal(100m, byHour[11]);
+        Assert.Equal(0m, byHour[9]);
+        Assert.Equal(0m, byHour[14]);
+    }
+
+    [Fact]
+    public void UtilisationForRangeWithNoBookingsIsZero()
+    {
+        using var analytics = Open(new TestLicences(true, 9999999));
+        analytics.SetRooms(new[] { Room("r1") });
+
+        var rooms = new[] { "r1" };
+        Assert.All(analytics.GetAvgUtilisationByHour(rooms, fromDate: Day, toDate: Day), h => Assert.Equal(0m, h.AvgUtilisation));
+        Assert.Equal(0m, Assert.Single(analytics.GetAvgUtilisationByMonth(rooms, fromDate: Day, toDate: Day)).AvgUtilisation);
+        Assert.Equal(0, analytics.GetRoomMetricsSummary(rooms, fromDate: Day, toDate: Day).TotalBookings);
+    }
+
+    [Fact]
+    public void LicenceGatesTheStoreAndLimitsRooms()
+    {
+        using (var unlicensed = Open(new TestLicences(false, 9999999)))
+        {
+            Assert.False(unlicensed.IsAvailable);
+        }
+
+        using var analytics = Open(new TestLicences(true, 1));
+        analytics.SetRooms(new[] { Room("r1"), Room("r2") });
+        Assert.Single(analytics.GetRooms());
+    }
+
+    /// <summary>
+    /// The test's own licence manager: every feature licensed or none, with the given room limit.
+    /// </summary>
+    private sealed class TestLicences : IBelrofenLicensingManager
+    {
+        private readonly bool _licensed;
+        private readonly int _roomLimit;
+
+        public TestLicences(bool licensed, int roomLimit)
+        {
+            _licensed = licensed;
+            _roomLimit = roomLimit;
+        }
+
+        public LicenseFeature GetLicensedFeature(LicenseProperty property) =>
+            _licensed ? new LicenseFeature(property, LicensePropertyType.NUMBER, _roomLimit) : null;
+
+        public bool IsFeatureLicensed(LicenseProperty property) => _licensed;
+
+        public bool HasToken(string token) => _licensed;
+        public bool HaveAnyValidLicenseFeatures() => _licensed;
+        public int GetValidLicenseFileCount() => 0;
+        public string GenerateActivationCode(string text) => throw new NotSupportedException();
+        public string GetActivationCode() => throw new NotSupportedException();
+        public int GetSerialNumber() => 0;
+        public string GetText() => "";
+        public IList<ILicenseRecord> AllLicenses => new List<ILicenseRecord>();
+        public ILicenseRecord Add(string licenseText, bool testOnly) => throw new NotSupportedException();
+        public void Remove(int id, bool removeFile = true) => throw new NotSupportedException();
+        public void LoadById(int id) => throw new NotSupportedException();
+    }
+}
