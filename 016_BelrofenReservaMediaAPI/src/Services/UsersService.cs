@@ -96,7 +96,12 @@ namespace Belrofen.Reserva.MediaAPI.Services
             }
 
             // Reached both when no local user exists and when the local password fails, so a local
-            // account can still sign in through the directory.
+            // account can still sign in through the directory. Without a directory, the local check decides.
+            if (_userAuthConfig.UserAuthenticationMethod == AuthenticationMethod.Undefined)
+            {
+                return null;
+            }
+
             var authUser = _userAuthentication.Authenticate(usernameEmail, authenticateRequest.Password);
 
             if (authUser != null)
