@@ -29,11 +29,11 @@ namespace Belrofen.Reserva.WebAPI.DTOs
 
         /// <summary>
         /// At least 1 when validated. The value is only meaningful when HasQuantity is true, which
-        /// is the case for CAPACITY.
+        /// is the case for Seat.
         /// </summary>
         [Range(1, int.MaxValue)]
         public int Quantity { get; set; } = 1;
-        public bool HasQuantity => Type == RoomFacility.FacilityType.CAPACITY;
+        public bool HasQuantity => Type == RoomFacility.FacilityType.Seat;
 
         public bool IssueReporting { get; set; } = true;
 
@@ -58,7 +58,7 @@ namespace Belrofen.Reserva.WebAPI.DTOs
                 RoomId = roomId,
                 Enabled = false,
                 Type = facilityType,
-                Visible = facilityType != RoomFacility.FacilityType.EXTENSION // Extensions are always enabled.
+                Visible = facilityType != RoomFacility.FacilityType.RoomType // The room facility is always enabled.
             });
     }
 }

@@ -63,7 +63,7 @@ namespace Belrofen.Reserva.WebAPI.Services
                 ThemeSettings = _roomDataStore.ThemeSettingsCount(),
                 UngroupedEnabledRooms = _roomDataStore.UngroupedRoomsCount(includeDisabled: false),
                 UngroupedRooms = _roomDataStore.UngroupedRoomsCount(includeDisabled: true),
-                RoomUsers = _usersDataStore.UsersCount(true)
+                RoomUsers = _usersDataStore.UsersCount()
             };
         }
 
