@@ -69,7 +69,7 @@ namespace Belrofen.Reserva.WorkerService.Services
     /// </summary>
     public bool IsAvailable => Instance != null && ((IAnalyticsReader)Instance).IsAvailable;
 
-    public bool IsLicensed => LicenceHelper.IsFeatureLicensed(LicenseProperty.ModuleAnalytics, LicenceManager);
+    public bool IsLicensed => LicenceHelper.IsFeatureLicensed(LicenseProperty.RoomAnalytics, LicenceManager);
 
     private readonly object _lock = new object();
 
@@ -239,7 +239,7 @@ namespace Belrofen.Reserva.WorkerService.Services
 
         var analytics = new Analytics.Analytics(null)
         { Cache = _cache };
-        if (!analytics.Initialise(dataStoreInfo.DataStoreType, Analytics.Analytics.Scope.Outlets, customerId, dataStoreInfo.DataStoreName))
+        if (!analytics.Initialise(dataStoreInfo.DataStoreType, Analytics.Analytics.Scope.ReadWrite, customerId, dataStoreInfo.DataStoreName))
         {
           Log.Error("Cannot currently initialise Analytics");
           return null;

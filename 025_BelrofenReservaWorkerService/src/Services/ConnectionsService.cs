@@ -146,7 +146,7 @@ namespace Belrofen.Reserva.WorkerService.Services
 
                 // The polling interval is nullable seconds; how a null value is turned into a
                 // TimeSpan is left to TimeSpanFromNullableSeconds.
-                await _workerService.AddTask(task, connection.PollingInterval.TimeSpanFromNullableSeconds(), true, cancellationToken);
+                await _workerService.AddTask(task, DateUtils.TimeSpanFromNullableSeconds(connection.PollingInterval), true, cancellationToken);
                 await StartResourceSyncScheduledTask(connector, cancellationToken);
 
                 // Called with no error, this marks the connection as initialised and keeps any
