@@ -22,30 +22,6 @@ namespace Belrofen.Common.Encryption
 
         private static readonly object _lock = new object();
         private static byte[] _key;
-        private static string _keyFile;
-
-        /// <summary>
-        /// The key file; defaults to encryption.key in the configured appDataPath (or the current
-        /// folder before configuration is read).
-        /// </summary>
-        public static string KeyFile
-        {
-            get
-            {
-                lock (_lock)
-                {
-                    return _keyFile ?? Path.Combine(ProgramBase.Config?["appDataPath"] ?? Directory.GetCurrentDirectory(), KeyFileName);
-                }
-            }
-            set
-            {
-                lock (_lock)
-                {
-                    _keyFile = value;
-                    _key = null;
-                }
-            }
-        }
 
         /// <summary>
         /// Encrypts the text; null or empty gives null.
@@ -121,7 +97,8 @@ namespace Belrofen.Common.Encryption
                     return _key;
                 }
 
-                var keyFile = _keyFile ?? Path.Combine(ProgramBase.Config?["appDataPath"] ?? Directory.GetCurrentDirectory(), KeyFileName);
+                // Read once: the app data folder does not change while the program runs.
+                var keyFile = Path.Combine(ProgramBase.Config?["appDataPath"] ?? Directory.GetCurrentDirectory(), KeyFileName);
                 Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(keyFile)));
                 try
                 {

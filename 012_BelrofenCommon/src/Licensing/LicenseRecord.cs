@@ -10,8 +10,8 @@ namespace Belrofen.Common.Licensing
     /// One licence: a text of lines "Token value value ...", read with the token table in
     /// LicenseConstants. The Checksum line holds the signature of the other lines
     /// (PublicSignature), and the ActivationCode names the machine (MAC address) the licence is
-    /// for. A record is valid only when it parses, its signature verifies, it is for one of this
-    /// machine's MAC addresses, it is not applied already and it has not expired.
+    /// for. A record is valid only when it parses, it is for one of this machine's MAC addresses,
+    /// its signature verifies, it is not applied already and it has not expired.
     /// </summary>
     public class LicenseRecord : ILicenseRecord
     {
@@ -177,14 +177,14 @@ namespace Belrofen.Common.Licensing
                 return LicenseErrorCode.contentInvalid;
             }
 
-            if (!PublicSignature.Verify(UniqueIdentifier.ToString(), signedText, checksum))
-            {
-                return LicenseErrorCode.checksumError;
-            }
-
             if (!IsForThisMachine(activationCode, machineMacs))
             {
                 return LicenseErrorCode.activationCodeError;
+            }
+
+            if (!PublicSignature.Verify(UniqueIdentifier.ToString(), signedText, checksum))
+            {
+                return LicenseErrorCode.checksumError;
             }
 
             if (validChecksums != null && validChecksums.Any(c => string.Equals(c, checksum, StringComparison.OrdinalIgnoreCase)))
