@@ -1,6 +1,7 @@
 using Belrofen.Model;
 using Belrofen.Reserva.Common.Analytics;
 using Belrofen.Reserva.Model;
+using Belrofen.Reserva.Model.RoomFacilities;
 
 namespace ReservaCommon.Tests
 {
@@ -41,6 +42,25 @@ namespace ReservaCommon.Tests
             var booking = new AnalyticsMapper().GetBookingEvent(new EventDetail { StartTime = DateTime.UtcNow, EndTime = DateTime.UtcNow });
 
             Assert.Equal(1, booking.AttendeeCount);
+        }
+
+        [Fact]
+        public void RoomsKeepTheirGroupSeatsAndEffectiveTimeZone()
+        {
+            var room = new Room
+            {
+                Id = "room-1",
+                Name = "Blue",
+                ParentGroup = new Group { Id = "group-1", TimeZone = "Europe/Amsterdam" },
+                Facilities = new List<RoomFacility> { new() { Type = RoomFacility.FacilityType.Seat, Quantity = 6 } }
+            };
+            room.PopulateEffectiveProperties();
+
+            var analyticsRoom = Assert.Single(new AnalyticsMapper().GetAnalyticsRooms(new[] { room }));
+
+            Assert.Equal(("room-1", "Blue", "group-1"), (analyticsRoom.Id, analyticsRoom.Name, analyticsRoom.ParentGroupId));
+            Assert.Equal(6, analyticsRoom.Capacity);
+            Assert.Equal("Europe/Amsterdam", analyticsRoom.EffectiveTimeZone);
         }
     }
 }
