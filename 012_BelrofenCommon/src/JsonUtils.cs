@@ -29,7 +29,8 @@ namespace Belrofen.Common
             {
                 if (value is TimeSpan ts)
                 {
-                    writer.WriteValue(ts.ToString(@"hh\:mm", CultureInfo.InvariantCulture));
+                    // Whole hours, so the end of a day is "24:00".
+                    writer.WriteValue(string.Format(CultureInfo.InvariantCulture, "{0:00}:{1:00}", (int)ts.TotalHours, ts.Minutes));
                 }
                 else
                 {
@@ -50,8 +51,16 @@ namespace Belrofen.Common
                     return objectType == typeof(TimeSpan?) ? null : (object)TimeSpan.Zero;
                 }
 
-                if (TimeSpan.TryParseExact(text, new[] { @"h\:mm", @"hh\:mm" }, CultureInfo.InvariantCulture, out var result)
-                    || TimeSpan.TryParse(text, CultureInfo.InvariantCulture, out result))
+                var parts = text.Split(':');
+                if (parts.Length == 2
+                    && int.TryParse(parts[0], NumberStyles.None, CultureInfo.InvariantCulture, out var hours)
+                    && int.TryParse(parts[1], NumberStyles.None, CultureInfo.InvariantCulture, out var minutes)
+                    && minutes < 60)
+                {
+                    return new TimeSpan(hours, minutes, 0);
+                }
+
+                if (TimeSpan.TryParse(text, CultureInfo.InvariantCulture, out var result))
                 {
                     return result;
                 }

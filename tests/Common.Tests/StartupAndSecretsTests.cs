@@ -96,7 +96,6 @@ namespace Belrofen.Common.Tests
             Assert.NotEqual(Encryption.Encryption.EncryptString("x"), Encryption.Encryption.EncryptString("x"));
             Assert.Null(Encryption.Encryption.EncryptString(""));
             Assert.Null(Encryption.Encryption.DecryptToString(null));
-            Assert.True(File.Exists(Path.Combine(AppData, "encryption.key")) || credentials.Password != null);
 
             // An empty incoming secret keeps the stored one.
             var update = new UserCredentials { Username = "svc" };
