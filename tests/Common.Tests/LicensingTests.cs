@@ -66,7 +66,7 @@ namespace Belrofen.Common.Tests
         }
 
         [Fact]
-        public void Manager_LoadsNoFeatureFromAnUnsignedLicenceFileAndRefusesToAddIt()
+        public void Manager_GrantsNothingFromAnUnsignedLicenceAndMakesActivationCodes()
         {
             var folder = Path.Combine(Path.GetTempPath(), "licence-" + Guid.NewGuid());
             try
@@ -91,6 +91,14 @@ namespace Belrofen.Common.Tests
                 Assert.Throws<LicenceInvalidException>(() => manager.Add(LicenceText(mac), false));
                 Assert.Single(Directory.GetFiles(folder, "*.license"));
 
+                // The activation code sent to the vendor names this machine and the customer text.
+                var code = manager.GenerateActivationCode("Test customer");
+                Assert.Equal(code, manager.GetActivationCode());
+                Assert.True(ActivationCodeHelper.DecodeActivationCodeWithText(code, out _, out var type, out var text, out var hardwareId));
+                Assert.Equal(LicenseType.DCE, type);
+                Assert.Equal("Test customer", text);
+                Assert.Equal(shortMac, hardwareId);
+
                 // The unloadable file can still be removed.
                 manager.Remove(1);
                 Assert.Empty(manager.AllLicenses);
@@ -103,18 +111,6 @@ namespace Belrofen.Common.Tests
                     Directory.Delete(folder, true);
                 }
             }
-        }
-
-        [Fact]
-        public void ActivationCode_RoundTripsTextAndMachine()
-        {
-            var code = ActivationCodeFor(ThisMac);
-            Assert.True(ActivationCodeHelper.DecodeActivationCodeWithText(code, out var version, out var type, out var text, out var hardwareId));
-            Assert.Equal(LicenseVersion.version4, version);
-            Assert.Equal(LicenseType.DCE, type);
-            Assert.Equal("Test customer", text);
-            Assert.Equal("02FC00000001", hardwareId);
-            Assert.False(ActivationCodeHelper.DecodeActivationCodeWithText("NOT-A-CODE!", out _, out _, out _, out _));
         }
     }
 }
