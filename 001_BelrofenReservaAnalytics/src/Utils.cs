@@ -750,8 +750,7 @@ namespace Belrofen.Reserva.Analytics
         /// </summary>
         public static IEnumerable<BookingChunk> SplitBookingOnWorkHours(AnalyticsRoom room, BookingChunk booking)
         {
-            // The empty check uses WorkHours, but the splitting below uses EffectiveWorkHours.
-            if (room == null || room.WorkHours == null || !room.WorkHours.Any())
+            if (room == null || room.EffectiveWorkHours == null || !room.EffectiveWorkHours.Any())
             {
                 yield return booking;
                 yield break;

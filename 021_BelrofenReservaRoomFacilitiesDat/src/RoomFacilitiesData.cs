@@ -612,8 +612,9 @@ namespace Belrofen.Reserva.RoomFacilities.Data
             
             if (!all)
             {
-                // When no theme named "Default" exists, the Id passed here is null.
-                _roomFacilitiesData.DeleteThemeSettings(defaultTheme?.Id);
+                // When no theme named "Default" exists, there is nothing to delete.
+                if (defaultTheme != null)
+                    _roomFacilitiesData.DeleteThemeSettings(defaultTheme.Id);
             }
             else
             {

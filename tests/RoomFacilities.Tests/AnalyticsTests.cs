@@ -19,47 +19,51 @@ public class AnalyticsTests : IDisposable
     public void Dispose() => Directory.Delete(_dir, true);
 
     // Opens the store as the worker does, past the licence check with the test's own licence manager.
-    private AnalyticsApi Open(TestLicences licences)
+    private AnalyticsApi Open(TestLicences licences, AnalyticsApi.Scope scope = AnalyticsApi.Scope.ReadWrite)
     {
         var analytics = new AnalyticsApi(new CachingService(new MemoryCacheProvider(new MemoryCache(new MemoryCacheOptions())))) { LicensingManager = licences };
-        analytics.Initialise(DataStoreType.LiteDb, AnalyticsApi.Scope.ReadWrite, "customer-1", Path.Combine(_dir, "analytics.db"));
+        analytics.Initialise(DataStoreType.LiteDb, scope, "customer-1", Path.Combine(_dir, "analytics.db"));
         return analytics;
     }
 
+    // Work hours 09:00-17:00 inherited from the room's group (the room sets none of its own).
     private static AnalyticsRoom Room(string id)
     {
         var hours = Enum.GetValues<DayOfWeek>().ToDictionary(d => d, _ => new DateUtils.StartEndHours { Start = TimeSpan.FromHours(9), End = TimeSpan.FromHours(17) });
-        return new AnalyticsRoom { Id = id, Name = "Room " + id, AnalyticsEnabled = true, TimeZone = "UTC", EffectiveTimeZone = "UTC", WorkHours = hours, EffectiveWorkHours = hours };
+        return new AnalyticsRoom { Id = id, Name = "Room " + id, AnalyticsEnabled = true, TimeZone = "UTC", EffectiveTimeZone = "UTC", EffectiveWorkHours = hours };
     }
 
     [Fact]
     public void UsageAndUtilisationOfRoomWithBookings()
     {
-        using var analytics = Open(new TestLicences(true, 9999999));
-        Assert.True(analytics.IsAvailable);
-        analytics.SetRooms(new[] { Room("r1") });
-        analytics.LogBookings(new[]
+        using var writer = Open(new TestLicences(true, 9999999));
+        Assert.True(writer.IsAvailable);
+        writer.SetRooms(new[] { Room("r1") });
+        writer.LogBookings(new[]
         {
-            new BookingEvent { EventUid = "b1", RoomUid = "r1", Organiser = "ann", StartUtc = Day.AddHours(10), EndUtc = Day.AddHours(12) },
+            new BookingEvent { EventUid = "b1", RoomUid = "r1", Organiser = "ann", StartUtc = Day.AddHours(15), EndUtc = Day.AddHours(18) },
             new BookingEvent { EventUid = "b2", RoomUid = "r1", Organiser = "bob", StartUtc = Day.AddHours(14), EndUtc = Day.AddHours(15), Cancelled = true },
         });
 
+        // Read as the web API does: a read-only instance on the file the worker writes.
+        using var analytics = Open(new TestLicences(true, 9999999), AnalyticsApi.Scope.Read);
         var rooms = new[] { "r1" };
         var usage = analytics.GetRoomUsage(rooms, fromDate: Day, toDate: Day).ToList();
         var ann = Assert.Single(usage, u => u.Organiser == "ann");
-        Assert.Equal(120, ann.SumDuration);
+        Assert.Equal(180, ann.SumDuration);
         Assert.Equal(1, ann.EventCount);
         Assert.Equal(0, Assert.Single(usage, u => u.Organiser == "bob").EventCount);
 
         var summary = analytics.GetRoomMetricsSummary(rooms, fromDate: Day, toDate: Day);
         Assert.Equal(1, summary.TotalBookings);
         Assert.Equal(1, summary.CancelledBookings);
-        Assert.Equal(25m, summary.Utilisation); // 2 of 8 work hours
+        Assert.Equal(180, summary.Usage);
+        Assert.Equal(25m, summary.Utilisation); // 2 of 8 work hours; 17:00-18:00 is outside
 
         var byHour = analytics.GetAvgUtilisationByHour(rooms, fromDate: Day, toDate: Day).ToDictionary(h => h.Hour, h => h.AvgUtilisation);
-        Assert.Equal(100m, byHour[10]);
-        Assert.Equal(100m, byHour[11]);
-        Assert.Equal(0m, byHour[9]);
+        Assert.Equal(100m, byHour[15]);
+        Assert.Equal(100m, byHour[16]);
+        Assert.Equal(0m, byHour[17]);
         Assert.Equal(0m, byHour[14]);
     }
 

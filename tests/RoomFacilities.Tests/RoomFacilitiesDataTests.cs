@@ -69,6 +69,8 @@ public class RoomFacilitiesDataTests : IDisposable
     {
         var file = Path.Combine(_dir, "rooms.db");
         using var store = Open();
+        // Resetting with no Default theme yet adds it.
+        store.ResetThemeSettings(false);
         store.CheckData();
         Assert.Equal("Default", Assert.Single(store.GetGroups()).Name);
         Assert.Equal(new[] { "Education", "Hospitality", "Standard" }, store.GetProfiles().Select(p => p.Name).OrderBy(n => n));
