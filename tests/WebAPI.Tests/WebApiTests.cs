@@ -1,0 +1,145 @@
+using System.Net;
+using System.Reflection;
+using Microsoft.AspNetCore.Hosting;
+using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.DependencyInjection;
+using Newtonsoft.Json.Linq;
+using Belrofen.Reserva.WebAPI;
+
+namespace WebAPI.Tests
+{
+    public class WebApiTests : IClassFixture<WebApiHost>
+    {
+        readonly WebApiHost _host;
+
+        public WebApiTests(WebApiHost host)
+        {
+            _host = host;
+        }
+
+        async Task<string> AdminToken() => (string)(await _host.PasswordToken("remote", "9999"))["access_token"];
+
+        [Fact]
+        public async Task PasswordGrantForFirstAdmin_ThenRefresh()
+        {
+            var token = await _host.PasswordToken("remote", "9999");
+            Assert.NotNull((string)token["access_token"]);
+            Assert.True((bool)token["require_password_change"]);
+
+            var refreshed = await _host.Token(("grant_type", "refresh_token"), ("refresh_token", (string)token["refresh_token"]));
+            var access = (string)refreshed["access_token"];
+            Assert.NotNull(access);
+            Assert.NotEqual((string)token["access_token"], access);
+            Assert.Equal(HttpStatusCode.OK, (await _host.Send(HttpMethod.Get, "/api/manager/status", access)).StatusCode);
+
+            var wrong = await _host.PasswordToken("remote", "wrong-password");
+            Assert.Equal("invalid_grant", (string)wrong["error"]);
+        }
+
+        [Fact]
+        public async Task ManagerRead_NeedsToken()
+        {
+            var response = await _host.Send(HttpMethod.Get, "/api/manager/status", await AdminToken());
+            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+            Assert.True((int)(await WebApiHost.Json(response))["data"]["roomUsers"] >= 2);
+
+            Assert.Equal(HttpStatusCode.Unauthorized, (await _host.Send(HttpMethod.Get, "/api/manager/status", null)).StatusCode);
+            Assert.Equal(HttpStatusCode.Unauthorized, (await _host.Send(HttpMethod.Get, "/api/manager/status", "not-a-token")).StatusCode);
+        }
+
+        [Fact]
+        public async Task Users_CreateReadUpdateDelete_AndRolePolicies()
+        {
+            var admin = await AdminToken();
+            var created = await _host.Send(HttpMethod.Post, "/api/manager/users", admin, new
+            {
+                username = "viewer",
+                email = "viewer@example.com",
+                fullName = "Viewer",
+                roles = new[] { "manager.user" },
+                credentials = new { username = "viewer", email = "viewer@example.com" },
+            });
+            Assert.Equal(HttpStatusCode.Created, created.StatusCode);
+            var body = await WebApiHost.Json(created);
+            var id = (string)body["id"];
+
+            var read = await WebApiHost.Json(await _host.Send(HttpMethod.Get, $"/api/manager/users/{id}", admin));
+            Assert.Equal("viewer", (string)read["data"]["username"]);
+            Assert.Contains("user", read["data"]["roles"].Values<string>());
+
+            // The new user logs in with the temporary password: manager.user may read, not write.
+            var viewer = (string)(await _host.PasswordToken("viewer", (string)body["tempPassword"]))["access_token"];
+            Assert.NotNull(viewer);
+            Assert.Equal(HttpStatusCode.OK, (await _host.Send(HttpMethod.Get, "/api/manager/users", viewer)).StatusCode);
+            Assert.Equal(HttpStatusCode.Forbidden, (await _host.Send(HttpMethod.Delete, $"/api/manager/users/{id}", viewer)).StatusCode);
+
+            // The analytics-only default user has no manager role at all.
+            var analytics = (string)(await _host.PasswordToken("reserva", "9999"))["access_token"];
+            Assert.Equal(HttpStatusCode.Forbidden, (await _host.Send(HttpMethod.Get, "/api/manager/users", analytics)).StatusCode);
+
+            var updated = await _host.Send(HttpMethod.Put, $"/api/manager/users/{id}", admin, new
+            {
+                username = "viewer",
+                email = "viewer@example.com",
+                fullName = "Viewer Renamed",
+                roles = new[] { "manager.user" },
+                credentials = new { username = "viewer", email = "viewer@example.com" },
+            });
+            Assert.Equal(HttpStatusCode.NoContent, updated.StatusCode);
+            read = await WebApiHost.Json(await _host.Send(HttpMethod.Get, $"/api/manager/users/{id}", admin));
+            Assert.Equal("Viewer Renamed", (string)read["data"]["fullName"]);
+
+            Assert.Equal(HttpStatusCode.NoContent, (await _host.Send(HttpMethod.Delete, $"/api/manager/users/{id}", admin)).StatusCode);
+            Assert.Equal(HttpStatusCode.NotFound, (await _host.Send(HttpMethod.Get, $"/api/manager/users/{id}", admin)).StatusCode);
+            Assert.Null((string)(await _host.PasswordToken("viewer", (string)body["tempPassword"]))["access_token"]);
+        }
+
+        [Fact]
+        public async Task Groups_PagesStartAtOne()
+        {
+            var admin = await AdminToken();
+            foreach (var name in new[] { "Paging A", "Paging B" })
+            {
+                Assert.Equal(HttpStatusCode.Created, (await _host.Send(HttpMethod.Post, "/api/manager/groups", admin, new { name, displayName = name })).StatusCode);
+            }
+            var all = (await WebApiHost.Json(await _host.Send(HttpMethod.Get, "/api/manager/groups?asHierarchy=false", admin)))["data"]
+                .Select(g => (string)g["id"]).ToList();
+
+            for (var page = 1; page <= all.Count; page++)
+            {
+                var paged = (await WebApiHost.Json(await _host.Send(HttpMethod.Get, $"/api/manager/groups?asHierarchy=false&page={page}&itemsPerPage=1", admin)))["data"];
+                Assert.Equal(all[page - 1], (string)Assert.Single(paged)["id"]);
+            }
+        }
+
+        [Fact]
+        public async Task ThemeSettingsReset_AllRemovesCustomThemes()
+        {
+            var admin = await AdminToken();
+            var created = await _host.Send(HttpMethod.Post, "/api/manager/themeSettings", admin, new { name = "Custom" });
+            Assert.Equal(HttpStatusCode.Created, created.StatusCode);
+
+            Assert.Equal(HttpStatusCode.NoContent, (await _host.Send(HttpMethod.Post, "/api/manager/themeSettings/reset?all=true", admin)).StatusCode);
+
+            var names = (await WebApiHost.Json(await _host.Send(HttpMethod.Get, "/api/manager/themeSettings", admin)))["data"].Select(t => (string)t["name"]);
+            Assert.DoesNotContain("Custom", names);
+        }
+
+        [Theory]
+        [InlineData("http://*:5123", ":5123")]
+        [InlineData("http://[::]:5124", ":5124")]
+        public void TokenCheckAddress_KeepsPortOfWildcardUrl(string urls, string port)
+        {
+            var config = new ConfigurationBuilder().AddInMemoryCollection(new Dictionary<string, string>
+            {
+                ["appDataPath"] = _host.AppDataPath,
+                ["urls"] = urls,
+            }).Build();
+            var startup = new Startup(_host.Services.GetRequiredService<IWebHostEnvironment>(), config);
+
+            var baseUrl = (string)typeof(Startup).GetMethod("GetIdServerBaseUrl", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(startup, null);
+
+            Assert.EndsWith(port, baseUrl);
+        }
+    }
+}
