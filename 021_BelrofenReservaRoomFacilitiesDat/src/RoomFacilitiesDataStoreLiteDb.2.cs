@@ -403,9 +403,9 @@ namespace Belrofen.Reserva.RoomFacilities.Data
             // The Id is assigned by the store on add, so callers must leave it empty.
             if (!string.IsNullOrEmpty(roomFacility.Id)) throw new ArgumentException("Id cannot be specified on add", nameof(Model.RoomFacilities.RoomFacility.Id));
             if (string.IsNullOrEmpty(roomFacility.RoomId)) throw new ArgumentNullException(nameof(roomFacility.RoomId));
-            // Only generic facilities may have a quantity other than 1. For example, a non-generic
-            // type with quantity 2 is rejected, and so is a non-generic type with quantity 0.
-            if (roomFacility.Type != RoomFacility.FacilityType.Other && roomFacility.Quantity != 1)
+            // Only seats (the room's capacity) may have a quantity other than 1. For example, a
+            // screen with quantity 2 is rejected, and so is a screen with quantity 0.
+            if (roomFacility.Type != RoomFacility.FacilityType.Seat && roomFacility.Quantity != 1)
                 throw new QuantityInvalidException("Type specified cannot have a quantity other than 1");
 
             try

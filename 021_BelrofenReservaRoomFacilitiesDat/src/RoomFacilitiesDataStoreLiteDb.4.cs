@@ -179,8 +179,8 @@ namespace Belrofen.Reserva.RoomFacilities.Data
             if (existingRf.RoomId != roomFacility.RoomId)
                 throw new InvalidChangeException("Cannot change room ID of existing room facility");
             
-            // Only facilities of type Other may have a quantity other than 1.
-            if (roomFacility.Type != RoomFacility.FacilityType.Other && roomFacility.Quantity != 1)
+            // Only seats (the room's capacity) may have a quantity other than 1.
+            if (roomFacility.Type != RoomFacility.FacilityType.Seat && roomFacility.Quantity != 1)
                 throw new QuantityInvalidException("Room facility type specified cannot have a quantity other than 1");
 
             if (roomFacility.Issues != null && roomFacility.Issues.Any())

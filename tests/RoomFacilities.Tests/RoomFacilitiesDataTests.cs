@@ -38,6 +38,14 @@ public class RoomFacilitiesDataTests : IDisposable
         Assert.Contains(room.Facilities, f => f.Type == RoomFacility.FacilityType.RoomType);
 
         var screen = store.AddFacility(new RoomFacility { RoomId = "r1", Type = RoomFacility.FacilityType.Screen });
+        // Seats carry the room's capacity; other facilities come one at a time.
+        var seats = store.AddFacility(new RoomFacility { RoomId = "r1", Type = RoomFacility.FacilityType.Seat, Quantity = 10 });
+        seats.Quantity = 12;
+        store.UpdateFacility(seats);
+        Assert.Equal(12, store.FindRoom("r1").Capacity);
+        screen.Quantity = 2;
+        Assert.Throws<QuantityInvalidException>(() => store.UpdateFacility(screen));
+        screen.Quantity = 1;
         var issue = store.AddIssue(new AssetIssue { FacilityId = screen.Id, Type = AssetIssue.IssueType.BlankScreen });
         Assert.Equal(issue.Id, Assert.Single(store.GetIssues("r1")).Id);
         Assert.Throws<IssueAlreadyReportedException>(() => store.AddIssue(new AssetIssue { FacilityId = screen.Id, Type = AssetIssue.IssueType.BlankScreen }));
