@@ -106,8 +106,8 @@ public class MaintenanceAndSyncTests : IDisposable
     public async Task MaintenanceRemovesRoomsOfDeletedConnectionsAndTheirEvents()
     {
         var connector = NewConnector();
-        var kept = _stores.Rooms.AddRoom(new Room { Name = "Kept", ConnectionId = connector.ConnectionId, Enabled = true });
-        var orphan = _stores.Rooms.AddRoom(new Room { Name = "Orphan", ConnectionId = "deleted-connection", Enabled = true });
+        var kept = _stores.Rooms.AddRoom(new Room { Id = "kept", Name = "Kept", ConnectionId = connector.ConnectionId, Enabled = true });
+        var orphan = _stores.Rooms.AddRoom(new Room { Id = "orphan", Name = "Orphan", ConnectionId = "deleted-connection", Enabled = true });
         var start = DateTime.UtcNow.AddHours(1);
         var keptEvent = _stores.Events.Upsert(new EventDetail { RoomId = kept.Id, Subject = "Kept", StartTime = start, EndTime = start.AddHours(1) });
         var orphanEvent = _stores.Events.Upsert(new EventDetail { RoomId = orphan.Id, Subject = "Orphan", StartTime = start, EndTime = start.AddHours(1) });

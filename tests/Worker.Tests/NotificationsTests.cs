@@ -45,7 +45,7 @@ public class NotificationsTests : IDisposable
 
     private AssetIssue RaiseIssue()
     {
-        var room = _stores.Rooms.AddRoom(new Room { Name = "Room 1", Enabled = true });
+        var room = _stores.Rooms.AddRoom(new Room { Id = "room-1", Name = "Room 1", Enabled = true });
         var facility = _stores.Rooms.AddFacility(new RoomFacility
         {
             RoomId = room.Id, Type = RoomFacility.FacilityType.Screen, NotifyServiceDesk = true, NotifyOrganiser = false

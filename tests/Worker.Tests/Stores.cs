@@ -7,6 +7,9 @@ using Belrofen.Reserva.Notifications.Data;
 using Belrofen.Reserva.RoomFacilities.Data;
 using LazyCache;
 
+// The stores and the notification queue's semaphore are process-wide: tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Worker.Tests;
 
 /// <summary>

@@ -169,6 +169,11 @@ namespace Belrofen.Reserva.WorkerService.Services
                 var existing = _roomData.FindRoomBySourceId(room.SourceId, connectionId);
                 if (existing == null)
                 {
+                    // The room store takes the id from the caller.
+                    if (string.IsNullOrEmpty(room.Id))
+                    {
+                        room.Id = Guid.NewGuid().ToString();
+                    }
                     room.ConnectionId = connectionId;
                     // A parent group from the connector is replaced by the stored group with its
                     // source id.
