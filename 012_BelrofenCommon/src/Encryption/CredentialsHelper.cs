@@ -5,7 +5,9 @@ using System.Text;
 namespace Belrofen.Common.Encryption
 {
     /// <summary>
-    /// Salted password hashes (PBKDF2-SHA256): "iterations.salt.hash", salt and hash in Base64.
+    /// Salted password hashes (PBKDF2-SHA256): iterations (4 bytes, big-endian), salt and hash in one
+    /// Base64 string. It must be Base64 as a whole: the media API's device login decodes the
+    /// device's AuthHash (a hash of a stored hash) from Base64 before verifying it.
     /// </summary>
     public static class CredentialsHelper
     {
@@ -22,7 +24,11 @@ namespace Belrofen.Common.Encryption
 
             var salt = RandomNumberGenerator.GetBytes(SaltSize);
             var hash = Rfc2898DeriveBytes.Pbkdf2(Encoding.UTF8.GetBytes(password), salt, Iterations, HashAlgorithmName.SHA256, HashSize);
-            return $"{Iterations}.{Convert.ToBase64String(salt)}.{Convert.ToBase64String(hash)}";
+            var blob = new byte[4 + SaltSize + HashSize];
+            System.Buffers.Binary.BinaryPrimitives.WriteInt32BigEndian(blob, Iterations);
+            salt.CopyTo(blob, 4);
+            hash.CopyTo(blob, 4 + SaltSize);
+            return Convert.ToBase64String(blob);
         }
 
         /// <summary>
@@ -36,16 +42,16 @@ namespace Belrofen.Common.Encryption
                 return false;
             }
 
-            var parts = hashedPassword.Split('.');
-            if (parts.Length != 3 || !int.TryParse(parts[0], out var iterations) || iterations <= 0)
-            {
-                return false;
-            }
-
             try
             {
-                var salt = Convert.FromBase64String(parts[1]);
-                var expected = Convert.FromBase64String(parts[2]);
+                var blob = Convert.FromBase64String(hashedPassword);
+                var iterations = blob.Length > 4 + SaltSize ? System.Buffers.Binary.BinaryPrimitives.ReadInt32BigEndian(blob) : 0;
+                if (iterations <= 0)
+                {
+                    return false;
+                }
+                var salt = blob.AsSpan(4, SaltSize).ToArray();
+                var expected = blob.AsSpan(4 + SaltSize).ToArray();
                 var actual = Rfc2898DeriveBytes.Pbkdf2(Encoding.UTF8.GetBytes(password), salt, iterations, HashAlgorithmName.SHA256, expected.Length);
                 return CryptographicOperations.FixedTimeEquals(actual, expected);
             }

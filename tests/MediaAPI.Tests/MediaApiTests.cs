@@ -1,0 +1,195 @@
+using System.Net;
+using System.Net.Http.Headers;
+using System.Reflection;
+using System.Text;
+using Belrofen.Common;
+using Belrofen.Common.Credentials;
+using Belrofen.Common.Encryption;
+using Belrofen.Model;
+using Belrofen.Reserva.Common;
+using Belrofen.Reserva.MediaAPI;
+using Belrofen.Reserva.Model;
+using Belrofen.Reserva.Model.MediaThemes;
+using Belrofen.Reserva.Model.RoomFacilities;
+using Microsoft.AspNetCore.Hosting;
+using Microsoft.AspNetCore.Mvc.Testing;
+using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.DependencyInjection;
+using Newtonsoft.Json.Linq;
+
+namespace MediaAPI.Tests
+{
+    /// <summary>
+    /// The media API's own host (Program.Main) in-process on a test server, with its shipped
+    /// appsettings.json and a temporary app data folder.
+    /// </summary>
+    public class MediaApiFactory : WebApplicationFactory<Program>
+    {
+        public string AppData { get; } = Path.Combine(Path.GetTempPath(), "mediaapi-" + Guid.NewGuid().ToString("N"));
+
+        public MediaApiFactory()
+        {
+            // ThemesService reads media_registration/ beside the entry assembly (the test host here).
+            Directory.CreateDirectory(Path.Combine(Path.GetDirectoryName(Assembly.GetEntryAssembly().Location), "media_registration"));
+        }
+
+        protected override void ConfigureWebHost(IWebHostBuilder builder)
+        {
+            builder.UseEnvironment("Production");
+            builder.ConfigureAppConfiguration((_, config) => config.AddInMemoryCollection(new Dictionary<string, string>
+            {
+                ["appDataPath"] = AppData,
+                ["logPath"] = AppData,
+                ["environment"] = "Production",
+                ["licenceConfig:licencePath"] = Path.Combine(AppData, "licences"),
+            }));
+        }
+
+        public T Get<T>() => Services.GetRequiredService<T>();
+
+        public HttpClient Panel(string serial, string user = null, string password = null, bool deviceAuth = false)
+        {
+            var client = CreateClient();
+            client.DefaultRequestHeaders.Add("x-player-serial-number", serial);
+            client.DefaultRequestHeaders.Add("x-player-current-media", "InsideRoom/3.0/Dark");
+            client.DefaultRequestHeaders.Add("x-player-timezone", "UTC");
+            client.DefaultRequestHeaders.Add("x-player-ip-address", "127.0.0.1");
+            if (deviceAuth)
+            {
+                client.DefaultRequestHeaders.Add("x-player-capabilities", "{\"deviceAuth\":true}");
+            }
+            if (user != null)
+            {
+                client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", Convert.ToBase64String(Encoding.UTF8.GetBytes(user + ":" + password)));
+            }
+            return client;
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            base.Dispose(disposing);
+            try { Directory.Delete(AppData, true); } catch (IOException) { }
+        }
+    }
+
+    public class MediaApiTests : IClassFixture<MediaApiFactory>
+    {
+        private readonly MediaApiFactory _app;
+
+        public MediaApiTests(MediaApiFactory app)
+        {
+            _app = app;
+        }
+
+        private static async Task<JToken> Json(HttpResponseMessage response)
+        {
+            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+            return JToken.Parse(await response.Content.ReadAsStringAsync());
+        }
+
+        private static JToken Field(JToken token, string name) => ((JObject)token).GetValue(name, StringComparison.OrdinalIgnoreCase);
+
+        private static StringContent Body(object value) => new StringContent(Newtonsoft.Json.JsonConvert.SerializeObject(value), Encoding.UTF8, "application/json");
+
+        /// <summary>Pairs a device as the web API's configure does: room list plus credentials hashed from its MAC.</summary>
+        private void Configure(string serial, string roomListId)
+        {
+            var device = _app.Get<IDeviceDataStore>().GetDevice(serial);
+            device.RoomListId = roomListId;
+            _app.Get<IDeviceDataStore>().Upsert(device);
+            _app.Get<ICredentialsDataStore>().AddCredentials(new UserHashCredentials { Username = serial, PasswordHash = CredentialsHelper.HashPassword(device.MacAddress) });
+        }
+
+        [Fact]
+        public async Task Device_registers_then_reads_its_status_once_configured()
+        {
+            var panel = _app.Panel("SN-REG");
+            Assert.Equal(HttpStatusCode.OK, (await panel.PostAsync("/device/register", Body(new { macAddress = "00:11:22:33:44:55" }))).StatusCode);
+
+            // Another request of the panel within the 30 s write delay must not drop the pending MAC.
+            Assert.Equal(HttpStatusCode.Unauthorized, (await panel.GetAsync("/")).StatusCode);
+
+            var devices = _app.Get<IDeviceDataStore>();
+            for (var i = 0; i < 45 && devices.GetDevice("SN-REG")?.MacAddress == null; i++)
+            {
+                await Task.Delay(1000);
+            }
+            Assert.Equal("00:11:22:33:44:55", devices.GetDevice("SN-REG")?.MacAddress);
+
+            Assert.Equal(HttpStatusCode.Unauthorized, (await panel.GetAsync("/device/status")).StatusCode);
+            Configure("SN-REG", "list-1");
+
+            var data = Field(await Json(await panel.GetAsync("/device/status")), "Data");
+            var device = Field(data, "Device");
+            Assert.Equal("list-1", (string)Field(device, "RoomListId"));
+            Assert.False(string.IsNullOrEmpty((string)Field(device, "AuthHash")));
+        }
+
+        [Fact]
+        public async Task Authenticated_device_reads_room_lists_and_room_events()
+        {
+            var rooms = _app.Get<IRoomFacilitiesDataStore>();
+            var group = rooms.AddGroup(new Group { Id = "group-1", Name = "Floor 1" });
+            var room = rooms.AddRoom(new Room { Id = "room-a", Name = "Room A", ParentGroup = group, Enabled = true });
+            _app.Get<IEventDataStore>().Upsert(new EventDetail
+            {
+                RoomId = room.Id,
+                Subject = "Review",
+                StartTime = DateTime.UtcNow.AddMinutes(5),
+                EndTime = DateTime.UtcNow.AddMinutes(65)
+            });
+            _app.Get<IDeviceDataStore>().Upsert(new Device { Id = "SN-ROOM", MacAddress = "AA:BB:CC:DD:EE:FF" });
+            Configure("SN-ROOM", group.Id);
+
+            Assert.Equal(HttpStatusCode.Unauthorized, (await _app.Panel("SN-ROOM").GetAsync("/")).StatusCode);
+
+            var status = Field(Field(await Json(await _app.Panel("SN-ROOM").GetAsync("/device/status")), "Data"), "Device");
+            var panel = _app.Panel("SN-ROOM", "SN-ROOM", (string)Field(status, "AuthHash"), deviceAuth: true);
+
+            Assert.IsType<JArray>(await Json(await panel.GetAsync("/")));
+
+            // The room's connection is not loaded here: its events are still served.
+            var events = await Json(await panel.GetAsync($"/{group.Id}?resourceId={room.Id}"));
+            var resource = Field(events, "resource").First;
+            Assert.Equal(room.Id, (string)Field(resource, "id"));
+            Assert.Equal("Review", (string)Field(Field(resource, "event").First, "subject"));
+        }
+
+        [Fact]
+        public async Task Theme_registers_and_second_fetch_with_its_etag_is_not_modified()
+        {
+            var admin = _app.Panel("SN-THEME", "admin", "password");
+            var media = new[] { new { name = "InsideRoom", version = "3.0", description = "Panel", themes = new[] { new { name = "Dark" } } } };
+            Assert.Equal(HttpStatusCode.OK, (await admin.PostAsync("/theme/1.0/register", Body(media))).StatusCode);
+            Assert.NotNull(_app.Get<IRoomFacilitiesDataStore>().FindMedia("InsideRoom", Semver.SemVersion.Parse("3.0.0")));
+
+            using (var logo = new MemoryStream(Encoding.UTF8.GetBytes("<svg/>")))
+            {
+                await _app.Get<IFileStore>().AddFile("$/logos/logo.svg", logo);
+            }
+            _app.Get<IRoomFacilitiesDataStore>().AddThemeSettings(new ThemeSettings { Name = "Default", IsDefault = true, SelectedTheme = "Dark", LogoId = "$/logos/logo.svg" });
+
+            var first = await admin.GetAsync("/list-1/theme/1.0/InsideRoom/3.0");
+            var theme = await Json(first);
+            Assert.Equal("Dark", (string)Field(Field(theme, "theme"), "name"));
+            Assert.False(string.IsNullOrEmpty((string)Field(Field(Field(theme, "images"), "logo"), "base64_data")));
+
+            var again = new HttpRequestMessage(HttpMethod.Get, "/list-1/theme/1.0/InsideRoom/3.0");
+            again.Headers.TryAddWithoutValidation("If-None-Match", first.Headers.GetValues("ETag").First());
+            Assert.Equal(HttpStatusCode.NotModified, (await admin.SendAsync(again)).StatusCode);
+        }
+
+        [Fact]
+        public async Task User_authenticates_with_local_password()
+        {
+            _app.Get<IUsersDataStore>().AddUser(new User { Username = "jane", Email = "jane@example.com", FullName = "Jane Doe" });
+            _app.Get<ICredentialsDataStore>().AddCredentials(new UserHashCredentials { Username = "jane", PasswordHash = CredentialsHelper.HashPassword("s3cret") });
+            var panel = _app.Panel("SN-USER", "admin", "password");
+
+            var data = Field(await Json(await panel.PostAsync("/users/authenticate", Body(new { email = "jane@example.com", password = "s3cret" }))), "Data");
+            Assert.Equal("Jane Doe", (string)Field(data.First, "Name"));
+
+            Assert.Equal(HttpStatusCode.Unauthorized, (await panel.PostAsync("/users/authenticate", Body(new { email = "jane@example.com", password = "wrong" }))).StatusCode);
+        }
+    }
+}
