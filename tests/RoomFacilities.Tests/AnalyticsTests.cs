@@ -80,6 +80,23 @@ public class AnalyticsTests : IDisposable
     }
 
     [Fact]
+    public void ReferenceDataAndFaultsReachTheReader()
+    {
+        using var writer = Open(new TestLicences(true, 9999999));
+        writer.SetGroups(new[] { new AnalyticsGroup { Id = "g1", Name = "East" }, new AnalyticsGroup { Id = "g2", Name = "West" } });
+        writer.SetGroups(new[] { new AnalyticsGroup { Id = "g1", Name = "East" } });
+        writer.SetRooms(new[] { Room("r1"), Room("r2") });
+        writer.SetRooms(new[] { Room("r1") });
+        writer.LogResourceFault(new ResourceFaultEvent { EventUid = "f1", RoomUid = "r1", TimeReportedUtc = Day.AddHours(10), FacilityType = "screen", IssueType = "blankScreen" });
+
+        using var reader = Open(new TestLicences(true, 9999999), AnalyticsApi.Scope.Read);
+        Assert.Equal("g1", Assert.Single(reader.GetGroups()).Id);
+        Assert.Equal("r1", Assert.Single(reader.GetRooms()).Id);
+        var fault = Assert.Single(reader.GetRoomFaults(fromDate: Day, toDate: Day));
+        Assert.Equal(("r1", "blankScreen"), (fault.RoomId, fault.IssueType));
+    }
+
+    [Fact]
     public void LicenceGatesTheStoreAndLimitsRooms()
     {
         using (var unlicensed = Open(new TestLicences(false, 9999999)))
