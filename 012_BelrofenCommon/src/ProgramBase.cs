@@ -111,9 +111,9 @@ namespace Belrofen.Common
                     .WriteTo.File(Path.Combine(logPath, appId + "-.log"), rollingInterval: RollingInterval.Day, retainedFileCountLimit: 14, shared: true);
                 if (httpLog)
                 {
-                    const string requestSource = "Microsoft.AspNetCore.Hosting.Diagnostics";
+                    // The request log of UseSerilogRequestLogging (016, 024), also in its own file.
+                    const string requestSource = "Serilog.AspNetCore.RequestLoggingMiddleware";
                     loggerConfiguration
-                        .MinimumLevel.Override(requestSource, LogEventLevel.Information)
                         .WriteTo.Logger(lc => lc
                             .Filter.ByIncludingOnly(Matching.FromSource(requestSource))
                             .WriteTo.File(Path.Combine(logPath, appId + "_http-.log"), rollingInterval: RollingInterval.Day, retainedFileCountLimit: 14, shared: true));
