@@ -108,10 +108,9 @@ namespace Belrofen.Reserva.RoomFacilities.Data
             switch (sortBy)
             {
                 case SortOptions.ModifiedAsc:
-                    // Both modified options sort by creation date, newest day first; they differ
-                    // only in the time-of-day order within a day. This OrderBy replaces the name
-                    // ordering rather than refining it.
-                    sortedRooms = sortedRooms.OrderByDescending(c => c.CreationDate.Date).ThenBy(c => c.CreationDate.TimeOfDay);
+                    // Both modified options sort by creation date, oldest first here and newest first
+                    // below. This OrderBy replaces the name ordering rather than refining it.
+                    sortedRooms = sortedRooms.OrderBy(c => c.CreationDate.Date).ThenBy(c => c.CreationDate.TimeOfDay);
                     break;
                 case SortOptions.ModifiedDesc:
                     sortedRooms = sortedRooms.OrderByDescending(c => c.CreationDate.Date).ThenByDescending(c => c.CreationDate.TimeOfDay);

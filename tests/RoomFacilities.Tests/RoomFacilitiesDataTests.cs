@@ -106,13 +106,17 @@ public class RoomFacilitiesDataTests : IDisposable
         var file = Path.Combine(_dir, "old.db");
         using (var db = new LiteDatabase($"filename={file}"))
         {
-            db.GetCollection("rooms").Insert(new BsonDocument { ["_id"] = "r1", ["Name"] = "Lab 1", ["Enabled"] = true });
+            var rooms = db.GetCollection("rooms");
+            rooms.Insert(new BsonDocument { ["_id"] = "r1", ["Name"] = "Lab 1", ["Enabled"] = true, ["CreationDate"] = new DateTime(2024, 1, 2, 10, 0, 0, DateTimeKind.Utc) });
+            rooms.Insert(new BsonDocument { ["_id"] = "r2", ["Name"] = "Lab 2", ["Enabled"] = true, ["CreationDate"] = new DateTime(2024, 1, 1, 12, 0, 0, DateTimeKind.Utc) });
             db.GetCollection("groups").Insert(new BsonDocument { ["_id"] = "g1", ["Name"] = "Campus" });
             db.UserVersion = 10;
         }
 
         using var store = Open("old.db");
         Assert.Equal("Lab 1", store.FindRoom("r1").Name);
+        Assert.Equal(new[] { "r2", "r1" }, store.GetRooms(sortBy: SortOptions.LeastRecent).Select(r => r.Id));
+        Assert.Equal(new[] { "r1", "r2" }, store.GetRooms(sortBy: SortOptions.MostRecent).Select(r => r.Id));
         using var check = new LiteDatabase($"filename={file};Connection=shared;ReadOnly=true");
         Assert.Equal(15, check.UserVersion);
     }
