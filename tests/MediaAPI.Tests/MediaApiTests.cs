@@ -5,10 +5,16 @@ using System.Text;
 using Belrofen.Common;
 using Belrofen.Common.Credentials;
 using Belrofen.Common.Encryption;
+using Belrofen.Common.Licensing;
+using Belrofen.Connection.Data;
 using Belrofen.Model;
+using Belrofen.Model.Configuration;
 using Belrofen.Reserva.Common;
+using Belrofen.Reserva.Connectors.DemoConnector;
 using Belrofen.Reserva.MediaAPI;
+using Belrofen.Reserva.MediaAPI.Services;
 using Belrofen.Reserva.Model;
+using Belrofen.Reserva.Model.MediaProfiles;
 using Belrofen.Reserva.Model.MediaThemes;
 using Belrofen.Reserva.Model.RoomFacilities;
 using Microsoft.AspNetCore.Hosting;
@@ -156,6 +162,45 @@ namespace MediaAPI.Tests
         }
 
         [Fact]
+        public async Task Room_list_and_booking_go_through_the_loaded_connector()
+        {
+            var licences = LicenseFactory.Instance;
+            LicenseFactory.Instance = new DemoLicence();
+            try
+            {
+                // The media API opens connections read-only; the web API writes them.
+                var connections = new ConnectionData(new DataStore { DataStoreType = DataStoreType.LiteDb, DataStoreName = Path.Combine(_app.AppData, "data", "connections.db") }, false);
+                var connectionId = connections.AddConnection(new DemoConnection { Name = "Demo", Enabled = true });
+                var rooms = _app.Get<IRoomFacilitiesDataStore>();
+                var group = rooms.AddGroup(new Group { Id = "group-2", Name = "Floor 2" });
+                rooms.AddRoom(new Room { Id = "room-b", Name = "Room B", SourceId = DemoConnector.RoomPrefix + "1", ConnectionId = connectionId, ParentGroup = group, Enabled = true });
+                var admin = _app.Panel("SN-BOOK", "admin", "password");
+
+                var list = (await Json(await admin.GetAsync("/"))).Single(l => (string)Field(l, "id") == "group-2");
+                Assert.Equal("room-b", (string)Field(Field(Field(list, "settings"), "rooms").Single(), "id"));
+
+                var start = DateTime.UtcNow.Date.AddDays(1).AddHours(10);
+                var booking = new { ResourceId = "room-b", Subject = "Stand-up", Time = start, Duration = 30 };
+                Assert.Equal(HttpStatusCode.OK, (await admin.PostAsync("/group-2/create", Body(booking))).StatusCode);
+
+                var events = Field(Field(await Json(await admin.GetAsync("/group-2?resourceId=room-b")), "resource").First, "event");
+                Assert.Contains(events, e => (string)Field(e, "subject") == "Stand-up");
+            }
+            finally
+            {
+                LicenseFactory.Instance = licences;
+            }
+        }
+
+        [Fact]
+        public void Read_only_room_leaves_the_shared_profile_bookable()
+        {
+            var profile = new MediaProfile { Name = "Default" };
+            Assert.False(RoomFacilitiesService.GetLegacyRoomDisplaySettings(profile, readOnly: true).Create);
+            Assert.True(RoomFacilitiesService.GetLegacyRoomDisplaySettings(profile).Create);
+        }
+
+        [Fact]
         public async Task Theme_registers_and_second_fetch_with_its_etag_is_not_modified()
         {
             var admin = _app.Panel("SN-THEME", "admin", "password");
@@ -191,5 +236,25 @@ namespace MediaAPI.Tests
 
             Assert.Equal(HttpStatusCode.Unauthorized, (await panel.PostAsync("/users/authenticate", Body(new { email = "jane@example.com", password = "wrong" }))).StatusCode);
         }
+    }
+
+    /// <summary>
+    /// The test's own licence manager: only the demo connector's feature is licensed.
+    /// </summary>
+    internal sealed class DemoLicence : IBelrofenLicensingManager
+    {
+        public LicenseFeature GetLicensedFeature(LicenseProperty property) => null;
+        public bool IsFeatureLicensed(LicenseProperty property) => property == LicenseProperty.SIS;
+        public bool HasToken(string token) => false;
+        public bool HaveAnyValidLicenseFeatures() => true;
+        public int GetValidLicenseFileCount() => 0;
+        public string GenerateActivationCode(string text) => throw new NotSupportedException();
+        public string GetActivationCode() => throw new NotSupportedException();
+        public int GetSerialNumber() => 0;
+        public string GetText() => "";
+        public IList<ILicenseRecord> AllLicenses => new List<ILicenseRecord>();
+        public ILicenseRecord Add(string licenseText, bool testOnly) => throw new NotSupportedException();
+        public void Remove(int id, bool removeFile = true) => throw new NotSupportedException();
+        public void LoadById(int id) => throw new NotSupportedException();
     }
 }
