@@ -73,6 +73,13 @@ namespace WebAPI.Tests
             Assert.Equal(HttpStatusCode.OK, (await _host.Send(HttpMethod.Get, "/api/manager/users", viewer)).StatusCode);
             Assert.Equal(HttpStatusCode.Forbidden, (await _host.Send(HttpMethod.Delete, $"/api/manager/users/{id}", viewer)).StatusCode);
 
+            // The temporary password is replaced by the user's own one.
+            Assert.Equal(HttpStatusCode.NoContent, (await _host.Send(HttpMethod.Post, "/api/manager/users/changePassword", viewer,
+                new { currentPassword = (string)body["tempPassword"], newPassword = "viewer-password" })).StatusCode);
+            var changed = await _host.PasswordToken("viewer", "viewer-password");
+            Assert.NotNull((string)changed["access_token"]);
+            Assert.Null(changed["require_password_change"]);
+
             // The analytics-only default user has no manager role at all.
             var analytics = (string)(await _host.PasswordToken("reserva", "9999"))["access_token"];
             Assert.Equal(HttpStatusCode.Forbidden, (await _host.Send(HttpMethod.Get, "/api/manager/users", analytics)).StatusCode);
@@ -91,7 +98,7 @@ namespace WebAPI.Tests
 
             Assert.Equal(HttpStatusCode.NoContent, (await _host.Send(HttpMethod.Delete, $"/api/manager/users/{id}", admin)).StatusCode);
             Assert.Equal(HttpStatusCode.NotFound, (await _host.Send(HttpMethod.Get, $"/api/manager/users/{id}", admin)).StatusCode);
-            Assert.Null((string)(await _host.PasswordToken("viewer", (string)body["tempPassword"]))["access_token"]);
+            Assert.Null((string)(await _host.PasswordToken("viewer", "viewer-password"))["access_token"]);
         }
 
         [Fact]
@@ -123,6 +130,19 @@ namespace WebAPI.Tests
 
             var names = (await WebApiHost.Json(await _host.Send(HttpMethod.Get, "/api/manager/themeSettings", admin)))["data"].Select(t => (string)t["name"]);
             Assert.DoesNotContain("Custom", names);
+        }
+
+        [Fact]
+        public async Task SwaggerDocumentsAndUpdatesHub_Answer()
+        {
+            var manager = await WebApiHost.Json(await _host.Send(HttpMethod.Get, "/api/swagger/connection-manager-v1.0/swagger.json", null));
+            Assert.NotNull(manager["paths"]["/api/manager/users"]);
+            var analytics = await WebApiHost.Json(await _host.Send(HttpMethod.Get, "/api/swagger/room-analytics-v1.0/swagger.json", null));
+            Assert.NotNull(analytics["paths"]["/api/analytics/rooms"]);
+
+            var negotiate = await _host.Http.PostAsync("/updates/negotiate?negotiateVersion=1", null);
+            Assert.Equal(HttpStatusCode.OK, negotiate.StatusCode);
+            Assert.NotNull((string)(await WebApiHost.Json(negotiate))["connectionToken"]);
         }
 
         [Theory]
