@@ -1,7 +1,6 @@
 using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
 using Belrofen.Common.Credentials;
-using Belrofen.Logging;
 using Belrofen.Model;
 using Belrofen.Reserva.Model;
 using System;

@@ -124,10 +124,11 @@ namespace Belrofen.Reserva.Connectors.Facilitor.FacilitorApi
 			token.ThrowIfCancellationRequested();
             string requestEndpoint = $"reservations.json?scope=fo&resroom={roomId}&id={uid}";
             FacilitorResponseModel response = await GetEndpoint(requestEndpoint, token);
-            // A null response gives null, so callers must handle a missing reservation.
+            // The list endpoint answers with a list even when filtered by id: its first item is the
+            // reservation, and a null response or an empty list gives null.
             if (response != null)
             {
-                return response.Reservation;
+                return response.Reservations?.FirstOrDefault();
             }
             return null;
 		}
