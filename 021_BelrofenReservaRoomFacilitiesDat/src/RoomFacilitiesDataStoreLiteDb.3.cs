@@ -36,9 +36,9 @@ namespace Belrofen.Reserva.RoomFacilities.Data
 
             if (!string.IsNullOrEmpty(searchQuery))
             {
-                // The group's Name and DisplayName are lowercased and then compared with
-                // searchQuery as it was given.
-                query = query.Where(g => g.Name.ToLower().Contains(searchQuery) || g.DisplayName.ToLower().Contains(searchQuery));
+                // The group's Name and Alias (DisplayName is not stored) are lowercased and then
+                // compared with searchQuery as it was given.
+                query = query.Where(g => g.Name.ToLower().Contains(searchQuery) || g.Alias.ToLower().Contains(searchQuery));
             }
 
             if (!string.IsNullOrEmpty(parentGroupId))

@@ -28,7 +28,7 @@ public class RoomFacilitiesDataTests : IDisposable
     {
         using var store = Open();
         var campus = store.AddGroup(new Group { Name = "Campus" });
-        var east = store.AddGroup(new Group { Name = "East", ParentGroup = campus });
+        var east = store.AddGroup(new Group { Name = "East", Alias = "Science wing", ParentGroup = campus });
         var tag = store.AddTag(new Tag { Name = "AV" });
         store.AddRoom(new Room { Id = "r1", Name = "Lab 1", Enabled = true, Tags = new List<string> { "AV" }, ParentGroup = east });
 
@@ -51,6 +51,7 @@ public class RoomFacilitiesDataTests : IDisposable
         Assert.Throws<IssueAlreadyReportedException>(() => store.AddIssue(new AssetIssue { FacilityId = screen.Id, Type = AssetIssue.IssueType.BlankScreen }));
 
         Assert.Equal(east.Id, store.FindGroupByName("campus > East").Id);
+        Assert.Equal(east.Id, Assert.Single(store.GetGroups(query: "science")).Id);
         // Rooms of child groups are found from the parent.
         Assert.Equal("r1", Assert.Single(store.GetRooms(parentGroupId: campus.Id, childGroups: true)).Id);
 
