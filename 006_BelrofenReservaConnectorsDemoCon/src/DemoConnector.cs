@@ -101,9 +101,13 @@ namespace Belrofen.Reserva.Connectors.DemoConnector
                 {
                     foreach (var room in rooms)
                     {
-                        if (c.FilledDays.Add(day.ToString("yyyy-MM-dd") + "/" + room.SourceId))
+                        if (!c.FilledDays.Add(day.ToString("yyyy-MM-dd") + "/" + room.SourceId))
                         {
-                            c.Events.AddRange(DayPlan.Select(p => new EventDetail
+                            continue;
+                        }
+                        foreach (var p in DayPlan)
+                        {
+                            var meeting = new EventDetail
                             {
                                 SourceId = Guid.NewGuid().ToString("N"),
                                 RoomId = room.SourceId,
@@ -111,7 +115,12 @@ namespace Belrofen.Reserva.Connectors.DemoConnector
                                 StartTime = day.AddHours(p.Hour),
                                 EndTime = day.AddHours(p.Hour).AddMinutes(p.Minutes),
                                 TimeZone = "UTC"
-                            }));
+                            };
+                            // A slot already booked through the room API keeps its booking.
+                            if (!Clashes(c, meeting))
+                            {
+                                c.Events.Add(meeting);
+                            }
                         }
                     }
                 }
