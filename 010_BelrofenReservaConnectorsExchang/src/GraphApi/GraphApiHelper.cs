@@ -3,6 +3,7 @@ using System.Globalization;
 using System.Threading.Tasks;
 using Azure.Identity;
 using Microsoft.Graph;
+using Microsoft.Graph.Models;
 using Belrofen.Common;
 using Belrofen.Reserva.Common;
 
@@ -17,7 +18,7 @@ namespace Belrofen.Reserva.Connectors.ExchangeGraph.GraphApi
 
         /// <summary>
         /// Only Azure Identity sign-in failures become an unauthorised-action error; every other
-        /// exception passes through unchanged.
+        /// exception passes through unchanged. The Graph client raises them unwrapped.
         /// </summary>
         public static async Task<T> RunApiActionAsync<T>(Func<Task<T>> action)
         {
@@ -26,6 +27,10 @@ namespace Belrofen.Reserva.Connectors.ExchangeGraph.GraphApi
                 return await action();
             }
             catch (ServiceException e) when (e.InnerException is AuthenticationFailedException)
+            {
+                throw new ConnectorActionUnauthorizedException("Authentication failure in Azure Identity", e);
+            }
+            catch (AuthenticationFailedException e)
             {
                 throw new ConnectorActionUnauthorizedException("Authentication failure in Azure Identity", e);
             }
@@ -38,6 +43,10 @@ namespace Belrofen.Reserva.Connectors.ExchangeGraph.GraphApi
                 await action();
             }
             catch (ServiceException e) when (e.InnerException is AuthenticationFailedException)
+            {
+                throw new ConnectorActionUnauthorizedException("Authentication failure in Azure Identity", e);
+            }
+            catch (AuthenticationFailedException e)
             {
                 throw new ConnectorActionUnauthorizedException("Authentication failure in Azure Identity", e);
             }

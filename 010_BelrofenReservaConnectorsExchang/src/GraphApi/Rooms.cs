@@ -5,6 +5,8 @@ using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Threading.Tasks;
 using Microsoft.Graph;
+using Microsoft.Graph.Models;
+using Microsoft.Graph.Users.Item.Calendar.GetSchedule;
 using Belrofen.Model;
 
 namespace Belrofen.Reserva.Connectors.ExchangeGraph.GraphApi
@@ -19,28 +21,27 @@ namespace Belrofen.Reserva.Connectors.ExchangeGraph.GraphApi
         }
 
         /// <summary>
-        /// Follows NextPageRequest until it is null. The large Top value keeps the number of page
+        /// Follows OdataNextLink until it is null. The large Top value keeps the number of page
         /// requests low.
         /// </summary>
         public async IAsyncEnumerable<Room> GetRooms([EnumeratorCancellation] CancellationToken token = default)
         {
-            var requestBuilder = _client.Places.AppendSegmentToRequestUrl("microsoft.graph.room");
-            var request = new RoomListRoomsCollectionRequest(requestBuilder, _client, default);
-            IRoomListRoomsCollectionPage page = await GraphApiHelper.RunApiActionAsync(async () => { return await request.Top(99999).GetAsync(token); });
+            var requestBuilder = _client.Places.GraphRoom;
+            RoomCollectionResponse page = await GraphApiHelper.RunApiActionAsync(async () => { return await requestBuilder.GetAsync(rc => rc.QueryParameters.Top = 99999, token); });
             bool done = false;
 
             while (!done)
             {
-                foreach (var room in page)
+                foreach (var room in page.Value)
                 {
                     // Checked per room, so cancellation can stop the loop in the middle of a page.
                     token.ThrowIfCancellationRequested();
                     yield return room;
                 }
 
-                if (page.NextPageRequest != null)
+                if (page.OdataNextLink != null)
                 {
-                    page = await page.NextPageRequest.GetAsync(token);
+                    page = await requestBuilder.WithUrl(page.OdataNextLink).GetAsync(cancellationToken: token);
                 }
                 else
                 {
@@ -54,23 +55,25 @@ namespace Belrofen.Reserva.Connectors.ExchangeGraph.GraphApi
             var endTimeUtc = startTimeUtc.AddMinutes(durationMinutes);
             var scheduleInfo = (await GraphApiHelper.RunApiActionAsync(async () =>
                 {
-                    // End comes before start because the builder takes its arguments in that
-                    // order. K writes "Z" only for DateTimeKind.Utc values.
-                    return await _client.Users[resource.EmailAddress].Calendar.GetSchedule(new[] { resource.EmailAddress },
-                            new DateTimeTimeZone
+                    // K writes "Z" only for DateTimeKind.Utc values.
+                    return (await _client.Users[resource.EmailAddress].Calendar.GetSchedule.PostAsGetSchedulePostResponseAsync(
+                            new GetSchedulePostRequestBody
                             {
-                                DateTime = endTimeUtc.ToString("yyyy-MM-ddTHH:mm:ssK"),
-                                TimeZone = "UTC"
+                                Schedules = new List<string> { resource.EmailAddress },
+                                EndTime = new DateTimeTimeZone
+                                {
+                                    DateTime = endTimeUtc.ToString("yyyy-MM-ddTHH:mm:ssK"),
+                                    TimeZone = "UTC"
+                                },
+                                StartTime = new DateTimeTimeZone
+                                {
+                                    DateTime = startTimeUtc.ToString("yyyy-MM-ddTHH:mm:ssK"),
+                                    TimeZone = "UTC"
+                                },
+                                AvailabilityViewInterval = durationMinutes
                             },
-                            new DateTimeTimeZone
-                            {
-                                DateTime = startTimeUtc.ToString("yyyy-MM-ddTHH:mm:ssK"),
-                                TimeZone = "UTC"
-                            },
-                            durationMinutes)
-                        .Request()
-                        .Header("Prefer", "outlook.timezone=\"UTC\"")
-                        .PostAsync(token);
+                            rc => rc.Headers.Add("Prefer", "outlook.timezone=\"UTC\""),
+                            token)).Value;
                 }))
                 .FirstOrDefault(i => i.ScheduleId.Equals(resource.EmailAddress, StringComparison.OrdinalIgnoreCase));
 
