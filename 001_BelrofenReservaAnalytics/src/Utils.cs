@@ -164,10 +164,7 @@ namespace Belrofen.Reserva.Analytics
             {
                 foreach (AnalyticsGroup groupInGroup in groupsInGroup)      // recurse
                 {
-                    // depth is increased before each sibling call as well as each nested call, so
-                    // it counts every recursive call made from this level, not just how deep the
-                    // nesting goes.
-                    IEnumerable<string> roomIdsInGroupGroup = GetRoomIdsInGroup(groups, rooms, groupInGroup.Id, ++depth);
+                    IEnumerable<string> roomIdsInGroupGroup = GetRoomIdsInGroup(groups, rooms, groupInGroup.Id, depth + 1);
                     if (roomIdsInGroupGroup != null)
                     {
                         retVal.AddRange(roomIdsInGroupGroup);

@@ -97,6 +97,19 @@ public class AnalyticsTests : IDisposable
     }
 
     [Fact]
+    public void GroupFilterReachesRoomsInEveryChildGroup()
+    {
+        // A campus with 1,200 buildings (one level deep); the last building holds the room.
+        var groups = new List<AnalyticsGroup> { new AnalyticsGroup { Id = "campus" } };
+        groups.AddRange(Enumerable.Range(0, 1200).Select(i => new AnalyticsGroup { Id = "b" + i, ParentGroupId = "campus" }));
+        var room = Room("r1");
+        room.ParentGroupId = "b1199";
+
+        var found = Belrofen.Reserva.Analytics.Utils.GetRooms(new[] { room }, groups, null, new[] { "campus" }, null);
+        Assert.Equal("r1", Assert.Single(found).Id);
+    }
+
+    [Fact]
     public void LicenceGatesTheStoreAndLimitsRooms()
     {
         using (var unlicensed = Open(new TestLicences(false, 9999999)))
