@@ -35,6 +35,9 @@ namespace MediaAPI.Tests
 
         public MediaApiFactory()
         {
+            // Program.Main reads the app data and log folders from these before the host is built.
+            Environment.SetEnvironmentVariable("APP_DATA_PATH", AppData);
+            Environment.SetEnvironmentVariable("LOG_PATH", AppData);
             // ThemesService reads media_registration/ beside the entry assembly (the test host here).
             Directory.CreateDirectory(Path.Combine(Path.GetDirectoryName(Assembly.GetEntryAssembly().Location), "media_registration"));
         }
@@ -44,8 +47,6 @@ namespace MediaAPI.Tests
             builder.UseEnvironment("Production");
             builder.ConfigureAppConfiguration((_, config) => config.AddInMemoryCollection(new Dictionary<string, string>
             {
-                ["appDataPath"] = AppData,
-                ["logPath"] = AppData,
                 ["environment"] = "Production",
                 ["licenceConfig:licencePath"] = Path.Combine(AppData, "licences"),
             }));
