@@ -5,6 +5,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
@@ -142,7 +143,24 @@ namespace Microsoft.Exchange.WebServices.Data
         private readonly Dictionary<string, StoredItem> _items = new Dictionary<string, StoredItem>();
         private readonly List<(string List, EmailAddress Room)> _rooms = new List<(string, EmailAddress)>();
 
-        public static ExchangeServerStandIn At(Uri url) => Servers.GetOrAdd(url.AbsoluteUri, _ => new ExchangeServerStandIn());
+        /// <summary>
+        /// A new server starts with the rooms of the file the EWS_STANDIN_ROOMS environment
+        /// variable names, if any (lines "room list,address,name").
+        /// </summary>
+        public static ExchangeServerStandIn At(Uri url) => Servers.GetOrAdd(url.AbsoluteUri, _ =>
+        {
+            var server = new ExchangeServerStandIn();
+            var roomsFile = Environment.GetEnvironmentVariable("EWS_STANDIN_ROOMS");
+            foreach (var line in string.IsNullOrEmpty(roomsFile) ? Array.Empty<string>() : File.ReadAllLines(roomsFile))
+            {
+                var parts = line.Split(',', 3, StringSplitOptions.TrimEntries);
+                if (parts.Length == 3)
+                {
+                    server.AddRoom(parts[0], parts[1], parts[2]);
+                }
+            }
+            return server;
+        });
 
         /// <summary>
         /// Adds a room mailbox to a room list (the list is made on first use).
