@@ -56,7 +56,7 @@ namespace Belrofen.Reserva.Connectors.ExchangeGraph.GraphApi
                     DisableInstanceDiscovery = AuthorityHost != null
                 });
             // The token is sent only to the Graph host, for the app's permissions on that endpoint.
-            var authProvider = new AzureIdentityAuthenticationProvider(credential, new[] { graph.Host }, null, new Uri(graph, ".default").ToString());
+            var authProvider = new AzureIdentityAuthenticationProvider(credential, new[] { graph.Host }, null, true, new Uri(graph, ".default").ToString());
             return new GraphServiceClient(authProvider, new Uri(graph, "v1.0").ToString());
         }
     }
