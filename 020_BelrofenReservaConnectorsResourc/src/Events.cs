@@ -93,8 +93,8 @@ namespace Belrofen.Reserva.Connectors.ResourceScheduler
 		{
 			// Start and End are wall-clock times in the schedule's own zone. A missing End is
 			// derived from Duration in ticks, e.g. 09:00 plus 18,000,000,000 ticks gives 09:30.
-			var startLocal = DateTime.ParseExact(schedule.Start, "yyyy-MM-dd HH:mm:ss", null);
-			var endLocal = string.IsNullOrEmpty(schedule.End) ? startLocal.AddTicks(schedule.Duration) : DateTime.ParseExact(schedule.End, "yyyy-MM-dd HH:mm:ss", null);
+			var startLocal = DateTime.ParseExact(schedule.Start, "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
+			var endLocal = string.IsNullOrEmpty(schedule.End) ? startLocal.AddTicks(schedule.Duration) : DateTime.ParseExact(schedule.End, "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
 			var tz = DateUtils.GetTimeZoneInfoFromId(schedule.TimeZoneId);
 			// An unknown zone id is not fatal. Times are read as machine-local instead, which can
 			// shift them by the zone offset.
@@ -317,7 +317,7 @@ namespace Belrofen.Reserva.Connectors.ResourceScheduler
 
             r.ReservationBaseData.Description = subject;
 			r.ScheduleData.TimeZoneId = startTime.WinTimeZoneId;
-			r.ScheduleData.Start = startTime.DateTime.ToString("yyyy-MM-dd HH:mm:ss");
+			r.ScheduleData.Start = startTime.DateTime.ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
 			r.ScheduleData.Duration = duration.Ticks;
 			if (!string.IsNullOrEmpty(organiserEmail))
 			{

@@ -1,5 +1,7 @@
 using Belrofen.Common.Encryption;
+using Belrofen.Common.Licensing;
 using Belrofen.Reserva.Common;
+using Belrofen.Reserva.Common.Licensing;
 using Belrofen.Reserva.Model;
 using ResourceSchedulerStandIn;
 
@@ -16,6 +18,50 @@ public class ResourceSchedulerConnectorTests : IClassFixture<TrustedCertificate>
     public ResourceSchedulerConnectorTests(TrustedCertificate certificate)
     {
         _certificate = certificate;
+    }
+
+    /// <summary>
+    /// The programs' builds carry the plug-in and its SOAP packages, where they scan at start.
+    /// </summary>
+    [Theory]
+    [InlineData("016_BelrofenReservaMediaAPI")]
+    [InlineData("024_BelrofenReservaWebAPI")]
+    [InlineData("025_BelrofenReservaWorkerService")]
+    public void EachProgramsOutputCarriesThePlugIn(string program)
+    {
+        // tests/ResourceSchedulerConnector.Tests/bin/<configuration>/<framework>/
+        var testOutput = new DirectoryInfo(AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar));
+        var output = Path.Combine(testOutput.Parent.Parent.Parent.Parent.Parent.FullName, program, "bin", testOutput.Parent.Name, testOutput.Name);
+
+        Assert.True(File.Exists(Path.Combine(output, "ResourceSchedulerConnector.dll")), output);
+        Assert.True(File.Exists(Path.Combine(output, "System.ServiceModel.Http.dll")), output);
+    }
+
+    /// <summary>
+    /// Scanned as a program scans its folder: the descriptor loads with its logo, reports
+    /// unlicensed and refuses to build the connector.
+    /// </summary>
+    [Fact]
+    public async Task PlugInLoadsUnlicensedAndRefusesTheConnector()
+    {
+        var previous = LicenseFactory.Instance;
+        LicenseFactory.Instance = new BelrofenLicensingManagerReservaImplementation(new List<LicenseRecord>());
+        try
+        {
+            var factory = new ConnectorFactory();
+            factory.LoadDescriptors(AppContext.BaseDirectory);
+
+            var descriptor = Assert.Single(factory.GetAllDescriptors(), d => d.Name == "ResourceScheduler");
+            Assert.StartsWith("<svg", System.Text.Encoding.UTF8.GetString(((AbstractConnectorDescriptor)descriptor).LogoData));
+            Assert.False(factory.IsConnectorLicensed(descriptor.Guid));
+            var connection = descriptor.GetDefaultConfiguration();
+            connection.Id = "rs";
+            await Assert.ThrowsAsync<FeatureNotLicensedException>(() => factory.CreateConnector(connection, null, null, null, null, CancellationToken.None));
+        }
+        finally
+        {
+            LicenseFactory.Instance = previous;
+        }
     }
 
     [Fact]
@@ -85,6 +131,8 @@ public class ResourceSchedulerConnectorTests : IClassFixture<TrustedCertificate>
     {
         await using var setup = await StandInSetup.StartAsync(_certificate);
         var room = (await setup.RoomsAsync()).Single(r => r.SourceId == "rs-102");
+        // The wire's wall-clock times do not follow the machine's culture (Finnish writes 09.00.00).
+        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("fi-FI");
 
         // A zone with an offset: the wall-clock start and Windows zone id must round-trip to the same instant.
         var created = await setup.Connector.CreateBooking(room, new CreateBookingRequest
