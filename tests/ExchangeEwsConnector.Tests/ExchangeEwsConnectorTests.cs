@@ -1,8 +1,11 @@
+using Belrofen.Common;
 using Belrofen.Common.Credentials;
+using Belrofen.Common.Licensing;
 using Belrofen.Credentials.Data;
 using Belrofen.Model;
 using Belrofen.Model.Configuration;
 using Belrofen.Reserva.Common;
+using Belrofen.Reserva.Common.Licensing;
 using Belrofen.Reserva.Connectors.ExchangeEws;
 using Belrofen.Reserva.Connectors.ExchangeEws.Ews;
 using Belrofen.Reserva.Events.Data;
@@ -90,6 +93,33 @@ namespace ExchangeEwsConnector.Tests
             var service = new ExchangeService(TimeZoneInfo.Utc) { Url = _url, Credentials = new WebCredentials("admin@example.com", "pw") };
             var found = await service.FindItems(new FolderId(WellKnownFolderName.Calendar, room), new SearchFilter.IsEqualTo(PropertySets.PersistentId, persistentId), new ItemView(2));
             return found.TotalCount == 0 ? null : await Appointment.Bind(service, found.Items[0].Id, PropertySets.BasicAppointmentProperties);
+        }
+
+        /// <summary>
+        /// Scanned as a program scans its folder: the descriptor loads with its logo, reports
+        /// unlicensed and refuses to build the connector.
+        /// </summary>
+        [Fact]
+        public async Task PlugInLoadsUnlicensedAndRefusesTheConnector()
+        {
+            var previous = LicenseFactory.Instance;
+            LicenseFactory.Instance = new BelrofenLicensingManagerReservaImplementation(new List<LicenseRecord>());
+            try
+            {
+                var factory = new ConnectorFactory();
+                factory.LoadDescriptors(AppContext.BaseDirectory);
+
+                var descriptor = Assert.Single(factory.GetAllDescriptors(), d => d.Name == "ExchangeEws");
+                Assert.StartsWith("<svg", System.Text.Encoding.UTF8.GetString(((AbstractConnectorDescriptor)descriptor).LogoData));
+                Assert.False(factory.IsConnectorLicensed(descriptor.Guid));
+                var connection = descriptor.GetDefaultConfiguration();
+                connection.Id = "ews";
+                await Assert.ThrowsAsync<FeatureNotLicensedException>(() => factory.CreateConnector(connection, null, null, null, null, CancellationToken.None));
+            }
+            finally
+            {
+                LicenseFactory.Instance = previous;
+            }
         }
 
         [Fact]
