@@ -7,6 +7,7 @@ using Belrofen.Reserva.Connectors.ExchangeGraph.GraphApi;
 using Belrofen.Reserva.Model;
 using Belrofen.Reserva.Model.RoomFacilities;
 using Microsoft.Graph;
+using Microsoft.Graph.Models.ODataErrors;
 using Serilog;
 using Event = Microsoft.Graph.Models.Event;
 using Resource = Belrofen.Model.Resource;
@@ -274,7 +275,14 @@ namespace Belrofen.Reserva.Connectors.ExchangeGraph
                 return Failed(400, "Appointment already confirmed.");
             }
 
-            await new Events(_client).CancelEvent(e.ResourceEmail, e.SourceId, cancellationToken);
+            try
+            {
+                await new Events(_client).CancelEvent(e.ResourceEmail, e.SourceId, cancellationToken);
+            }
+            catch (ODataError ex)
+            {
+                return Failed(500, "Failed to cancel appointment - " + ex.Error?.Message);
+            }
             _eventDataStore.DeleteEvent(request.Uid);
             return new ConnectorActionResponse { Succeeded = true };
         }
@@ -342,7 +350,7 @@ namespace Belrofen.Reserva.Connectors.ExchangeGraph
 
         /// <summary>
         /// Moves the booking's end in the room's calendar and then in the store; refused with 409
-        /// when a later end runs into another booking.
+        /// when a later end runs into another booking, 500 when Graph refuses the change.
         /// </summary>
         private async Task<ConnectorActionResponse> ChangeEndTime(EventDetail e, DateTime endTime, CancellationToken token)
         {
@@ -354,6 +362,10 @@ namespace Belrofen.Reserva.Connectors.ExchangeGraph
             catch (ConflictBookingException ex)
             {
                 return Failed(409, "Rejected due to clashing booking - " + ex.Message);
+            }
+            catch (ODataError ex)
+            {
+                return Failed(500, "Failed to change appointment end - " + ex.Error?.Message);
             }
 
             _eventDataStore.UpdateEvent(e.Uid, (ev) =>

@@ -121,6 +121,20 @@ public class ExchangeGraphConnectorTests : IClassFixture<TrustedCertificate>
     }
 
     [Fact]
+    public async Task CancelOfABookingGoneFromExchangeFailsAndKeepsTheStoredEvent()
+    {
+        await using var setup = await StandInSetup.StartAsync(_certificate);
+        var room = (await setup.RoomsAsync()).Single(r => r.SourceId == "r2");
+        var created = await setup.Connector.CreateBooking(room, new CreateBookingRequest { Time = Tomorrow9, Duration = 30, Subject = "Gone", TimeZone = "UTC" });
+        setup.Tenant.Calendar("meeting@example.com").Clear();
+
+        var cancelled = await setup.Connector.CancelBooking(new CancelBookingRequest { Uid = created.Uid }, cancelIfConfirmed: true);
+
+        Assert.Equal(500, cancelled.Code);
+        Assert.NotNull(setup.Events.Get(created.Uid));
+    }
+
+    [Fact]
     public async Task WrongClientSecretFailsTheConnectionTest()
     {
         await using var setup = await StandInSetup.StartAsync(_certificate, secret: "wrong");
