@@ -1,5 +1,6 @@
 using Belrofen.Common;
 using Belrofen.Model;
+using Belrofen.Reserva.Common;
 using Belrofen.Reserva.Model;
 using Belrofen.Reserva.Model.RoomFacilities;
 using Belrofen.Reserva.WorkerService.Services;
@@ -26,16 +27,43 @@ public class MaintenanceAndSyncTests : IDisposable
         public string ConnectionId => ConnectionData.Id;
         public string ConnectionName => ConnectionData.Name;
         public Task Initialise(CancellationToken token) => Task.CompletedTask;
-        public Task Run(IEnumerable<Resource> resources, CancellationToken token) => Task.CompletedTask;
+        public int Runs;
+        public Task Run(IEnumerable<Resource> resources, CancellationToken token)
+        {
+            Interlocked.Increment(ref Runs);
+            return Task.CompletedTask;
+        }
         public Task<ConnectionTestResult> Test(CancellationToken token = default) => Task.FromResult<ConnectionTestResult>(null);
 
         public Task<IEnumerable<Resource>> GetResources(CancellationToken token) =>
             Error != null ? Task.FromException<IEnumerable<Resource>>(Error) : Task.FromResult<IEnumerable<Resource>>(Resources);
     }
 
+    /// <summary>
+    /// Stands behind the licence check: hands out the one connector it was given.
+    /// </summary>
+    private class FakeFactory : IConnectorFactory
+    {
+        public IConnector Connector { get; set; }
+        public void LoadDescriptors(string connectorPath = null) { }
+        public IEnumerable<ConnectorDescriptor> GetAllDescriptors() => Enumerable.Empty<ConnectorDescriptor>();
+        public ConnectorDescriptor GetDescriptor(Guid id) => null;
+        public bool IsConnectorLicensed(Guid id) => true;
+
+        public Task<IConnector> CreateConnector(ConnectionBase connection, IEventDataStore eventDataStore, ICredentialsDataStore credentialsDataStore,
+            string appDataPath, string logPath, CancellationToken cancellationToken = default) => Task.FromResult(Connector);
+    }
+
+    /// <summary>
+    /// A connection of a loaded connector type (only those can be enabled).
+    /// </summary>
+    public class TestConnection : ConnectionBase
+    {
+    }
+
     private FakeConnector NewConnector()
     {
-        var connection = new ConnectionBase { Name = "Test connection", SyncResources = ResourcesToSync.ToBrg };
+        var connection = new TestConnection { Name = "Test connection", SyncResources = ResourcesToSync.ToBrg, Enabled = true, PollingInterval = 1 };
         connection.Id = _stores.Connections.AddConnection(connection);
         return new FakeConnector { ConnectionData = connection };
     }
@@ -100,6 +128,30 @@ public class MaintenanceAndSyncTests : IDisposable
         Assert.Null(state.ResourceSyncStarted);
         Assert.Equal("calendar system unreachable", state.LastResourceSyncError);
         Assert.Null(state.LastResourceSyncSuccess);
+    }
+
+    [Fact]
+    public async Task CreatedConnectionRunsItsConnectorAndKeepsTheSyncErrorWithItsTime()
+    {
+        var connector = NewConnector();
+        connector.Error = new InvalidOperationException("calendar system unreachable");
+        using var worker = new WorkerService();
+        var rooms = new RoomsService(_stores.Rooms, _stores.Connections, _stores.Events);
+        var connections = new ConnectionsService(_stores.Events, _stores.Credentials, _stores.Connections, worker,
+            new SyncService(_stores.Connections, _stores.Rooms), rooms, new FakeFactory { Connector = connector },
+            new ConfigurationBuilder().Build());
+
+        await connections.Created(connector.ConnectionId, CancellationToken.None);
+
+        var state = _stores.Connections.GetSyncState(connector.ConnectionId);
+        Assert.NotNull(state.LastIntialised);
+        Assert.Equal("calendar system unreachable", state.LastError);
+        Assert.NotNull(state.LastErrorTime);
+        await Task.Delay(2500);
+        Assert.True(connector.Runs >= 2, "runs: " + connector.Runs);
+
+        await connections.Deleted(connector.ConnectionId, CancellationToken.None);
+        Assert.Equal(0, worker.WaitingTasksCount + worker.RunningTasksCount);
     }
 
     [Fact]

@@ -481,16 +481,17 @@ public class WorkerService : IDisposable
         if (first == null)
             return null;
 
+        // check if ready/due time has elapsed
+        var nextDue = first.NextDue!.Value.Subtract(DateTime.UtcNow);
+        // The 10 ms tolerance matches OverdueTimerBackoff, so a timer armed with that backoff
+        // finds its task due when it fires. For example, a task due in 8 ms is started now,
+        // while one due in 12 ms waits for the timer. A task not yet due stays in the list as it
+        // is: it is not released below.
+        if (nextDue.TotalMilliseconds > 10.0)
+            return null;
+
         try
         {
-            // check if ready/due time has elapsed
-            var nextDue = first.NextDue!.Value.Subtract(DateTime.UtcNow);
-            // The 10 ms tolerance matches OverdueTimerBackoff, so a timer armed with that backoff
-            // finds its task due when it fires. For example, a task due in 8 ms is started now,
-            // while one due in 12 ms waits for the timer.
-            if (nextDue.TotalMilliseconds > 10.0)
-                return null;
-
             // Starts that are late by up to one second are not logged; only longer delays raise
             // the warning.
             if (nextDue.TotalSeconds < -1.0)
