@@ -1,4 +1,3 @@
-using System.Diagnostics;
 using System.Net;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
@@ -15,13 +14,13 @@ using GraphStandIn;
 namespace ExchangeGraphConnector.Tests;
 
 /// <summary>
-/// A self-signed server certificate for 127.0.0.1, made trusted by this machine while the tests
-/// run (as the stand-in's start script does: a file in the local CA folder and update-ca-certificates;
-/// CI runs as root).
+/// A self-signed server certificate for 127.0.0.1, trusted while the tests run: test.runsettings
+/// points OpenSSL's certificate folder (SSL_CERT_DIR) of the test host at a folder of its own, where
+/// the certificate is written before the first connection.
 /// </summary>
 public sealed class TrustedCertificate : IDisposable
 {
-    private readonly string _caFile = $"/usr/local/share/ca-certificates/graph-standin-tests-{Guid.NewGuid():N}.crt";
+    private readonly string _trustFile;
     public X509Certificate2 Certificate { get; }
 
     public TrustedCertificate()
@@ -34,21 +33,16 @@ public sealed class TrustedCertificate : IDisposable
         request.CertificateExtensions.Add(new X509BasicConstraintsExtension(true, false, 0, true));
         request.CertificateExtensions.Add(new X509EnhancedKeyUsageExtension(new OidCollection { new Oid("1.3.6.1.5.5.7.3.1") }, false));
         Certificate = request.CreateSelfSigned(DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddDays(1));
-        File.WriteAllText(_caFile, Certificate.ExportCertificatePem());
-        UpdateCaCertificates();
-    }
 
-    private static void UpdateCaCertificates()
-    {
-        using var update = Process.Start(new ProcessStartInfo("update-ca-certificates", "--fresh") { RedirectStandardOutput = true, RedirectStandardError = true });
-        update.StandardOutput.ReadToEnd();
-        update.WaitForExit();
+        var folder = Environment.GetEnvironmentVariable("SSL_CERT_DIR") ?? throw new InvalidOperationException("SSL_CERT_DIR is set by test.runsettings");
+        Directory.CreateDirectory(folder);
+        _trustFile = Path.Combine(folder, $"graph-standin-{Guid.NewGuid():N}.pem");
+        File.WriteAllText(_trustFile, Certificate.ExportCertificatePem());
     }
 
     public void Dispose()
     {
-        File.Delete(_caFile);
-        UpdateCaCertificates();
+        File.Delete(_trustFile);
     }
 }
 
