@@ -9,8 +9,9 @@ namespace DemoConnector.Tests
         private static readonly Guid DemoGuid = new Guid("dad00826-753f-479d-8f04-e9ea5baff9f1");
 
         /// <summary>
-        /// The three programs' builds must carry the plug-in and the package it reads its logo
-        /// with, where ConnectorFactory.LoadDescriptors looks at start.
+        /// The three programs' builds must carry every connector plug-in (Connectors.targets) and the
+        /// packages they need (Demo reads its logo with FileProviders.Embedded, Resource Scheduler
+        /// talks SOAP), where ConnectorFactory.LoadDescriptors looks at start.
         /// </summary>
         [Theory]
         [InlineData("016_BelrofenReservaMediaAPI")]
@@ -23,8 +24,11 @@ namespace DemoConnector.Tests
             var root = testOutput.Parent.Parent.Parent.Parent.Parent.FullName;
             var output = Path.Combine(root, program, "bin", testOutput.Parent.Name, testOutput.Name);
 
-            Assert.True(File.Exists(Path.Combine(output, "DemoConnector.dll")), output);
-            Assert.True(File.Exists(Path.Combine(output, "Microsoft.Extensions.FileProviders.Embedded.dll")), output);
+            foreach (var file in new[] { "DemoConnector.dll", "ExchangeEwsConnector.dll", "ExchangeGraphConnector.dll", "FacilitorConnector.dll",
+                "ResourceSchedulerConnector.dll", "Microsoft.Extensions.FileProviders.Embedded.dll", "System.ServiceModel.Http.dll" })
+            {
+                Assert.True(File.Exists(Path.Combine(output, file)), Path.Combine(output, file));
+            }
         }
 
         /// <summary>

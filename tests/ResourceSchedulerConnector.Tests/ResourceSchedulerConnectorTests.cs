@@ -21,23 +21,6 @@ public class ResourceSchedulerConnectorTests : IClassFixture<TrustedCertificate>
     }
 
     /// <summary>
-    /// The programs' builds carry the plug-in and its SOAP packages, where they scan at start.
-    /// </summary>
-    [Theory]
-    [InlineData("016_BelrofenReservaMediaAPI")]
-    [InlineData("024_BelrofenReservaWebAPI")]
-    [InlineData("025_BelrofenReservaWorkerService")]
-    public void EachProgramsOutputCarriesThePlugIn(string program)
-    {
-        // tests/ResourceSchedulerConnector.Tests/bin/<configuration>/<framework>/
-        var testOutput = new DirectoryInfo(AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar));
-        var output = Path.Combine(testOutput.Parent.Parent.Parent.Parent.Parent.FullName, program, "bin", testOutput.Parent.Name, testOutput.Name);
-
-        Assert.True(File.Exists(Path.Combine(output, "ResourceSchedulerConnector.dll")), output);
-        Assert.True(File.Exists(Path.Combine(output, "System.ServiceModel.Http.dll")), output);
-    }
-
-    /// <summary>
     /// Scanned as a program scans its folder: the descriptor loads with its logo, reports
     /// unlicensed and refuses to build the connector.
     /// </summary>
