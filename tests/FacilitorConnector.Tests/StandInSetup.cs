@@ -4,7 +4,6 @@ using Belrofen.Model;
 using Belrofen.Model.Configuration;
 using Belrofen.Reserva.Connectors.Facilitor;
 using Belrofen.Reserva.Events.Data;
-using Belrofen.Reserva.Model.RoomFacilities;
 using FacilitorStandIn;
 
 namespace FacilitorConnector.Tests;
@@ -14,18 +13,14 @@ namespace FacilitorConnector.Tests;
 /// 2 and 3; temporary event and credentials stores; and a connector initialised against them
 /// (built directly, behind the descriptor's licence check).
 /// </summary>
-public sealed class StandInSetup : IAsyncDisposable
+public sealed class StandInSetup : StandInSetupBase<StandInServer, Belrofen.Reserva.Connectors.Facilitor.FacilitorConnector>
 {
     public const string Key = "facilitor-key";
-    private readonly string _folder = Path.Combine(Path.GetTempPath(), "facilitor-tests-" + Guid.NewGuid());
-    public StandInServer Server { get; private set; }
-    public EventData Events { get; private set; }
-    public Belrofen.Reserva.Connectors.Facilitor.FacilitorConnector Connector { get; private set; }
 
     public static async Task<StandInSetup> StartAsync(string key = Key)
     {
         var setup = new StandInSetup();
-        Directory.CreateDirectory(setup._folder);
+        Directory.CreateDirectory(setup.Folder);
         setup.Server = await StandInServer.StartAsync(new[]
         {
             new StandInRoom { Id = 1, Name = "Boardroom" },
@@ -33,8 +28,8 @@ public sealed class StandInSetup : IAsyncDisposable
             new StandInRoom { Id = 3, Name = "Room B" },
             new StandInRoom { Id = 4, Name = "Room A+B", Parts = { 2, 3 } }
         }, Key, maxPageSize: 2);
-        setup.Events = new EventData(DataStoreType.LiteDb, Path.Combine(setup._folder, "events.db"));
-        var credentials = new CredentialsData(DataStoreType.File, Path.Combine(setup._folder, "credentials.db"));
+        setup.Events = new EventData(DataStoreType.LiteDb, Path.Combine(setup.Folder, "events.db"));
+        var credentials = new CredentialsData(DataStoreType.File, Path.Combine(setup.Folder, "credentials.db"));
         var credentialsId = credentials.AddCredentials(new KeyCredentials { KeyId = "reserva", KeyValue = key, Context = "facilitor" });
         var connection = new FacilitorConnection
         {
@@ -46,22 +41,5 @@ public sealed class StandInSetup : IAsyncDisposable
         setup.Connector = new Belrofen.Reserva.Connectors.Facilitor.FacilitorConnector(connection, setup.Events, credentials);
         await setup.Connector.Initialise();
         return setup;
-    }
-
-    /// <summary>
-    /// The rooms as the room store holds them: the connector's rooms with an id.
-    /// </summary>
-    public async Task<List<Room>> RoomsAsync()
-    {
-        var rooms = (await Connector.GetResources()).OfType<Room>().ToList();
-        rooms.ForEach(r => r.Id = "room-" + r.SourceId);
-        return rooms;
-    }
-
-    public async ValueTask DisposeAsync()
-    {
-        await Server.DisposeAsync();
-        Events.Dispose();
-        try { Directory.Delete(_folder, true); } catch (IOException) { }
     }
 }
