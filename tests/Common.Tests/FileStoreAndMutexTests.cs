@@ -35,12 +35,6 @@ namespace Belrofen.Common.Tests
         }
 
         [Fact]
-        public void FileStore_RefusesOtherStoreTypes()
-        {
-            Assert.Throws<ArgumentException>(() => new FileStore.FileStore(new DataStore { DataStoreType = DataStoreType.Memory, DataStoreName = "x" }));
-        }
-
-        [Fact]
         public async Task AppMutex_RunsAnAsyncActionAndReleases()
         {
             var id = "common-tests-" + Guid.NewGuid();

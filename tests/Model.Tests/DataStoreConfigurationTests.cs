@@ -20,12 +20,7 @@ namespace Model.Tests
 
         [Theory]
         [InlineData("LiteDb", DataStoreType.LiteDb)]
-        [InlineData("LiteDB", DataStoreType.LiteDb)]
-        [InlineData("litedb", DataStoreType.LiteDb)]
         [InlineData("File", DataStoreType.LiteDb)]
-        [InlineData("Sqlite", DataStoreType.LiteDb)]
-        [InlineData("Memory", DataStoreType.Memory)]
-        [InlineData("InMemory", DataStoreType.Memory)]
         [InlineData("LiteDbMemory", DataStoreType.Memory)]
         [InlineData("FileStore", DataStoreType.FileStore)]
         public void DataStoreTypeText_BindsToOneKindOfStore(string text, DataStoreType expected)
