@@ -1,11 +1,9 @@
 using Belrofen.Common;
 using Belrofen.Common.Credentials;
-using Belrofen.Common.Licensing;
 using Belrofen.Credentials.Data;
 using Belrofen.Model;
 using Belrofen.Model.Configuration;
 using Belrofen.Reserva.Common;
-using Belrofen.Reserva.Common.Licensing;
 using Belrofen.Reserva.Connectors.ExchangeEws;
 using Belrofen.Reserva.Connectors.ExchangeEws.Ews;
 using Belrofen.Reserva.Events.Data;
@@ -95,32 +93,8 @@ namespace ExchangeEwsConnector.Tests
             return found.TotalCount == 0 ? null : await Appointment.Bind(service, found.Items[0].Id, PropertySets.BasicAppointmentProperties);
         }
 
-        /// <summary>
-        /// Scanned as a program scans its folder: the descriptor loads with its logo, reports
-        /// unlicensed and refuses to build the connector.
-        /// </summary>
         [Fact]
-        public async Task PlugInLoadsUnlicensedAndRefusesTheConnector()
-        {
-            var previous = LicenseFactory.Instance;
-            LicenseFactory.Instance = new BelrofenLicensingManagerReservaImplementation(new List<LicenseRecord>());
-            try
-            {
-                var factory = new ConnectorFactory();
-                factory.LoadDescriptors(AppContext.BaseDirectory);
-
-                var descriptor = Assert.Single(factory.GetAllDescriptors(), d => d.Name == "ExchangeEws");
-                Assert.StartsWith("<svg", System.Text.Encoding.UTF8.GetString(((AbstractConnectorDescriptor)descriptor).LogoData));
-                Assert.False(factory.IsConnectorLicensed(descriptor.Guid));
-                var connection = descriptor.GetDefaultConfiguration();
-                connection.Id = "ews";
-                await Assert.ThrowsAsync<FeatureNotLicensedException>(() => factory.CreateConnector(connection, null, null, null, null, CancellationToken.None));
-            }
-            finally
-            {
-                LicenseFactory.Instance = previous;
-            }
-        }
+        public Task PlugInLoadsUnlicensedAndRefusesTheConnector() => PlugIn.LoadsUnlicensedAndRefusesTheConnector("ExchangeEws");
 
         [Fact]
         public async Task ListsTheRoomsOfEveryRoomListOnceAndTestsEach()

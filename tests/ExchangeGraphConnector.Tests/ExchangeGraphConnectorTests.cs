@@ -1,6 +1,5 @@
 using Belrofen.Common.Encryption;
 using Belrofen.Reserva.Common;
-using Belrofen.Reserva.Connectors.ExchangeGraph;
 using Belrofen.Reserva.Model;
 using GraphStandIn;
 
@@ -159,8 +158,5 @@ public class ExchangeGraphConnectorTests : IClassFixture<TrustedCertificate>
     }
 
     [Fact]
-    public void LogoIsEmbeddedUnderTheNameTheDescriptorReads()
-    {
-        Assert.NotEmpty(new ExchangeGraphDescriptor().LogoData);
-    }
+    public Task PlugInLoadsUnlicensedAndRefusesTheConnector() => PlugIn.LoadsUnlicensedAndRefusesTheConnector("ExchangeGraph");
 }

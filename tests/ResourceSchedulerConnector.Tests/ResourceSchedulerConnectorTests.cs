@@ -1,7 +1,5 @@
 using Belrofen.Common.Encryption;
-using Belrofen.Common.Licensing;
 using Belrofen.Reserva.Common;
-using Belrofen.Reserva.Common.Licensing;
 using Belrofen.Reserva.Model;
 using ResourceSchedulerStandIn;
 
@@ -20,32 +18,8 @@ public class ResourceSchedulerConnectorTests : IClassFixture<TrustedCertificate>
         _certificate = certificate;
     }
 
-    /// <summary>
-    /// Scanned as a program scans its folder: the descriptor loads with its logo, reports
-    /// unlicensed and refuses to build the connector.
-    /// </summary>
     [Fact]
-    public async Task PlugInLoadsUnlicensedAndRefusesTheConnector()
-    {
-        var previous = LicenseFactory.Instance;
-        LicenseFactory.Instance = new BelrofenLicensingManagerReservaImplementation(new List<LicenseRecord>());
-        try
-        {
-            var factory = new ConnectorFactory();
-            factory.LoadDescriptors(AppContext.BaseDirectory);
-
-            var descriptor = Assert.Single(factory.GetAllDescriptors(), d => d.Name == "ResourceScheduler");
-            Assert.StartsWith("<svg", System.Text.Encoding.UTF8.GetString(((AbstractConnectorDescriptor)descriptor).LogoData));
-            Assert.False(factory.IsConnectorLicensed(descriptor.Guid));
-            var connection = descriptor.GetDefaultConfiguration();
-            connection.Id = "rs";
-            await Assert.ThrowsAsync<FeatureNotLicensedException>(() => factory.CreateConnector(connection, null, null, null, null, CancellationToken.None));
-        }
-        finally
-        {
-            LicenseFactory.Instance = previous;
-        }
-    }
+    public Task PlugInLoadsUnlicensedAndRefusesTheConnector() => PlugIn.LoadsUnlicensedAndRefusesTheConnector("ResourceScheduler");
 
     [Fact]
     public async Task ConnectionTestListsRoomsAndFetchesEachOne()
