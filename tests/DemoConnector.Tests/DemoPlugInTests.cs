@@ -1,7 +1,3 @@
-using Belrofen.Common.Licensing;
-using Belrofen.Reserva.Common;
-using Belrofen.Reserva.Common.Licensing;
-
 namespace DemoConnector.Tests
 {
     public class DemoPlugInTests
@@ -17,7 +13,7 @@ namespace DemoConnector.Tests
         [InlineData("016_BelrofenReservaMediaAPI")]
         [InlineData("024_BelrofenReservaWebAPI")]
         [InlineData("025_BelrofenReservaWorkerService")]
-        public void EachProgramsOutputCarriesThePlugIn(string program)
+        public void EachProgramsOutputCarriesThePlugIns(string program)
         {
             // tests/DemoConnector.Tests/bin/<configuration>/<framework>/
             var testOutput = new DirectoryInfo(AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar));
@@ -31,38 +27,10 @@ namespace DemoConnector.Tests
             }
         }
 
-        /// <summary>
-        /// Scanned as a program scans its folder: without a licence the descriptor loads, reports
-        /// unlicensed and refuses to build the connector.
-        /// </summary>
         [Fact]
         public async Task TheDescriptorLoadsUnlicensedAndRefusesTheConnector()
         {
-            var folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
-            Directory.CreateDirectory(folder);
-            File.Copy(Path.Combine(AppContext.BaseDirectory, "DemoConnector.dll"), Path.Combine(folder, "DemoConnector.dll"));
-            var previous = LicenseFactory.Instance;
-            LicenseFactory.Instance = new BelrofenLicensingManagerReservaImplementation(new List<LicenseRecord>());
-            try
-            {
-                var factory = new ConnectorFactory();
-                factory.LoadDescriptors(folder);
-
-                var descriptor = Assert.Single(factory.GetAllDescriptors());
-                Assert.Equal(DemoGuid, descriptor.Guid);
-                Assert.Equal("Demo", descriptor.Name);
-                Assert.StartsWith("<svg", System.Text.Encoding.UTF8.GetString(((AbstractConnectorDescriptor)descriptor).LogoData));
-                Assert.False(factory.IsConnectorLicensed(DemoGuid));
-
-                var connection = descriptor.GetDefaultConfiguration();
-                connection.Id = "demo";
-                await Assert.ThrowsAsync<FeatureNotLicensedException>(() => factory.CreateConnector(connection, null, null, null, null, CancellationToken.None));
-            }
-            finally
-            {
-                LicenseFactory.Instance = previous;
-                Directory.Delete(folder, true);
-            }
+            Assert.Equal(DemoGuid, (await PlugIn.LoadsUnlicensedAndRefusesTheConnector("Demo")).Guid);
         }
     }
 }

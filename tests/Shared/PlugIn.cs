@@ -8,9 +8,9 @@ public static class PlugIn
 {
     /// <summary>
     /// Scanned as a program scans its folder: the named connector's descriptor loads with its logo,
-    /// reports unlicensed and refuses to build the connector.
+    /// reports unlicensed and refuses to build the connector. Returns the descriptor.
     /// </summary>
-    public static async Task LoadsUnlicensedAndRefusesTheConnector(string name)
+    public static async Task<ConnectorDescriptor> LoadsUnlicensedAndRefusesTheConnector(string name)
     {
         var previous = LicenseFactory.Instance;
         LicenseFactory.Instance = new BelrofenLicensingManagerReservaImplementation(new List<LicenseRecord>());
@@ -25,6 +25,7 @@ public static class PlugIn
             var connection = descriptor.GetDefaultConfiguration();
             connection.Id = name;
             await Assert.ThrowsAsync<FeatureNotLicensedException>(() => factory.CreateConnector(connection, null, null, null, null, CancellationToken.None));
+            return descriptor;
         }
         finally
         {
