@@ -52,7 +52,7 @@ namespace ExchangeEwsConnector.Tests
         /// </summary>
         private async Task<(EwsConnector Connector, List<Room> Rooms)> Connect(bool useImpersonation = false)
         {
-            var credentialsId = _credentials.AddCredentials(new UserCredentials { Username = "svc-reserva@example.com", Password = "secret", Context = "ews" });
+            var credentialsId = _credentials.AddCredentials(new UserCredentials { Username = "svc-rooms@example.com", Password = "secret", Context = "ews" });
             var connection = new ExchangeEwsConnection
             {
                 Id = "ews-connection",

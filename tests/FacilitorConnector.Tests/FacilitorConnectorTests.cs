@@ -31,7 +31,7 @@ public class FacilitorConnectorTests
     public async Task RunReadsReservationsOfTheRoomAndItsCombinedRoomIntoTheEventStore()
     {
         await using var setup = await StandInSetup.StartAsync();
-        var api = new FacilitorApiService("reserva", StandInSetup.Key, setup.Server.Url, new HttpClient(),
+        var api = new FacilitorApiService("svc", StandInSetup.Key, setup.Server.Url, new HttpClient(),
             new CachingService(new MemoryCacheProvider(new MemoryCache(new MemoryCacheOptions()))));
         var own = await api.CreateEvent(2, Tomorrow9, Tomorrow9.AddMinutes(45), "Planning");
         var combined = await api.CreateEvent(4, Tomorrow9.AddHours(2), Tomorrow9.AddHours(3), "All hands");

@@ -30,7 +30,7 @@ public sealed class StandInSetup : StandInSetupBase<StandInServer, Belrofen.Rese
         }, Key, maxPageSize: 2);
         setup.Events = new EventData(DataStoreType.LiteDb, Path.Combine(setup.Folder, "events.db"));
         var credentials = new CredentialsData(DataStoreType.File, Path.Combine(setup.Folder, "credentials.db"));
-        var credentialsId = credentials.AddCredentials(new KeyCredentials { KeyId = "reserva", KeyValue = key, Context = "facilitor" });
+        var credentialsId = credentials.AddCredentials(new KeyCredentials { KeyId = "svc", KeyValue = key, Context = "facilitor" });
         var connection = new FacilitorConnection
         {
             Id = "facilitor-connection",

@@ -24,10 +24,10 @@ public sealed class StandInSetup : StandInSetupBase<StandInServer, Belrofen.Rese
     {
         var setup = new StandInSetup();
         Directory.CreateDirectory(setup.Folder);
-        setup.Server = await StandInServer.StartAsync(setup.Scheduler, certificate.Certificate, "reserva", "secret");
+        setup.Server = await StandInServer.StartAsync(setup.Scheduler, certificate.Certificate, "svc", "secret");
         setup.Events = new EventData(DataStoreType.LiteDb, Path.Combine(setup.Folder, "events.db"));
         var credentials = new CredentialsData(DataStoreType.File, Path.Combine(setup.Folder, "credentials.db"));
-        var credentialsId = credentials.AddCredentials(new UserCredentials { Username = "reserva", Password = password, Context = "rs" });
+        var credentialsId = credentials.AddCredentials(new UserCredentials { Username = "svc", Password = password, Context = "rs" });
         var connection = new ResourceSchedulerConnection
         {
             Id = "rs-connection",
