@@ -5,10 +5,6 @@ namespace Belrofen.Model.Configuration
     /// </summary>
     public class WebServiceConfiguration
     {
-        public string PathBase { get; set; }
-
         public bool UseHsts { get; set; }
-
-        public bool IdServerTestUsers { get; set; }
     }
 }
