@@ -51,7 +51,7 @@ namespace Belrofen.Reserva.RoomFacilities.Data
             {
                 // Facilities whose RoomId matches no enabled room are dropped by this inner join,
                 // including facilities pointing at a deleted room.
-                var rooms = roomCollection.Find(r => r.Enabled);
+                var rooms = roomCollection.Find(r => r.Enabled).ToList();
                 facilities = facilities
                     .Join(rooms, f => f.RoomId, r => r.Id, (f, r) => f);
             }

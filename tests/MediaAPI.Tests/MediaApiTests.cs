@@ -166,7 +166,7 @@ namespace MediaAPI.Tests
         public async Task Room_list_and_booking_go_through_the_loaded_connector()
         {
             var licences = LicenseFactory.Instance;
-            LicenseFactory.Instance = new DemoLicence();
+            LicenseFactory.Instance = new DemoLicence(LicenseProperty.SIS);
             try
             {
                 // The media API opens connections read-only; the web API writes them.
@@ -186,6 +186,30 @@ namespace MediaAPI.Tests
 
                 var events = Field(Field(await Json(await admin.GetAsync("/group-2?resourceId=room-b")), "resource").First, "event");
                 Assert.Contains(events, e => (string)Field(e, "subject") == "Stand-up");
+            }
+            finally
+            {
+                LicenseFactory.Instance = licences;
+            }
+        }
+
+        [Fact]
+        public async Task Facilities_by_default_are_those_of_enabled_rooms()
+        {
+            var rooms = _app.Get<IRoomFacilitiesDataStore>();
+            var licences = LicenseFactory.Instance;
+            LicenseFactory.Instance = new DemoLicence(LicenseProperty.FacilityManagementApp);
+            try
+            {
+                rooms.AddRoom(new Room { Id = "room-on", Name = "On", Enabled = true });
+                rooms.AddRoom(new Room { Id = "room-off", Name = "Off", Enabled = false });
+                rooms.AddFacility(new RoomFacility { RoomId = "room-on", Type = RoomFacility.FacilityType.Screen });
+                rooms.AddFacility(new RoomFacility { RoomId = "room-off", Type = RoomFacility.FacilityType.Lights });
+
+                var facilities = Field(await Json(await _app.Panel("SN-FAC", "admin", "password").GetAsync("/facilities")), "Data");
+                var roomIds = facilities.Select(f => (string)Field(f, "RoomId")).ToList();
+                Assert.Contains("room-on", roomIds);
+                Assert.DoesNotContain("room-off", roomIds);
             }
             finally
             {
@@ -240,12 +264,12 @@ namespace MediaAPI.Tests
     }
 
     /// <summary>
-    /// The test's own licence manager: only the demo connector's feature is licensed.
+    /// The test's own licence manager: only the given features are licensed.
     /// </summary>
-    internal sealed class DemoLicence : IBelrofenLicensingManager
+    internal sealed class DemoLicence(params LicenseProperty[] licensed) : IBelrofenLicensingManager
     {
         public LicenseFeature GetLicensedFeature(LicenseProperty property) => null;
-        public bool IsFeatureLicensed(LicenseProperty property) => property == LicenseProperty.SIS;
+        public bool IsFeatureLicensed(LicenseProperty property) => licensed.Contains(property);
         public bool HasToken(string token) => false;
         public bool HaveAnyValidLicenseFeatures() => true;
         public int GetValidLicenseFileCount() => 0;

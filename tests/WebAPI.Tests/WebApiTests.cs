@@ -120,11 +120,13 @@ namespace WebAPI.Tests
         }
 
         [Fact]
-        public async Task ThemeSettingsReset_AllRemovesCustomThemes()
+        public async Task ThemeSettingsWithMediaVersion_StoredThenResetAllRemovesThem()
         {
             var admin = await AdminToken();
-            var created = await _host.Send(HttpMethod.Post, "/api/manager/themeSettings", admin, new { name = "Custom" });
+            var created = await _host.Send(HttpMethod.Post, "/api/manager/themeSettings", admin, new { name = "Custom", mediaVersion = "3.0.0" });
             Assert.Equal(HttpStatusCode.Created, created.StatusCode);
+            var stored = await WebApiHost.Json(await _host.Send(HttpMethod.Get, created.Headers.Location.PathAndQuery, admin));
+            Assert.Equal("3.0.0", (string)stored["data"]["mediaVersion"]);
 
             Assert.Equal(HttpStatusCode.NoContent, (await _host.Send(HttpMethod.Post, "/api/manager/themeSettings/reset?all=true", admin)).StatusCode);
 

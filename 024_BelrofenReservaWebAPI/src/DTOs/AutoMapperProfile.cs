@@ -26,6 +26,7 @@ namespace Belrofen.Reserva.WebAPI.DTOs
             AllowNullCollections = false;
             /// global mappings
             CreateMap<string, string>().ConvertUsing(s => s != null ? s.Trim() : string.Empty);
+            CreateMap<string, Semver.SemVersion>().ConvertUsing(s => s == null ? null : Semver.SemVersion.Parse(s, Semver.SemVersionStyles.Any));
 
             /// resources
             CreateMap<Resource, ResourceDTO>()
