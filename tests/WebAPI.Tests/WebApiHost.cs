@@ -27,8 +27,14 @@ namespace WebAPI.Tests
 
         public HttpClient Http { get; }
 
-        public WebApiHost()
+        readonly Dictionary<string, string> _settings;
+
+        public WebApiHost() : this(new Dictionary<string, string>()) { }
+
+        /// <param name="settings">further settings over appsettings.json, e.g. tpsAuth:validateUrl</param>
+        internal WebApiHost(Dictionary<string, string> settings)
         {
+            _settings = settings;
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
             var port = ((IPEndPoint)listener.LocalEndpoint).Port;
@@ -51,7 +57,7 @@ namespace WebAPI.Tests
             {
                 ["urls"] = Url,
                 ["licenceConfig:licencePath"] = Path.Combine(_root, "licences"),
-            }));
+            }).AddInMemoryCollection(_settings));
         }
 
         public async Task<JObject> Token(params (string Key, string Value)[] form)
