@@ -17,12 +17,13 @@ namespace Belrofen.Common
 
         /// <summary>
         /// Writes a zip of the files to the stream (left open), each under its zip path. Files
-        /// are read shared, so open databases and logs can be added.
+        /// are read shared, so open databases and logs can be added; a file not yet created (a
+        /// configured store nothing has opened) is left out.
         /// </summary>
         public static async Task ZipFiles(Stream output, List<(string filePath, string zipPath)> files, CancellationToken cancellationToken)
         {
             using var archive = new ZipArchive(output, ZipArchiveMode.Create, leaveOpen: true);
-            foreach (var (filePath, zipPath) in files)
+            foreach (var (filePath, zipPath) in files.Where(f => File.Exists(f.filePath)))
             {
                 cancellationToken.ThrowIfCancellationRequested();
                 try

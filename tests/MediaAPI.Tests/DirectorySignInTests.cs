@@ -8,6 +8,7 @@ using Belrofen.Model;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.Extensions.Configuration;
 using Newtonsoft.Json.Linq;
+using Shared.Tests;
 
 // The media API's hosts share the program's static configuration and the licence factory: one test at a time.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -60,7 +61,7 @@ namespace MediaAPI.Tests
                 using var app = new DirectoryMediaApiFactory(port);
                 var panel = app.Panel("SN-DIR", "admin", "password");
                 // After the host's start, which installs the licences of its licence folder (none).
-                LicenseFactory.Instance = new FobPairingLicence();
+                LicenseFactory.Instance = new TestLicence(LicenseProperty.ReservaApiV1FobPairing);
 
                 var user = await User(await panel.PostAsync("/users/authenticate", Body(new { username = "ada", password = "ada-pass" })));
                 Assert.Equal("Ada Lovelace", (string)user["name"]);
@@ -88,25 +89,5 @@ namespace MediaAPI.Tests
             try { await client.ConnectAsync(IPAddress.Loopback, port); return true; }
             catch (SocketException) { return false; }
         }
-    }
-
-    /// <summary>
-    /// The test's own licence manager: only tag pairing is licensed.
-    /// </summary>
-    internal sealed class FobPairingLicence : IBelrofenLicensingManager
-    {
-        public LicenseFeature GetLicensedFeature(LicenseProperty property) => null;
-        public bool IsFeatureLicensed(LicenseProperty property) => property == LicenseProperty.ReservaApiV1FobPairing;
-        public bool HasToken(string token) => false;
-        public bool HaveAnyValidLicenseFeatures() => true;
-        public int GetValidLicenseFileCount() => 0;
-        public string GenerateActivationCode(string text) => throw new NotSupportedException();
-        public string GetActivationCode() => throw new NotSupportedException();
-        public int GetSerialNumber() => 0;
-        public string GetText() => "";
-        public IList<ILicenseRecord> AllLicenses => new List<ILicenseRecord>();
-        public ILicenseRecord Add(string licenseText, bool testOnly) => throw new NotSupportedException();
-        public void Remove(int id, bool removeFile = true) => throw new NotSupportedException();
-        public void LoadById(int id) => throw new NotSupportedException();
     }
 }

@@ -22,6 +22,7 @@ using Microsoft.AspNetCore.Mvc.Testing;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Newtonsoft.Json.Linq;
+using Shared.Tests;
 
 namespace MediaAPI.Tests
 {
@@ -166,11 +167,11 @@ namespace MediaAPI.Tests
         public async Task Room_list_and_booking_go_through_the_loaded_connector()
         {
             var licences = LicenseFactory.Instance;
-            LicenseFactory.Instance = new DemoLicence(LicenseProperty.SIS);
+            LicenseFactory.Instance = new TestLicence(LicenseProperty.SIS);
             try
             {
                 // The media API opens connections read-only; the web API writes them.
-                var connections = new ConnectionData(new DataStore { DataStoreType = DataStoreType.LiteDb, DataStoreName = Path.Combine(_app.AppData, "data", "connections.db") }, false);
+                var connections = new ConnectionData(new DataStore { DataStoreType = DataStoreType.LiteDb, DataStoreName = Path.Combine(_app.AppData, "config", "connections.db") }, false);
                 var connectionId = connections.AddConnection(new DemoConnection { Name = "Demo", Enabled = true });
                 var rooms = _app.Get<IRoomFacilitiesDataStore>();
                 var group = rooms.AddGroup(new Group { Id = "group-2", Name = "Floor 2" });
@@ -198,7 +199,7 @@ namespace MediaAPI.Tests
         {
             var rooms = _app.Get<IRoomFacilitiesDataStore>();
             var licences = LicenseFactory.Instance;
-            LicenseFactory.Instance = new DemoLicence(LicenseProperty.FacilityManagementApp);
+            LicenseFactory.Instance = new TestLicence(LicenseProperty.FacilityManagementApp);
             try
             {
                 rooms.AddRoom(new Room { Id = "room-on", Name = "On", Enabled = true });
@@ -261,25 +262,5 @@ namespace MediaAPI.Tests
 
             Assert.Equal(HttpStatusCode.Unauthorized, (await panel.PostAsync("/users/authenticate", Body(new { email = "jane@example.com", password = "wrong" }))).StatusCode);
         }
-    }
-
-    /// <summary>
-    /// The test's own licence manager: only the given features are licensed.
-    /// </summary>
-    internal sealed class DemoLicence(params LicenseProperty[] licensed) : IBelrofenLicensingManager
-    {
-        public LicenseFeature GetLicensedFeature(LicenseProperty property) => null;
-        public bool IsFeatureLicensed(LicenseProperty property) => licensed.Contains(property);
-        public bool HasToken(string token) => false;
-        public bool HaveAnyValidLicenseFeatures() => true;
-        public int GetValidLicenseFileCount() => 0;
-        public string GenerateActivationCode(string text) => throw new NotSupportedException();
-        public string GetActivationCode() => throw new NotSupportedException();
-        public int GetSerialNumber() => 0;
-        public string GetText() => "";
-        public IList<ILicenseRecord> AllLicenses => new List<ILicenseRecord>();
-        public ILicenseRecord Add(string licenseText, bool testOnly) => throw new NotSupportedException();
-        public void Remove(int id, bool removeFile = true) => throw new NotSupportedException();
-        public void LoadById(int id) => throw new NotSupportedException();
     }
 }

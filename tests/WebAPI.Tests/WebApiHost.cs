@@ -19,7 +19,8 @@ namespace WebAPI.Tests
         public const string ClientSecret = "webclient-secret";
         public const string Scopes = "openid profile api.user manager.read manager.readwrite offline_access";
 
-        readonly string _root = Path.Combine(Path.GetTempPath(), "webapi-tests-" + Guid.NewGuid().ToString("N"));
+        readonly string _root;
+        readonly bool _ownsRoot;
 
         public string Url { get; }
 
@@ -32,9 +33,12 @@ namespace WebAPI.Tests
         public WebApiHost() : this(new Dictionary<string, string>()) { }
 
         /// <param name="settings">further settings over appsettings.json, e.g. tpsAuth:validateUrl</param>
-        internal WebApiHost(Dictionary<string, string> settings)
+        /// <param name="root">a folder of the caller's, kept on dispose; by default a new one, removed on dispose</param>
+        internal WebApiHost(Dictionary<string, string> settings, string root = null)
         {
             _settings = settings;
+            _ownsRoot = root == null;
+            _root = root ?? Path.Combine(Path.GetTempPath(), "webapi-tests-" + Guid.NewGuid().ToString("N"));
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
             var port = ((IPEndPoint)listener.LocalEndpoint).Port;
@@ -96,7 +100,10 @@ namespace WebAPI.Tests
             if (disposing)
             {
                 Http.Dispose();
-                try { Directory.Delete(_root, true); } catch (IOException) { }
+                if (_ownsRoot)
+                {
+                    try { Directory.Delete(_root, true); } catch (IOException) { }
+                }
             }
         }
     }

@@ -4,7 +4,11 @@ using Microsoft.AspNetCore.Hosting;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Newtonsoft.Json.Linq;
+using Belrofen.Common.Licensing;
+using Belrofen.Model.Configuration;
+using Belrofen.Reserva.Model.Analytics;
 using Belrofen.Reserva.WebAPI;
+using Shared.Tests;
 
 namespace WebAPI.Tests
 {
@@ -132,6 +136,63 @@ namespace WebAPI.Tests
 
             var names = (await WebApiHost.Json(await _host.Send(HttpMethod.Get, "/api/manager/themeSettings", admin)))["data"].Select(t => (string)t["name"]);
             Assert.DoesNotContain("Custom", names);
+        }
+
+        [Fact]
+        public async Task BackupRestoredIntoFreshAppData_BringsUsersBack()
+        {
+            var admin = await AdminToken();
+            var created = await _host.Send(HttpMethod.Post, "/api/manager/users", admin, new { username = "backedup", email = "backedup@example.com", roles = new[] { "user" }, credentials = new { username = "backedup" } });
+            Assert.Equal(HttpStatusCode.Created, created.StatusCode);
+            var backup = await _host.Send(HttpMethod.Get, "/api/manager/maintenance/backup", admin);
+            var zip = await backup.Content.ReadAsByteArrayAsync();
+
+            var root = Path.Combine(Path.GetTempPath(), "webapi-restore-" + Guid.NewGuid().ToString("N"));
+            try
+            {
+                using (var fresh = new WebApiHost(new(), root))
+                {
+                    var request = new HttpRequestMessage(HttpMethod.Put, "/api/manager/maintenance/backup")
+                    {
+                        Content = new MultipartFormDataContent { { new ByteArrayContent(zip), "file", "backup.zip" } }
+                    };
+                    request.Headers.Authorization = new("Bearer", (string)(await fresh.PasswordToken("remote", "9999"))["access_token"]);
+                    Assert.Equal(HttpStatusCode.OK, (await fresh.Http.SendAsync(request)).StatusCode);
+                }
+                // As after the restart the restore asks for.
+                using var restarted = new WebApiHost(new(), root);
+                var users = await WebApiHost.Json(await restarted.Send(HttpMethod.Get, "/api/manager/users", (string)(await restarted.PasswordToken("remote", "9999"))["access_token"]));
+                Assert.Contains("backedup", users["data"].Select(u => (string)u["username"]));
+            }
+            finally
+            {
+                try { Directory.Delete(root, true); } catch (IOException) { }
+            }
+        }
+
+        [Fact]
+        public async Task AnalyticsReads_UseTheStoreTheWorkerWrites()
+        {
+            var admin = await AdminToken();
+            var licences = LicenseFactory.Instance;
+            LicenseFactory.Instance = new TestLicence(LicenseProperty.RoomAnalytics);
+            try
+            {
+                // As the worker's analytics monitor writes the store named "analytics" in the shared appsettings.json.
+                using (var writer = new Belrofen.Reserva.Analytics.Analytics())
+                {
+                    Assert.True(writer.Initialise(DataStoreType.LiteDb, Belrofen.Reserva.Analytics.Analytics.Scope.ReadWrite, null, Path.Combine(_host.AppDataPath, "config", "analytics.db")));
+                    writer.SetGroups(new[] { new AnalyticsGroup { Id = "group-1", Name = "Floor 1" } });
+                }
+
+                var groups = await _host.Send(HttpMethod.Get, "/api/analytics/rooms/groups", admin);
+                Assert.Equal(HttpStatusCode.OK, groups.StatusCode);
+                Assert.Contains("Floor 1", (await WebApiHost.Json(groups)).Select(g => (string)g["name"]));
+            }
+            finally
+            {
+                LicenseFactory.Instance = licences;
+            }
         }
 
         [Fact]
