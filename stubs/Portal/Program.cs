@@ -1,6 +1,6 @@
 // Stand-in for the portal's session check: command line of the stand-in program.
 // Options: --port N (default 8090), --sessions FILE (lines "session id,user id,name,e-mail[,permission;permission...]",
-// default the sessions.txt beside the program) and/or --session "..." (repeatable).
+// default the sessions.txt beside the program).
 namespace PortalStandIn
 {
     public static class Program
@@ -8,29 +8,13 @@ namespace PortalStandIn
         public static async Task<int> Main(string[] args)
         {
             var options = new Dictionary<string, string>();
-            var sessionLines = new List<string>();
             for (var i = 0; i + 1 < args.Length; i += 2)
             {
-                if (args[i] == "--session")
-                {
-                    sessionLines.Add(args[i + 1]);
-                }
-                else if (args[i] == "--sessions")
-                {
-                    sessionLines.AddRange(File.ReadAllLines(args[i + 1]));
-                }
-                else
-                {
-                    options[args[i].TrimStart('-')] = args[i + 1];
-                }
+                options[args[i].TrimStart('-')] = args[i + 1];
             }
 
-            if (sessionLines.Count == 0)
-            {
-                sessionLines.AddRange(File.ReadAllLines(Path.Combine(AppContext.BaseDirectory, "sessions.txt")));
-            }
-
-            var sessions = ParseSessions(sessionLines).ToList();
+            var sessionsFile = options.GetValueOrDefault("sessions", Path.Combine(AppContext.BaseDirectory, "sessions.txt"));
+            var sessions = ParseSessions(File.ReadAllLines(sessionsFile)).ToList();
             await using var server = await StandInServer.StartAsync(sessions, int.Parse(options.GetValueOrDefault("port", "8090")));
             Console.WriteLine($"Portal stand-in with {sessions.Count} sessions, validate url {server.ValidateUrl}");
             await server.WaitForShutdownAsync();
