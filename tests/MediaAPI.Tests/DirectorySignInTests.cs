@@ -1,7 +1,6 @@
 using System.Diagnostics;
 using System.Net;
 using System.Net.Sockets;
-using System.Text;
 using Belrofen.Common;
 using Belrofen.Common.Licensing;
 using Belrofen.Model;
@@ -35,13 +34,9 @@ namespace MediaAPI.Tests
 
     public class DirectorySignInTests
     {
-        private static StringContent Body(object value) => new StringContent(Newtonsoft.Json.JsonConvert.SerializeObject(value), Encoding.UTF8, "application/json");
+        private static StringContent Body(object value) => MediaApiTests.Body(value);
 
-        private static async Task<JToken> User(HttpResponseMessage response)
-        {
-            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
-            return JToken.Parse(await response.Content.ReadAsStringAsync())["data"].Single();
-        }
+        private static async Task<JToken> User(HttpResponseMessage response) => (await MediaApiTests.Json(response))["data"].Single();
 
         [Fact]
         public async Task Directory_user_signs_in_and_links_a_tag()

@@ -89,7 +89,7 @@ namespace MediaAPI.Tests
             _app = app;
         }
 
-        private static async Task<JToken> Json(HttpResponseMessage response)
+        internal static async Task<JToken> Json(HttpResponseMessage response)
         {
             Assert.Equal(HttpStatusCode.OK, response.StatusCode);
             return JToken.Parse(await response.Content.ReadAsStringAsync());
@@ -97,7 +97,7 @@ namespace MediaAPI.Tests
 
         private static JToken Field(JToken token, string name) => ((JObject)token).GetValue(name, StringComparison.OrdinalIgnoreCase);
 
-        private static StringContent Body(object value) => new StringContent(Newtonsoft.Json.JsonConvert.SerializeObject(value), Encoding.UTF8, "application/json");
+        internal static StringContent Body(object value) => new StringContent(Newtonsoft.Json.JsonConvert.SerializeObject(value), Encoding.UTF8, "application/json");
 
         /// <summary>Pairs a device as the web API's configure does: room list plus credentials hashed from its MAC.</summary>
         private void Configure(string serial, string roomListId)

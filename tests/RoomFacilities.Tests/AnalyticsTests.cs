@@ -5,6 +5,7 @@ using Belrofen.Reserva.Model.Analytics;
 using LazyCache;
 using LazyCache.Providers;
 using Microsoft.Extensions.Caching.Memory;
+using Shared.Tests;
 using AnalyticsApi = Belrofen.Reserva.Analytics.Analytics;
 
 namespace RoomFacilities.Tests;
@@ -19,7 +20,7 @@ public class AnalyticsTests : IDisposable
     public void Dispose() => Directory.Delete(_dir, true);
 
     // Opens the store as the worker does, past the licence check with the test's own licence manager.
-    private AnalyticsApi Open(TestLicences licences, AnalyticsApi.Scope scope = AnalyticsApi.Scope.ReadWrite)
+    private AnalyticsApi Open(TestLicence licences, AnalyticsApi.Scope scope = AnalyticsApi.Scope.ReadWrite)
     {
         var analytics = new AnalyticsApi(new CachingService(new MemoryCacheProvider(new MemoryCache(new MemoryCacheOptions())))) { LicensingManager = licences };
         analytics.Initialise(DataStoreType.LiteDb, scope, "customer-1", Path.Combine(_dir, "analytics.db"));
@@ -36,7 +37,7 @@ public class AnalyticsTests : IDisposable
     [Fact]
     public void UsageAndUtilisationOfRoomWithBookings()
     {
-        using var writer = Open(new TestLicences(true, 9999999));
+        using var writer = Open(new TestLicence(LicenseProperty.RoomAnalytics) { RoomLimit = 9999999 });
         Assert.True(writer.IsAvailable);
         writer.SetRooms(new[] { Room("r1") });
         writer.LogBookings(new[]
@@ -46,7 +47,7 @@ public class AnalyticsTests : IDisposable
         });
 
         // Read as the web API does: a read-only instance on the file the worker writes.
-        using var analytics = Open(new TestLicences(true, 9999999), AnalyticsApi.Scope.Read);
+        using var analytics = Open(new TestLicence(LicenseProperty.RoomAnalytics) { RoomLimit = 9999999 }, AnalyticsApi.Scope.Read);
         var rooms = new[] { "r1" };
         var usage = analytics.GetRoomUsage(rooms, fromDate: Day, toDate: Day).ToList();
         var ann = Assert.Single(usage, u => u.Organiser == "ann");
@@ -70,7 +71,7 @@ public class AnalyticsTests : IDisposable
     [Fact]
     public void UtilisationForRangeWithNoBookingsIsZero()
     {
-        using var analytics = Open(new TestLicences(true, 9999999));
+        using var analytics = Open(new TestLicence(LicenseProperty.RoomAnalytics) { RoomLimit = 9999999 });
         analytics.SetRooms(new[] { Room("r1") });
 
         var rooms = new[] { "r1" };
@@ -82,14 +83,14 @@ public class AnalyticsTests : IDisposable
     [Fact]
     public void ReferenceDataAndFaultsReachTheReader()
     {
-        using var writer = Open(new TestLicences(true, 9999999));
+        using var writer = Open(new TestLicence(LicenseProperty.RoomAnalytics) { RoomLimit = 9999999 });
         writer.SetGroups(new[] { new AnalyticsGroup { Id = "g1", Name = "East" }, new AnalyticsGroup { Id = "g2", Name = "West" } });
         writer.SetGroups(new[] { new AnalyticsGroup { Id = "g1", Name = "East" } });
         writer.SetRooms(new[] { Room("r1"), Room("r2") });
         writer.SetRooms(new[] { Room("r1") });
         writer.LogResourceFault(new ResourceFaultEvent { EventUid = "f1", RoomUid = "r1", TimeReportedUtc = Day.AddHours(10), FacilityType = "screen", IssueType = "blankScreen" });
 
-        using var reader = Open(new TestLicences(true, 9999999), AnalyticsApi.Scope.Read);
+        using var reader = Open(new TestLicence(LicenseProperty.RoomAnalytics) { RoomLimit = 9999999 }, AnalyticsApi.Scope.Read);
         Assert.Equal("g1", Assert.Single(reader.GetGroups()).Id);
         Assert.Equal("r1", Assert.Single(reader.GetRooms()).Id);
         var fault = Assert.Single(reader.GetRoomFaults(fromDate: Day, toDate: Day));
@@ -112,45 +113,13 @@ public class AnalyticsTests : IDisposable
     [Fact]
     public void LicenceGatesTheStoreAndLimitsRooms()
     {
-        using (var unlicensed = Open(new TestLicences(false, 9999999)))
+        using (var unlicensed = Open(new TestLicence()))
         {
             Assert.False(unlicensed.IsAvailable);
         }
 
-        using var analytics = Open(new TestLicences(true, 1));
+        using var analytics = Open(new TestLicence(LicenseProperty.RoomAnalytics) { RoomLimit = 1 });
         analytics.SetRooms(new[] { Room("r1"), Room("r2") });
         Assert.Single(analytics.GetRooms());
-    }
-
-    /// <summary>
-    /// The test's own licence manager: every feature licensed or none, with the given room limit.
-    /// </summary>
-    private sealed class TestLicences : IBelrofenLicensingManager
-    {
-        private readonly bool _licensed;
-        private readonly int _roomLimit;
-
-        public TestLicences(bool licensed, int roomLimit)
-        {
-            _licensed = licensed;
-            _roomLimit = roomLimit;
-        }
-
-        public LicenseFeature GetLicensedFeature(LicenseProperty property) =>
-            _licensed ? new LicenseFeature(property, LicensePropertyType.NUMBER, _roomLimit) : null;
-
-        public bool IsFeatureLicensed(LicenseProperty property) => _licensed;
-
-        public bool HasToken(string token) => _licensed;
-        public bool HaveAnyValidLicenseFeatures() => _licensed;
-        public int GetValidLicenseFileCount() => 0;
-        public string GenerateActivationCode(string text) => throw new NotSupportedException();
-        public string GetActivationCode() => throw new NotSupportedException();
-        public int GetSerialNumber() => 0;
-        public string GetText() => "";
-        public IList<ILicenseRecord> AllLicenses => new List<ILicenseRecord>();
-        public ILicenseRecord Add(string licenseText, bool testOnly) => throw new NotSupportedException();
-        public void Remove(int id, bool removeFile = true) => throw new NotSupportedException();
-        public void LoadById(int id) => throw new NotSupportedException();
     }
 }

@@ -3,11 +3,15 @@ using Belrofen.Common.Licensing;
 namespace Shared.Tests;
 
 /// <summary>
-/// The test's own licence manager: only the given features are licensed.
+/// The test's own licence manager: only the given features are licensed; with a room limit, each of them reads as
+/// that number.
 /// </summary>
 public sealed class TestLicence(params LicenseProperty[] licensed) : IBelrofenLicensingManager
 {
-    public LicenseFeature GetLicensedFeature(LicenseProperty property) => null;
+    public int? RoomLimit { get; init; }
+
+    public LicenseFeature GetLicensedFeature(LicenseProperty property) =>
+        RoomLimit is { } limit && licensed.Contains(property) ? new LicenseFeature(property, LicensePropertyType.NUMBER, limit) : null;
     public bool IsFeatureLicensed(LicenseProperty property) => licensed.Contains(property);
     public bool HasToken(string token) => false;
     public bool HaveAnyValidLicenseFeatures() => true;

@@ -21,7 +21,7 @@ namespace WebAPI.Tests
             _host = host;
         }
 
-        async Task<string> AdminToken() => (string)(await _host.PasswordToken("remote", "9999"))["access_token"];
+        async Task<string> AdminToken(WebApiHost host = null) => (string)(await (host ?? _host).PasswordToken("remote", "9999"))["access_token"];
 
         [Fact]
         public async Task PasswordGrantForFirstAdmin_ThenRefresh()
@@ -156,12 +156,12 @@ namespace WebAPI.Tests
                     {
                         Content = new MultipartFormDataContent { { new ByteArrayContent(zip), "file", "backup.zip" } }
                     };
-                    request.Headers.Authorization = new("Bearer", (string)(await fresh.PasswordToken("remote", "9999"))["access_token"]);
+                    request.Headers.Authorization = new("Bearer", await AdminToken(fresh));
                     Assert.Equal(HttpStatusCode.OK, (await fresh.Http.SendAsync(request)).StatusCode);
                 }
                 // As after the restart the restore asks for.
                 using var restarted = new WebApiHost(new(), root);
-                var users = await WebApiHost.Json(await restarted.Send(HttpMethod.Get, "/api/manager/users", (string)(await restarted.PasswordToken("remote", "9999"))["access_token"]));
+                var users = await WebApiHost.Json(await restarted.Send(HttpMethod.Get, "/api/manager/users", await AdminToken(restarted)));
                 Assert.Contains("backedup", users["data"].Select(u => (string)u["username"]));
             }
             finally
