@@ -125,6 +125,7 @@ internal class AnalyticsDataStoreLiteDb : IAnalyticsDataStore, IDisposable
             return true;
         }
 
+        lock (_staticLock)
         lock (_instanceLock)
         {
             try
@@ -246,7 +247,13 @@ internal class AnalyticsDataStoreLiteDb : IAnalyticsDataStore, IDisposable
             }
             catch (LiteException e)
             {
+                Database.Rollback();
                 throw new AnalyticsDataStoreException(e.Message, e);
+            }
+            catch
+            {
+                Database.Rollback();
+                throw;
             }
         }
     }
@@ -294,7 +301,13 @@ internal class AnalyticsDataStoreLiteDb : IAnalyticsDataStore, IDisposable
             }
             catch (LiteException e)
             {
+                Database.Rollback();
                 throw new AnalyticsDataStoreException(e.Message, e);
+            }
+            catch
+            {
+                Database.Rollback();
+                throw;
             }
             finally
             {
@@ -354,7 +367,13 @@ internal class AnalyticsDataStoreLiteDb : IAnalyticsDataStore, IDisposable
             }
             catch (LiteException e)
             {
+                Database.Rollback();
                 throw new AnalyticsDataStoreException(e.Message, e);
+            }
+            catch
+            {
+                Database.Rollback();
+                throw;
             }
             finally
             {
@@ -438,7 +457,13 @@ internal class AnalyticsDataStoreLiteDb : IAnalyticsDataStore, IDisposable
             }
             catch (LiteException e)
             {
+                Database.Rollback();
                 throw new AnalyticsDataStoreException(e.Message, e);
+            }
+            catch
+            {
+                Database.Rollback();
+                throw;
             }
         }
     }
@@ -674,7 +699,7 @@ internal class AnalyticsDataStoreLiteDb : IAnalyticsDataStore, IDisposable
                     // The GroupJoin followed by SelectMany acts as an inner join. Only faults
                     // whose RoomUid matches a room in the given list are returned, each with that
                     // room's time zone and display name.
-                    roomFaults = results.GroupJoin(rooms, f => f.RoomUid, r => r.Id, (f, rJoin) => new { f, rJoin })
+                    roomFaults = results.GroupJoin(rooms ?? Database.GetCollection<AnalyticsRoom>(RoomDataCollection, BsonAutoId.ObjectId).FindAll(), f => f.RoomUid, r => r.Id, (f, rJoin) => new { f, rJoin })
                         .SelectMany(b => b.rJoin, (b, rItem) => new RoomFault
                         {
                             Id = b.f.EventUid,
