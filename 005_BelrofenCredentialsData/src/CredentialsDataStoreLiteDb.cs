@@ -198,14 +198,14 @@ namespace Belrofen.Credentials.Data
                             // ID was specified, so ensure it doesn't already exist
                             if (col.FindById(credentials.Id) != null) throw new CredentialsExistsException(@"Credentials with specified ID already exists");
                         }
-                        else
+                        if (credentials is BaseUserCredentials userCredentials)
                         {
-                            if (credentials is BaseUserCredentials userCredentials)
-                            {
-                                // If a username and context were specified then ensure the credentials don't already exist
-                                var existingCredentials = MatchingUserCredentialsWithContext(userCredentials, db);
-                                if (existingCredentials != null && existingCredentials.Any()) throw new CredentialsExistsException($@"Credentials with username '{userCredentials.Username}' already exists for context '{userCredentials.Context}'");
-                            }
+                            // If a username and context were specified then ensure the credentials don't already exist
+                            var existingCredentials = MatchingUserCredentialsWithContext(userCredentials, db);
+                            if (existingCredentials != null && existingCredentials.Any()) throw new CredentialsExistsException($@"Credentials with username '{userCredentials.Username}' already exists for context '{userCredentials.Context}'");
+                        }
+                        if (string.IsNullOrEmpty(credentials.Id))
+                        {
                             // Auto-generate the ID
                             credentials.Id = Guid.NewGuid().ToString();
                         }
