@@ -264,13 +264,15 @@ namespace Belrofen.Reserva.Events.Data
                 }
                 catch (LiteException ex)
                 {
-                    // The catch runs before the finally rollback. The failure is recorded against
+                    // The transaction is rolled back first. The failure is then recorded against
                     // every requested room, including rooms already processed in this call.
+                    Database.Rollback();
                     SetEventSyncErrorState(resourceIds, ex.Message);
                     throw new EventDataException("Failed to update events in database", ex);
                 }
                 catch (Exception ex)
                 {
+                    Database.Rollback();
                     SetEventSyncErrorState(resourceIds, ex.Message);
                     throw;
                 }
@@ -519,11 +521,13 @@ namespace Belrofen.Reserva.Events.Data
                 }
                 catch (LiteException ex)
                 {
+                    Database.Rollback();
                     SetEventSyncErrorState(new[] { resourceUid }, ex.Message);
                     throw new EventDataException("Failed to update events in database", ex);
                 }
                 catch (Exception ex)
                 {
+                    Database.Rollback();
                     SetEventSyncErrorState(new[] { resourceUid }, ex.Message);
                     throw;
                 }
