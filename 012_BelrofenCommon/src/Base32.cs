@@ -81,6 +81,9 @@ namespace Belrofen.Common
             str=str.ToUpper(); 
             
             // if string is only 2 chars, then just do a quicky byte conversion and return
+            if(numBytes==0){
+                return bytes;
+            }
             if(str.Length<3){
                 // Two characters give one byte, the first as bits 0 to 4 and the second from bit
                 // 5, with its top two bits cut off by the cast.
