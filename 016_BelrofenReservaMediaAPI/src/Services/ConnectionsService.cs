@@ -56,7 +56,7 @@ namespace Belrofen.Reserva.MediaAPI.Services
                 tasks.Add(LoadConnector(connection));
             }
 
-           Task.WhenAll(tasks);
+           Task.WhenAll(tasks).GetAwaiter().GetResult();
         }
 
         private async Task<IConnector> LoadConnector(ConnectionBase connection, CancellationToken token = default)
@@ -78,7 +78,10 @@ namespace Belrofen.Reserva.MediaAPI.Services
                     _appDataPath, _logPath, token);
                 if (connector != null)
                 {
-                    _connections[connection.Id] = connector;
+                    lock (_connections)
+                    {
+                        _connections[connection.Id] = connector;
+                    }
                     return connector;
                 }
                 else
@@ -123,9 +126,12 @@ namespace Belrofen.Reserva.MediaAPI.Services
 
         private IConnector GetConnector(string connectionId)
         {
-            if (_connections.ContainsKey(connectionId))
+            lock (_connections)
             {
-                return _connections[connectionId];
+                if (_connections.ContainsKey(connectionId))
+                {
+                    return _connections[connectionId];
+                }
             }
 
             ConnectionBase connection = GetConnection(connectionId);
