@@ -161,6 +161,14 @@ namespace MediaAPI.Tests
             var resource = Field(events, "resource").First;
             Assert.Equal(room.Id, (string)Field(resource, "id"));
             Assert.Equal("Review", (string)Field(Field(resource, "event").First, "subject"));
+
+            // The registered panel's room is written with the next device flush (30 s).
+            var devices = _app.Get<IDeviceDataStore>();
+            for (var i = 0; i < 45 && devices.GetDevice("SN-ROOM")?.ResourceId == null; i++)
+            {
+                await Task.Delay(1000);
+            }
+            Assert.Equal(room.Id, devices.GetDevice("SN-ROOM")?.ResourceId);
         }
 
         [Fact]

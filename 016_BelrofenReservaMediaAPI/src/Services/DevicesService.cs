@@ -179,10 +179,10 @@ namespace Belrofen.Reserva.MediaAPI.Services
                 return;
 
             // The credential lookup runs outside the lock. A room assignment is queued only when
-            // no credentials exist for the device id.
+            // credentials exist for the device id.
             var creds = _credentialsData.FindUserHashCredentials(deviceId, null)?.FirstOrDefault();
 
-            if (creds == null)
+            if (creds != null)
             {
                 await _lock.WaitAsync(token);
 
