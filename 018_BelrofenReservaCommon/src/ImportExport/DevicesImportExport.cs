@@ -231,7 +231,7 @@ namespace Belrofen.Reserva.Common.ImportExport
             try
             {
                 // Leaves the writer open for the caller.
-                await using var csv = new CsvWriter(exportFileWriter, CultureInfo.InvariantCulture, false);
+                await using var csv = new CsvWriter(exportFileWriter, CultureInfo.InvariantCulture, true);
 
                 // formerly titled "Serial Number, Type, IP Address, Mac Address,Room List,Room Location"
                 csv.WriteHeader<ImportExportDevice>();
