@@ -52,13 +52,14 @@ namespace ReservaCommon.Tests
             fake.Handlers["GetUsers"] = _ => new[]
             {
                 new User { SourceId = "s1", Email = "a@example.com", FullName = "Ann", AuthTags = new List<UserTag> { new() { TagId = "04A1", TagType = "MIFARE Classic" } } },
-                new User { SourceId = "s2", Email = "b@example.com", FullName = "Bob" }
+                new User { SourceId = "s2", Email = "b@example.com", FullName = "Bob" },
+                new User { SourceId = "s3", Email = "c@example.com", FullName = "Cy", AuthTags = new List<UserTag>() }
             };
             var writer = new StringWriter();
 
             await UsersImportExport.ExportUsers(writer, users);
 
-            Assert.Equal(UsersHeader + "s1,a@example.com,Ann,04A1,MIFARE Classic\ns2,b@example.com,Bob,,\n",
+            Assert.Equal(UsersHeader + "s1,a@example.com,Ann,04A1,MIFARE Classic\ns2,b@example.com,Bob,,\ns3,c@example.com,Cy,,\n",
                 writer.ToString().Replace("\r\n", "\n"));
         }
 

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using CsvHelper;
@@ -171,9 +172,9 @@ namespace Belrofen.Reserva.Common.ImportExport
             token.ThrowIfCancellationRequested();
             try
             {
-                // The final false argument leaves the caller's writer open after the CsvWriter is
+                // The final true argument leaves the caller's writer open after the CsvWriter is
                 // disposed.
-                await using (var csv = new CsvWriter(exportFileWriter, CultureInfo.InvariantCulture,false))
+                await using (var csv = new CsvWriter(exportFileWriter, CultureInfo.InvariantCulture,true))
                 {
                     csv.WriteHeader<ImportExportUser>();
                     await csv.NextRecordAsync().ConfigureAwait(false);
@@ -185,7 +186,7 @@ namespace Belrofen.Reserva.Common.ImportExport
                     {
                         token.ThrowIfCancellationRequested();
                         ImportExportUser exportUser = null;
-                        if (user.AuthTags != null)
+                        if (user.AuthTags != null && user.AuthTags.Any())
                         {
                             // One record per user is written. When a user has several tags, only
                             // the last one assigned here is exported.
@@ -211,7 +212,7 @@ namespace Belrofen.Reserva.Common.ImportExport
                             };
                         }
 
-                        // Null when AuthTags is an empty list, so such users produce no row.
+                        // Users with no tags get a row without tag columns.
                         if (exportUser != null)
                         {
                             csv.WriteRecord(exportUser);
