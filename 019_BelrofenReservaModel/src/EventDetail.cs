@@ -250,11 +250,11 @@ namespace Belrofen.Reserva.Model
             hash.Add(base.GetHashCode());
             hash.Add(Uid);
             hash.Add(SourceId);
-            hash.Add(TrackingId);
+            hash.Add(TrackingId ?? "");
             hash.Add(ResourceEmail);
             hash.Add(RoomId);
-            hash.Add(Subject);
-            hash.Add(ParentEventName);
+            hash.Add(Subject ?? "");
+            hash.Add(ParentEventName ?? "");
             hash.Add(Organiser);
             hash.Add(StartTime);
             hash.Add(EndTime);
@@ -262,16 +262,16 @@ namespace Belrofen.Reserva.Model
             hash.Add(Type);
             hash.Add(Confirmed);
             hash.Add(Cancelled);
-            hash.Add(Location);
-            hash.Add(RoomNameOverride);
+            hash.Add(Location ?? "");
+            hash.Add(RoomNameOverride ?? "");
             hash.Add(Private);
-            hash.Add(Description);
+            hash.Add(Description ?? "");
             hash.Add(IsOnline);
             hash.Add(BookedByReserva);
             hash.Add(BreakdownTime);
             hash.Add(SetupTime);
-            hash.Add(TimeZone);
-            hash.Add(ETag);
+            hash.Add(TimeZone ?? "");
+            hash.Add(ETag ?? "");
 
             // A null list adds nothing. Otherwise each invitee is added in enumeration order.
             if (Invitees != null)
