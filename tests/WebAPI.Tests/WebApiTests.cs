@@ -139,6 +139,17 @@ namespace WebAPI.Tests
         }
 
         [Fact]
+        public async Task NotificationContactWithoutTypes_IsSaved()
+        {
+            var admin = await AdminToken();
+            var contacts = new[] { new { name = "Desk", email = "desk@example.test", notificationTypes = Array.Empty<string>() } };
+            Assert.Equal(HttpStatusCode.Created, (await _host.Send(HttpMethod.Put, "/api/manager/notifications/settings", admin, new { enabled = true, contacts })).StatusCode);
+
+            var stored = (await WebApiHost.Json(await _host.Send(HttpMethod.Get, "/api/manager/notifications/settings", admin)))["data"]["contacts"];
+            Assert.Equal("desk@example.test", (string)Assert.Single(stored)["email"]);
+        }
+
+        [Fact]
         public async Task BackupRestoredIntoFreshAppData_BringsUsersBack()
         {
             var admin = await AdminToken();

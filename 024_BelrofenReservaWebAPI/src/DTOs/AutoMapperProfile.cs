@@ -162,11 +162,11 @@ namespace Belrofen.Reserva.WebAPI.DTOs
                             ((int)t) != 0)
                             .Select(t => t)
                     ));
-            // Aggregate with no seed throws on an empty NotificationTypes list, so a contact must
-            // carry at least one type. Example: [Email, Sms] becomes Email | Sms.
+            // Aggregate starts from no flags, so an empty NotificationTypes list maps to no
+            // types. Example: [Email, Sms] becomes Email | Sms.
             CreateMap<ContactDTO, Contact>()
                 .ForMember(dest => dest.NotificationTypes, opt => opt.MapFrom(
-                    src => src.NotificationTypes.Aggregate((res, next) => res | next)
+                    src => src.NotificationTypes.Aggregate(default(NotificationType), (res, next) => res | next)
                     ));
             // Mail server credentials are neither sent nor taken from the DTO, so updates leave
             // the stored ones untouched.
