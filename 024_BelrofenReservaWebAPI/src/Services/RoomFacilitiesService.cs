@@ -665,7 +665,8 @@ namespace Belrofen.Reserva.WebAPI.Services
             else
             {
                 // Don't allow a theme to unset IsDefault
-                if (RoomFacilitiesData.FindThemeSettings(settings.Id).IsDefault)
+                var existing = RoomFacilitiesData.FindThemeSettings(settings.Id);
+                if (existing == null || existing.IsDefault)
                     return false;
             }
 
