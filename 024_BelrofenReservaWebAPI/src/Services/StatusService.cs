@@ -332,7 +332,7 @@ namespace Belrofen.Reserva.WebAPI.Services
             var syncState = _eventDataStore.GetResourceSyncState(roomIds);
             // Any single room whose last sync failed puts the whole connection in Error, even when
             // others succeeded. Checked before overdue, so a failure outranks lateness.
-            if (syncState.Any(s => s.LastSyncResult.Success == false))
+            if (syncState.Any(s => s.LastSyncResult?.Success == false))
             {
                 return ConnectionStatusDetail.Error;
             }
