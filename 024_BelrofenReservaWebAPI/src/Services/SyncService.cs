@@ -73,7 +73,7 @@ namespace Belrofen.Reserva.WebAPI.Services
             if (resourceIds.Any())
             {
                 var resourceSyncStates = _eventDataStore.GetResourceSyncState(resourceIds);
-                if (resourceSyncStates != null)
+                if (resourceSyncStates != null && syncstate != null)
                 {
                     var lastEventSuccessTime = resourceSyncStates.Aggregate(default(DateTime), (lastSuccess, next) =>
                         next.LastSyncSuccessTime.HasValue && next.LastSyncSuccessTime.Value > lastSuccess
