@@ -106,6 +106,14 @@ namespace WebAPI.Tests
         }
 
         [Fact]
+        public async Task EndpointUsersDelete_PassesOverTaggedUsersWithoutLogin()
+        {
+            _host.Services.GetRequiredService<Belrofen.Common.IUsersDataStore>().AddUser(new Belrofen.Model.User { SourceId = "tag-only", Email = "tag.only@example.test", FullName = "Tag Only", AuthTags = [new() { TagId = "04A1B2C3" }] });
+
+            Assert.Equal(HttpStatusCode.OK, (await _host.Send(HttpMethod.Delete, "/api/manager/users/endpoint?confirm=CONFIRM", await AdminToken())).StatusCode);
+        }
+
+        [Fact]
         public async Task Groups_PagesStartAtOne()
         {
             var admin = await AdminToken();

@@ -184,9 +184,12 @@ namespace Belrofen.Reserva.WebAPI.Services
             var artificialUsers = new List<User>();
             foreach (var user in users)
             {
-                var credential = _credentialsDataStore.GetCredentials(user.Credentials.Id);
+                var credential = user.Credentials == null ? null : _credentialsDataStore.GetCredentials(user.Credentials.Id);
                 if (credential?.Roles != null && credential.Roles.Count == 1 && Definitions.Roles.IsRoomSignUser(credential.Roles))
+                {
                     artificialUsers.Add((User)user);
+                    _credentialsDataStore.DeleteCredentials(credential.Id);
+                }
             }
             _usersData.DeleteUsers(artificialUsers);
             return artificialUsers.Count;
