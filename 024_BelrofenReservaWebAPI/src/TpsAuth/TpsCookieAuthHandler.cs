@@ -92,7 +92,7 @@ namespace Belrofen.Reserva.WebAPI.TpsAuth
                             }
                             return null;
                         }).Where(c => c != null).ToArray();
-                    var identity = new ClaimsIdentity(claims, Scheme.Name);
+                    var identity = new ClaimsIdentity(claims, Scheme.Name, "name", "role");
                     var principal = new ClaimsPrincipal(identity);
                     var ticket = new AuthenticationTicket(principal, Scheme.Name);
                     SetSessionUser(identity);
