@@ -26,7 +26,7 @@ namespace Belrofen.Reserva.WebAPI
             if (!string.IsNullOrWhiteSpace(date))
             {
                 date = date.Trim();
-                if (!date.EndsWith('Z'))
+                if (!date.EndsWith('Z') && DateTime.Parse(date).Kind == DateTimeKind.Unspecified)
                 {
                     // Try to parse UTC time
                     date += "Z";
