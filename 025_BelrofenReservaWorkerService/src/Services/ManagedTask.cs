@@ -137,12 +137,11 @@ namespace Belrofen.Reserva.WorkerService.Services
                 return false;
             }
 
-            // Both NextDue and PollingPeriod must have values. Two distinct tasks with Id "a" and
-            // a null NextDue are unequal, although their hash codes match. CTS, Removed and
+            // NextDue and PollingPeriod compare by value, and two nulls are equal. CTS, Removed and
             // LastStatus are left out, so changing them keeps the hash stable.
             return Id?.Equals(other.Id) == true &&
-                NextDue.HasValue && NextDue.Value.Equals(other.NextDue) &&
-                PollingPeriod.HasValue && PollingPeriod.Value.Equals(other.PollingPeriod);
+                Nullable.Equals(NextDue, other.NextDue) &&
+                Nullable.Equals(PollingPeriod, other.PollingPeriod);
         }
 
         public override bool Equals(object obj)
