@@ -97,8 +97,11 @@ namespace Belrofen.Reserva.WorkerService.Services
                 .WithAutomaticReconnect()
                 .Build();
 
-            var updatesConnection = new UpdatesConnection { HubConnection = hubConnection, Url = updateWsUrl };
-            _updatesConnections.Add(updatesConnection);
+            var updatesConnection = new UpdatesConnection { HubConnection = hubConnection, Url = updateWsUrl, StopReconnect = CancellationTokenSource.CreateLinkedTokenSource(cancellationToken) };
+            lock (_updatesConnections)
+            {
+                _updatesConnections.Add(updatesConnection);
+            }
 
             // Fires only after automatic reconnect has given up or the connection stopped; the
             // Running check keeps a shutdown from triggering a restart.
@@ -120,6 +123,20 @@ namespace Belrofen.Reserva.WorkerService.Services
                 }
             };
 
+            // Automatic reconnect gives a new server connection, so the group is joined again.
+            hubConnection.Reconnected += async (connectionId) =>
+            {
+                try
+                {
+                    await hubConnection.SendAsync("AddToGroup", _webSocketConfig.ServerGroup);
+                    Log.Information("SignalR joined group {ServerGroup} for {Url}", _webSocketConfig.ServerGroup, updateWsUrl);
+                }
+                catch (Exception ex)
+                {
+                    Log.Warning(ex, "Failed to join group {ServerGroup} on {Url} - {Message}", _webSocketConfig.ServerGroup, updateWsUrl, ex.Message);
+                }
+            };
+
             // Handlers are registered before the first start so no message arriving right after
             // connecting is missed.
             hubConnection.On<string>("CreatedConnection", async id => await HandleConnectionCreated(id));
@@ -136,7 +153,7 @@ namespace Belrofen.Reserva.WorkerService.Services
             hubConnection.On("Restart", HandleRestart);
             hubConnection.On<string>("Send", message => HandleSendMessage(message));
 
-            await StartSignalR(updatesConnection, cancellationToken);
+            await StartSignalR(updatesConnection, updatesConnection.StopReconnect.Token);
         }
 
         private async Task StartSignalR(UpdatesConnection updatesConnection, CancellationToken cancellationToken)
@@ -147,15 +164,18 @@ namespace Belrofen.Reserva.WorkerService.Services
             {
                 try
                 {
-                    await updatesConnection.HubConnection.StartAsync(cancellationToken);
-                    Log.Information("SignalR connected to {Url}", updatesConnection.Url);
-                    // Set before joining the group, so a failure in AddToGroup retries the join on
-                    // its next pass without a further StartAsync.
-                    updatesConnection.Running = true;
+                    if (updatesConnection.HubConnection.State == HubConnectionState.Disconnected)
+                    {
+                        await updatesConnection.HubConnection.StartAsync(cancellationToken);
+                        Log.Information("SignalR connected to {Url}", updatesConnection.Url);
+                    }
 
                     // Group membership belongs to one server connection and is lost on reconnect,
                     // so it is sent again after every start.
                     await updatesConnection.HubConnection.SendAsync("AddToGroup", _webSocketConfig.ServerGroup, cancellationToken);
+                    // Set after joining the group, so a failure in AddToGroup retries the join on
+                    // its next pass without a further StartAsync while the connection is up.
+                    updatesConnection.Running = true;
                     Log.Information("SignalR joined group {ServerGroup} for {Url}", _webSocketConfig.ServerGroup, updatesConnection.Url);
                 }
                 catch when (cancellationToken.IsCancellationRequested)
@@ -166,23 +186,30 @@ namespace Belrofen.Reserva.WorkerService.Services
                 catch (Exception ex)
                 {
                     Log.Warning(ex, "Failed to connect to SignalR {Url} - {Message}", updatesConnection.Url, ex.Message);
-                    await Task.Delay(5000, cancellationToken);
+                    try
+                    {
+                        await Task.Delay(5000, cancellationToken);
+                    }
+                    catch (OperationCanceledException)
+                    {
+                        Log.Information("SignalR startup to {Url} cancelled", updatesConnection.Url);
+                        break;
+                    }
                 }
             }
         }
 
         public async Task StopAsync(CancellationToken cancellationToken)
         {
-            // Only connections that finished starting are stopped and disposed; all entries are
-            // then dropped from the list.
-            foreach (var updatesConnection in _updatesConnections.Where(u => u.Running))
+            // Every connection, including one still retrying, is stopped and disposed; all entries
+            // are then dropped from the list.
+            foreach (var updatesConnection in _updatesConnections)
             {
                 // Cleared first so the Closed handler raised by StopAsync does not start a
                 // reconnect.
                 updatesConnection.Running = false;
 
-                // Null when the connection never closed unexpectedly, since the token source is
-                // created only in the Closed handler.
+                // Ends any start or restart loop still retrying for this connection.
                 updatesConnection.StopReconnect?.Cancel();
 
                 if (updatesConnection.HubConnection != null)
