@@ -76,11 +76,14 @@ public class SchedulerTests
     {
         var runs = new List<string>();
         using var worker = new WorkerService();
+        await worker.AddTask(new RecordingTask("once-ConnectorTask", runs), TimeSpan.FromHours(1), false);
 
         await worker.AddTask(new RecordingTask("once", runs));
 
         Assert.True(await WaitFor(() => Count(runs, "once") == 1 && worker.RunningTasksCount == 0));
-        Assert.Equal(0, worker.WaitingTasksCount);
+        // Only the scheduled task whose Id contains the one-off's Id is left waiting.
+        Assert.Equal(1, worker.WaitingTasksCount);
+        await worker.Shutdown();
     }
 
     [Fact]

@@ -545,7 +545,7 @@ public class WorkerService : IDisposable
         if (t is not ManagedTask task)
             return;
 
-        // The using scope also covers the RemoveTask call in the finally block, so removal is
+        // The using scope also covers the removal in the finally block, so removal is
         // logged with this task's ID.
         using var logC = LogContext.PushProperty("WorkerTaskId", task.Id);
 
@@ -558,7 +558,12 @@ public class WorkerService : IDisposable
         finally
         {
             // Delete after completion
-            await RemoveTask(task.Id);
+            if (await _lck.WaitAsync(SemTimeout))
+            {
+                try { RemoveRunningTask(task); } finally { _lck.Release(); }
+            }
+            else
+                Log.Error("Semaphore timeout while removing task: {Id}", task.Id);
         }
     }
 
@@ -615,7 +620,7 @@ public class WorkerService : IDisposable
             logC.Dispose();
 
             // Update timer for next waiting
-            await UpdateTimerForNextWaiting(task.CTS.Token);
+            await UpdateTimerForNextWaiting(CancellationToken.None);
         }
     }
 
