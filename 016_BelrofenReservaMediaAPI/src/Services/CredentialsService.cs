@@ -42,7 +42,7 @@ namespace Belrofen.Reserva.MediaAPI.Services
                 if (credentials.Roles?.Count > 0)
                 {
                     credentials.Roles.Clear();
-                    CredentialsData.UpdateCredentials((BaseCredentials)credentials);
+                    CredentialsData.UpdateCredentials(credentials);
                 }
 
                 // delete user for legacy credentials from previous release

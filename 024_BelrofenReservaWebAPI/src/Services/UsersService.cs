@@ -187,7 +187,7 @@ namespace Belrofen.Reserva.WebAPI.Services
                 var credential = user.Credentials == null ? null : _credentialsDataStore.GetCredentials(user.Credentials.Id);
                 if (credential?.Roles != null && credential.Roles.Count == 1 && Definitions.Roles.IsRoomSignUser(credential.Roles))
                 {
-                    artificialUsers.Add((User)user);
+                    artificialUsers.Add(user);
                     _credentialsDataStore.DeleteCredentials(credential.Id);
                 }
             }

@@ -67,7 +67,7 @@ namespace Belrofen.Reserva.WorkerService.Services
     /// <summary>
     /// Reading Instance can create the writer, so the first check may initialise the data store.
     /// </summary>
-    public bool IsAvailable => Instance != null && ((IAnalyticsReader)Instance).IsAvailable;
+    public bool IsAvailable => Instance != null && Instance.IsAvailable;
 
     public bool IsLicensed => LicenceHelper.IsFeatureLicensed(LicenseProperty.RoomAnalytics, LicenceManager);
 

@@ -90,7 +90,7 @@ namespace Belrofen.Reserva.WebAPI.Controllers.Manager
         var sha1 = SHA1.Create();
         // The ETag is the Base64 SHA-1 of the raw image bytes, so it changes only when the logo
         // content changes.
-        var checksum = Convert.ToBase64String(sha1.ComputeHash((byte[])imageData));
+        var checksum = Convert.ToBase64String(sha1.ComputeHash(imageData));
         Response.Headers.Add("ETag", checksum);
 
         // This replaces the no-cache header from the class attribute, letting shared caches keep

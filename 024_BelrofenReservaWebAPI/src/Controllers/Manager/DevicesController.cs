@@ -123,7 +123,7 @@ namespace Belrofen.Reserva.WebAPI.Controllers.Manager
         if (string.IsNullOrEmpty(device.Id))
           return BadRequest(new ErrorBody { Code = StatusCodes.Status400BadRequest, Message = "Device ID (serial number) missing" });
 
-        devicesService.Upsert(device as DeviceDTO);
+        devicesService.Upsert(device);
 
         return NoContent();
       }
