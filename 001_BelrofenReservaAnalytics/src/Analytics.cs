@@ -235,9 +235,7 @@ namespace Belrofen.Reserva.Analytics
                 // Room data is written first, then every id from this call goes to
                 // SetDeletedRoomsNotInList. The rooms sequence is enumerated twice.
                 Impl.LogRoomData(rooms);
-                var enumerable = rooms.Select(r => r.Id);
-                var roomIds = enumerable ?? new List<string>();
-                SetDeletedRoomsNotInList(roomIds);
+                SetDeletedRoomsNotInList(rooms.Select(r => r.Id));
             }
             catch (Exception e)
             {

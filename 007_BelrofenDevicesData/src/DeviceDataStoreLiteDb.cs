@@ -347,8 +347,7 @@ namespace Belrofen.Devices.Data
                     if (device is null)
                         throw new DeviceNotFoundException("Device not found in database");
 
-                    var deleted = col.Delete(id);
-                    if (!deleted)
+                    if (!col.Delete(id))
                         throw new DeviceDataStoreException("Failed to delete device in database");
                 }
                 catch (LiteException le)

@@ -843,7 +843,6 @@ namespace Belrofen.Reserva.Events.Data
             {
                 try
                 {
-                    _ = new EventChangeLists();
                     Database.BeginTrans();
                     ILiteCollection<EventDetail> realTimeEvents = Database.GetCollection<EventDetail>(EventsCollection, BsonAutoId.ObjectId);
 

@@ -292,8 +292,7 @@ namespace Belrofen.Common
 
             // SpecifyKind changes only the label, not the ticks; Unspecified values or a null tzi
             // skip the conversion above.
-            var timeRepresentedAsKind = DateTime.SpecifyKind(dateTime, kind);
-            return timeRepresentedAsKind;
+            return DateTime.SpecifyKind(dateTime, kind);
         }
 
         public static bool IsSameDate(this DateTime thisDate, DateTime date)

@@ -90,8 +90,7 @@ namespace Belrofen.Reserva.MediaAPI
             if (IsService)
             {
                 Serilog.Log.Information("Running as service");
-                var hostService = await host.RunAsServiceAsync();
-                return hostService;
+                return await host.RunAsServiceAsync();
             }
             Serilog.Log.Information("Running as console app");
             await host.RunConsoleAsync();

@@ -334,11 +334,9 @@ namespace Belrofen.Reserva.Notifications.Data
 
                     var notificationCollection = db.GetCollection<NotificationBase>(NotificationManagerCollection);
 
-                    var notifications = (notificationCollection.Query()
+                    return (notificationCollection.Query()
                         .Where(n => !alreadyNotified.Contains(n.Id))
                         .OrderBy(k => k.CreationDate, Query.Ascending)).ToList();
-
-                    return notifications;
 
                 }
             }
@@ -517,9 +515,7 @@ namespace Belrofen.Reserva.Notifications.Data
                     using var db = GetDatabase();
                     var notificationCollection = db.GetCollection<NotificationBase>(NotificationQueueCollection);
 
-                    var notification = (notificationCollection.Query().Where(i => i.NotificationType == notificationType).OrderBy(k => k.Id, Query.Ascending)).FirstOrDefault();
-
-                    return notification;
+                    return (notificationCollection.Query().Where(i => i.NotificationType == notificationType).OrderBy(k => k.Id, Query.Ascending)).FirstOrDefault();
                 }
             }
             catch (LiteException e)
@@ -591,9 +587,7 @@ namespace Belrofen.Reserva.Notifications.Data
                     using var db = GetDatabase();
                     var notificationCollection = db.GetCollection<NotificationBase>(NotificationManagerCollection);
 
-                    var notifications = (notificationCollection.Query().OrderBy(k => k.CreationDate, Query.Ascending)).ToList();
-
-                    return notifications;
+                    return (notificationCollection.Query().OrderBy(k => k.CreationDate, Query.Ascending)).ToList();
                 }
             }
             catch (LiteException e)

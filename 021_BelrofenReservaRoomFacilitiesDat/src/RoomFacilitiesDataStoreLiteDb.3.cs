@@ -69,21 +69,19 @@ namespace Belrofen.Reserva.RoomFacilities.Data
 
         private static Group FindGroup(LiteDatabase db, string groupId)
         {
-            var group = db.GetCollection<Group>(GroupCollection)
+            return db.GetCollection<Group>(GroupCollection)
                 .Include(x => x.ParentGroup)
                 .FindById(groupId);
-            return group;
         }
 
         private static Group FindGroupBySourceId(LiteDatabase db, string sourceId, string connectionId)
         {
-            var group = db.GetCollection<Group>(GroupCollection)
+            return db.GetCollection<Group>(GroupCollection)
                 .Query()
                 .Include(x => x.ParentGroup)
                 .Where(r => r.SourceId != null && r.SourceId == sourceId)
                 .Where(r => r.ConnectionId == connectionId)
                 .FirstOrDefault();
-            return group;
         }
 
         /// <summary>
@@ -417,16 +415,14 @@ namespace Belrofen.Reserva.RoomFacilities.Data
         private static Tag FindTagById(LiteDatabase db, string tagId)
         {
             var tags = db.GetCollection<Tag>(TagCollection);
-            var result = tags.FindById(tagId);
-            return result;
+            return tags.FindById(tagId);
         }
 
         private static Tag FindTagByName(LiteDatabase db, string tagName)
         {
             var tags = db.GetCollection<Tag>(TagCollection);
-            var result = tags
+            return tags
                 .FindOne(t => t.Name.Equals(tagName, StringComparison.OrdinalIgnoreCase));
-            return result;
         }
 
         /// <summary>

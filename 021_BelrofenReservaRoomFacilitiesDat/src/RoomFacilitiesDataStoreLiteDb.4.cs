@@ -118,8 +118,7 @@ namespace Belrofen.Reserva.RoomFacilities.Data
             // This uses the non-short-circuit &, so the Any call is part of the expression even
             // when Issues is null.
             query.Where(f => f.Issues != null & f.Issues.Any(i => i.Id == issueId));
-            var facility = query.FirstOrDefault();
-            return facility;
+            return query.FirstOrDefault();
         }
 
         private static RoomFacility AddFacility(LiteDatabase db, RoomFacility roomFacility)
@@ -149,8 +148,7 @@ namespace Belrofen.Reserva.RoomFacilities.Data
             var id = facilityCol.Insert(roomFacility);
             // The facility is re-read with Issues included, so the returned object matches what is
             // stored.
-            var f = facilityCol.Include(x => x.Issues).FindById(id);
-            return f;
+            return facilityCol.Include(x => x.Issues).FindById(id);
         }
 
         private static void AddFacilityToRoom(LiteDatabase db, RoomFacility roomFacility)
@@ -192,8 +190,7 @@ namespace Belrofen.Reserva.RoomFacilities.Data
             roomFacility.CreationDate = existingRf.CreationDate;
             roomFacility.ModifiedDate = now;
             facilityCol.Update(roomFacility);
-            var rf = facilityCol.Include(x => x.Issues).FindById(roomFacility.Id);
-            return rf;
+            return facilityCol.Include(x => x.Issues).FindById(roomFacility.Id);
         }
 
         private static void DeleteFacility(LiteDatabase db, string facilityId)

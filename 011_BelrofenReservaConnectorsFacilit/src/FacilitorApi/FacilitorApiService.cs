@@ -106,12 +106,11 @@ namespace Belrofen.Reserva.Connectors.Facilitor.FacilitorApi
 		public async Task<Dictionary<int, List<int>>> GetCombiRooms(CancellationToken token = default)
 		{
 			var reservableRooms = await GetReservableRooms(token);
-			var combiRooms = (await GetBookingRooms(token))
+			return (await GetBookingRooms(token))
 				.Where(x => x.Physicalrooms.Count > 1)
 				.Where(r => reservableRooms.Any(x => x.Id.Value == r.Id.Value ))
 				.Select(r => new { Combi = r.Id.Value, Rooms = r.Physicalrooms.Select(ri => ri.Id.Value).ToList() })
 				.ToDictionary(x => x.Combi, x => x.Rooms);
-			return combiRooms;
 		}
 
 		public async Task<List<Reservation>> ListEvents(int? roomId = null, DateTime? start = null, DateTime? end = null, CancellationToken token = default(CancellationToken))

@@ -64,8 +64,7 @@ namespace Belrofen.Common.Connections
                 // lowercasing.
                 if (!string.IsNullOrEmpty(typeName))
                 {
-                    var lowerCasedTypeName = $"{char.ToLowerInvariant(typeName[0])}{typeName[1..]}";
-                    typeName = lowerCasedTypeName;
+                    typeName = $"{char.ToLowerInvariant(typeName[0])}{typeName[1..]}";
                 }
 
                 yield return new ConnectionFieldData

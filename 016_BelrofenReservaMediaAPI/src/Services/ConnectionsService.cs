@@ -307,8 +307,7 @@ namespace Belrofen.Reserva.MediaAPI.Services
                 using (LogContext.PushProperty("Reserva-ConnectionId", connector.ConnectionId))
                 using (LogContext.PushProperty("Reserva-ConnectionName", connector.ConnectionName))
                 {
-                    var response = await roomConnector.ConfirmBooking(request, cancellationToken).ConfigureAwait(false);
-                    return response;
+                    return await roomConnector.ConfirmBooking(request, cancellationToken).ConfigureAwait(false);
                 }
             }
 
@@ -346,13 +345,11 @@ namespace Belrofen.Reserva.MediaAPI.Services
                             Uid = request.Uid,
                             User = request.User
                         };
-                        var endResponse = await roomConnector.EndBooking(endRequest, cancellationToken).ConfigureAwait(false);
-                        return endResponse;
+                        return await roomConnector.EndBooking(endRequest, cancellationToken).ConfigureAwait(false);
                     }
                     else
                     {
-                        var response = await roomConnector.ExtendBooking(request, cancellationToken).ConfigureAwait(false);
-                        return response;
+                        return await roomConnector.ExtendBooking(request, cancellationToken).ConfigureAwait(false);
                     }
                 }
             }
@@ -383,8 +380,7 @@ namespace Belrofen.Reserva.MediaAPI.Services
                 using (LogContext.PushProperty("Reserva-ConnectionId", connector.ConnectionId))
                 using (LogContext.PushProperty("Reserva-ConnectionName", connector.ConnectionName))
                 {
-                    var response = await roomConnector.EndBooking(request, cancellationToken).ConfigureAwait(false);
-                    return response;
+                    return await roomConnector.EndBooking(request, cancellationToken).ConfigureAwait(false);
                 }
             }
 

@@ -186,9 +186,7 @@ namespace Belrofen.Reserva.MediaAPI.Services
 
         public User FindFirstByEmail(string email)
         {
-            var user = UsersData.FindUser(email: email);
-
-            return user;
+            return UsersData.FindUser(email: email);
         }
 
         private T CacheGetOrAdd<T>(string key, Func<T> addItemFactory)

@@ -159,8 +159,7 @@ namespace Belrofen.Reserva.WebAPI.Services
                 return new List<NotificationIssueDTO>();
             }
 
-            var results = _mapper.Map<List<NotificationIssueDTO>>(notifications);
-            return results;
+            return _mapper.Map<List<NotificationIssueDTO>>(notifications);
         }
         
         public List<NotificationIssueDTO> GetUnreadManagerNotifications(string user, CancellationToken cancellationToken = default)
@@ -174,8 +173,7 @@ namespace Belrofen.Reserva.WebAPI.Services
                 return new List<NotificationIssueDTO>();
             }
 
-            var results = _mapper.Map<List<NotificationIssueDTO>>(notifications);
-            return results;
+            return _mapper.Map<List<NotificationIssueDTO>>(notifications);
         }
         
         public void ClearAllManagerNotifications(CancellationToken cancellationToken = default)

@@ -269,7 +269,7 @@ namespace Belrofen.Reserva.WebAPI.Services
 
             var syncStatus = GetResourceSyncStatus(connection, syncState, devices);
 
-            var statusDetail = new StatusDetail
+            return new StatusDetail
             {
                 ConnectionStatus = GetConnectionStatusDetail(connection, room).GetDescription(),
                 ResourceStatus = GetResourceStatus(connection, room).GetDescription(),
@@ -277,8 +277,6 @@ namespace Belrofen.Reserva.WebAPI.Services
                 LastStatusMessage = syncState?.LastError ?? GetLastStatusMessage(syncStatus),
                 Devices = GetDevicesSerials(devices)
             };
-
-            return statusDetail;
         }
 
         /// <summary>

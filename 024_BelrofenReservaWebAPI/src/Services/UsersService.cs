@@ -202,9 +202,7 @@ namespace Belrofen.Reserva.WebAPI.Services
 
             using var reader = new StreamReader(stream);
 
-            var result = await UsersImportExport.ImportUsers(reader, _usersData, token).ConfigureAwait(false);
-
-            return result;
+            return await UsersImportExport.ImportUsers(reader, _usersData, token).ConfigureAwait(false);
         }
 
         public async Task Export(Stream stream, CancellationToken token = default)

@@ -33,10 +33,9 @@ public class RoomsService
             return Enumerable.Empty<Belrofen.Model.Resource>();
         }
 
-        var basic = _roomData.GetRooms(connectionId);
         // Duplicates are removed using the equality defined by Resource, so each one is listed
         // once.
-        return basic.Distinct();
+        return _roomData.GetRooms(connectionId).Distinct();
     }
 
     public void CheckRoomData()

@@ -218,8 +218,7 @@ public class WorkerService : IDisposable
             var t = new ManagedTask(task, nextDue, pollingPeriod);
 
             // False here also makes AddTask skip the poll that would start the task.
-            var added = AddWaitingTask(t);
-            return added;
+            return AddWaitingTask(t);
         }
         catch (Exception e)
         {
