@@ -165,15 +165,15 @@ internal class AnalyticsDataStoreLiteDb : IAnalyticsDataStore, IDisposable
                     {
                         ILiteCollection<BookingEvent> bookingEvents = database.GetCollection<BookingEvent>(BookingCollection, BsonAutoId.ObjectId);
                         ILiteCollection<ResourceFaultEvent> faultEvents = database.GetCollection<ResourceFaultEvent>(ResourceFaultCollection, BsonAutoId.ObjectId);
-                        ILiteCollection<AnalyticsRoom> roomEvents = database.GetCollection<AnalyticsRoom>(RoomDataCollection, BsonAutoId.ObjectId);
-                        ILiteCollection<AnalyticsGroup> groupEvents = database.GetCollection<AnalyticsGroup>(GroupCollection, BsonAutoId.ObjectId);
+                        ILiteCollection<AnalyticsRoom> rooms = database.GetCollection<AnalyticsRoom>(RoomDataCollection, BsonAutoId.ObjectId);
+                        ILiteCollection<AnalyticsGroup> groups = database.GetCollection<AnalyticsGroup>(GroupCollection, BsonAutoId.ObjectId);
                         ILiteCollection<Tag> tags = database.GetCollection<Tag>(TagCollection, BsonAutoId.ObjectId);
 
                         // ensure all customer indexes
                         EnsureIndexes(bookingEvents);
                         EnsureIndexes(faultEvents);
-                        EnsureIndexes(roomEvents);
-                        EnsureIndexes(groupEvents);
+                        EnsureIndexes(rooms);
+                        EnsureIndexes(groups);
                         EnsureIndexes(tags);
 
                         // Ensure customer index

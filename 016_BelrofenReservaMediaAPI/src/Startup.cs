@@ -157,9 +157,9 @@ namespace Belrofen.Reserva.MediaAPI
             app.UseSwagger(c =>
             {
                 c.RouteTemplate = "api/swagger/{documentName}/swagger.json";
-                c.PreSerializeFilters.Add((_, httpReq) =>
+                c.PreSerializeFilters.Add((swaggerDoc, httpReq) =>
                 {
-                    _.Servers = new List<Microsoft.OpenApi.Models.OpenApiServer> { new Microsoft.OpenApi.Models.OpenApiServer { Url = httpReq.Scheme + "://" + httpReq.Host.Value + PathBase } };
+                    swaggerDoc.Servers = new List<Microsoft.OpenApi.Models.OpenApiServer> { new Microsoft.OpenApi.Models.OpenApiServer { Url = httpReq.Scheme + "://" + httpReq.Host.Value + PathBase } };
                 });
             });
 

@@ -212,12 +212,12 @@ namespace Belrofen.Reserva.Connectors.ResourceScheduler
             };
             var r = await rs.GetReservationAsync(creds, rr);
 
-			var rbd = r?.GetReservationResult;
-			if (rbd == null)
+			var reservation = r?.GetReservationResult;
+			if (reservation == null)
 			{
 				return null;
 			}
-			return ConvertReservation(roomId, rbd);
+			return ConvertReservation(roomId, reservation);
 		}
 
 		private async Task<bool> FetchAndModify(string context, string eventid, Func<ReservationData, bool> modify)

@@ -605,10 +605,9 @@ namespace Belrofen.Reserva.RoomFacilities.Data
         /// <param name="all">If true, remove all theme settings. If false, reset only the default theme</param>
         public void ResetThemeSettings(bool all)
         {
-            // These are theme settings, despite the variable name. The lookup by name throws if
-            // any theme has a null Name.
-            var profiles = GetThemeSettings().ToList();
-            var defaultTheme = profiles.FirstOrDefault(p => p.Name.Equals("Default", StringComparison.OrdinalIgnoreCase));
+            // The lookup by name throws if any theme has a null Name.
+            var themes = GetThemeSettings().ToList();
+            var defaultTheme = themes.FirstOrDefault(p => p.Name.Equals("Default", StringComparison.OrdinalIgnoreCase));
             
             if (!all)
             {
@@ -620,9 +619,9 @@ namespace Belrofen.Reserva.RoomFacilities.Data
             {
                 // When all is true, every theme is deleted, including any custom ones, and only
                 // the Default theme is added back below.
-                foreach (var profile in profiles)
+                foreach (var theme in themes)
                 {
-                    _roomFacilitiesData.DeleteThemeSettings(profile.Id);
+                    _roomFacilitiesData.DeleteThemeSettings(theme.Id);
                 }
             }
             

@@ -225,10 +225,10 @@ namespace Belrofen.Reserva.RoomFacilities.Data
             settings.Groups = ValidateGroups(db, settings);
             settings.Id = ObjectId.NewObjectId().ToString();
             settings.CreationDate = settings.ModifiedDate = DateTime.UtcNow;
-            var mid = col.Insert(settings);
-            if (!string.IsNullOrEmpty(mid))
+            var settingsId = col.Insert(settings);
+            if (!string.IsNullOrEmpty(settingsId))
             {
-                return col.FindById(mid);
+                return col.FindById(settingsId);
             }
             throw new RoomFacilitiesDataStoreException("Failed to add theme settings entry to database");
         }

@@ -525,18 +525,18 @@ namespace Belrofen.Reserva.RoomFacilities.Data
                 // Only facilities whose RoomId is in roomIds are read. Issue references are loaded
                 // through Include, and a null Issues list counts as zero. Counts are summed per
                 // room, because one room can have several facilities.
-                var issues = db.GetCollection<RoomFacility>(FacilityCollection).Query().Include(x => x.Issues)
-                    .Where(x => roomIds.Contains(x.RoomId)).Select(x =>new { RoomId = x.RoomId,NIissues= x.Issues !=null? x.Issues.Count(i=>!i.Resolved):0}).ToEnumerable().GroupBy(x => x.RoomId)
-                    .ToDictionary(t => t.Key, t => t.Sum(x => x.NIissues));
+                var unresolvedCounts = db.GetCollection<RoomFacility>(FacilityCollection).Query().Include(x => x.Issues)
+                    .Where(x => roomIds.Contains(x.RoomId)).Select(x =>new { RoomId = x.RoomId,UnresolvedCount= x.Issues !=null? x.Issues.Count(i=>!i.Resolved):0}).ToEnumerable().GroupBy(x => x.RoomId)
+                    .ToDictionary(t => t.Key, t => t.Sum(x => x.UnresolvedCount));
                 // Every requested id gets a key, so callers can index the dictionary without a
                 // lookup check. For example, ids {A, B} where only A has facilities with 2 open
                 // issues gives {A: 2, B: 0}. Duplicate ids in roomIds only rewrite the same key.
                 foreach (var roomId in roomIds)
                 {
-                    if(!issues.ContainsKey(roomId))
-                        issues[roomId] = 0;
+                    if(!unresolvedCounts.ContainsKey(roomId))
+                        unresolvedCounts[roomId] = 0;
                 }
-                return issues;
+                return unresolvedCounts;
             }
             catch (LiteException e)
             {

@@ -144,16 +144,16 @@ namespace Belrofen.UserAuth
             // The user name is escaped so characters such as '*' or '(' match literally and cannot
             // change the filter; for example "a*b" becomes "a\2ab".
             string filterUsername = EscapeFilterValue(username);
-            var userPrincipalNameRequest = new SearchRequest(rootDn,
+            var searchRequest = new SearchRequest(rootDn,
                 $"(&(objectClass=user)(objectCategory=person)(userPrincipalName={filterUsername}))",
                 SearchScope.Subtree, attributes);
-            var response = connection.SendRequest(userPrincipalNameRequest) as SearchResponse;
+            var response = connection.SendRequest(searchRequest) as SearchResponse;
             if (response == null || response.Entries.Count == 0)
             {
-                userPrincipalNameRequest = new SearchRequest(rootDn,
+                searchRequest = new SearchRequest(rootDn,
                     $"(&(objectClass=user)(objectCategory=person)(sAMAccountName={filterUsername}))",
                     SearchScope.Subtree, attributes);
-                response = connection.SendRequest(userPrincipalNameRequest) as SearchResponse;
+                response = connection.SendRequest(searchRequest) as SearchResponse;
             }
 
             if (response != null && response.Entries.Count > 0)

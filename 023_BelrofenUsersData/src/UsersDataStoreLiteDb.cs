@@ -239,7 +239,7 @@ internal class UsersDataStoreLiteDb : IUsersDataStore, IDisposable
                 var userTags = Database!.GetCollection<UserTag>(UserTagCollection);
 
                 var creationDate = DateTime.UtcNow;
-                var exportTags = new List<UserTag>();
+                var tagsToInsert = new List<UserTag>();
                 foreach (var user in enumerable)
                 {
                     user.Id = ObjectId.NewObjectId().ToString();
@@ -250,7 +250,7 @@ internal class UsersDataStoreLiteDb : IUsersDataStore, IDisposable
                     // users).
                     CheckTags(user, userTags);
                     if (user.AuthTags != null)
-                        exportTags.AddRange(user.AuthTags);
+                        tagsToInsert.AddRange(user.AuthTags);
 
                     if (UserExists(user, users)) 
                         throw new ItemExistsException("User already exists - SourceId: " + user.SourceId + ", Email: " + user.Email, null);
@@ -259,8 +259,8 @@ internal class UsersDataStoreLiteDb : IUsersDataStore, IDisposable
                 Database.BeginTrans();
 
                 // Add any user tags
-                if (exportTags.Any())
-                    userTags.InsertBulk(exportTags, 5000);
+                if (tagsToInsert.Any())
+                    userTags.InsertBulk(tagsToInsert, 5000);
 
                 // Add users
                 users.InsertBulk(enumerable, 5000);
@@ -433,7 +433,7 @@ internal class UsersDataStoreLiteDb : IUsersDataStore, IDisposable
                 var users = Database!.GetCollection<User>(UserCollection);
                 var userTags = Database!.GetCollection<UserTag>(UserTagCollection);
 
-                var exportTags = new List<UserTag>();
+                var tagsToInsert = new List<UserTag>();
 
                 foreach (var user in enumerable)
                 {
@@ -458,7 +458,7 @@ internal class UsersDataStoreLiteDb : IUsersDataStore, IDisposable
                     // is a different user.
                     CheckTags(user, userTags);
                     if (user.AuthTags != null)
-                        exportTags.AddRange(user.AuthTags);
+                        tagsToInsert.AddRange(user.AuthTags);
 
                     // CreationDate always comes from the stored record, whatever the caller sent.
                     user.CreationDate = oldUser.CreationDate;
@@ -473,8 +473,8 @@ internal class UsersDataStoreLiteDb : IUsersDataStore, IDisposable
                 userTags.DeleteMany(t => userIds.Contains(t.UserId));
 
                 // Add any user tags
-                if (exportTags.Any())
-                    userTags.InsertBulk(exportTags, 5000);
+                if (tagsToInsert.Any())
+                    userTags.InsertBulk(tagsToInsert, 5000);
 
                 // Add users
                 users.Update(enumerable);

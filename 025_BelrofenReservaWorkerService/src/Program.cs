@@ -129,10 +129,10 @@ namespace Belrofen.Reserva.WorkerService
 
       // Shouldn't set content root during development,
       // otherwise application settings files are not copied to the output folder
-      var env = string.Equals(configuration["environment"], Environments.Development, StringComparison.OrdinalIgnoreCase);
+      var isDevelopment = string.Equals(configuration["environment"], Environments.Development, StringComparison.OrdinalIgnoreCase);
       // Content root is moved to the assembly folder only outside a debugger and outside
       // Development, so a service does not resolve settings files from its working directory.
-      if (!Debugger.IsAttached && !env)
+      if (!Debugger.IsAttached && !isDevelopment)
       {
         var assemblyFolderPath = AssemblyUtils.GetAssemblyFolderPath(AssemblyUtils.GetAssembly());
         hostBuilder.UseContentRoot(assemblyFolderPath);

@@ -1,13 +1,12 @@
 using Newtonsoft.Json;
 using System;
-using Outside = Belrofen.Model.Notifications;
 
 namespace Belrofen.Model.Notifications
 {
 	/// <summary>
 	/// Represent a reset password notification for a user
 	/// </summary>
-	public class ResetPasswordNotification : NotificationBase ,IEquatable<Outside.ResetPasswordNotification>
+	public class ResetPasswordNotification : NotificationBase ,IEquatable<ResetPasswordNotification>
 	{
 		/// <summary>
 		/// Used when ExpireDays is not set. JSON that lacks that property also keeps this value,
@@ -30,7 +29,7 @@ namespace Belrofen.Model.Notifications
 		//https://docs.microsoft.com/en-us/dotnet/api/system.object.equals?view=netstandard-2.1#System_Object_Equals_System_Object_
 		//https://docs.microsoft.com/en-us/dotnet/api/system.object.gethashcode?view=netstandard-2.1
 
-		public bool Equals(Outside.ResetPasswordNotification? other)
+		public bool Equals(ResetPasswordNotification? other)
 		{
 			// Base equality covers the item, contacts and timestamps. Only after it passes are the
 			// password and expiry compared.
@@ -43,7 +42,7 @@ namespace Belrofen.Model.Notifications
 
 		public override bool Equals(object? obj)
 		{
-			return Equals(obj as Outside.ResetPasswordNotification);
+			return Equals(obj as ResetPasswordNotification);
 		}
 
 		public override int GetHashCode()

@@ -129,12 +129,12 @@ namespace Belrofen.Reserva.MediaAPI.Middleware
                         return AuthenticateResult.Fail("Invalid Username or Password");
                     }
 
-                    var credentials1 = this._credentialService.VerifyMediaLegacyCredentials(username, password);
-                    if (credentials1 != null)
+                    var legacyCredentials = this._credentialService.VerifyMediaLegacyCredentials(username, password);
+                    if (legacyCredentials != null)
                     {
                         var claims = new[] {
-                            new Claim(ClaimTypes.NameIdentifier, credentials1.Id),
-                            new Claim(ClaimTypes.Name, credentials1.Username),
+                            new Claim(ClaimTypes.NameIdentifier, legacyCredentials.Id),
+                            new Claim(ClaimTypes.Name, legacyCredentials.Username),
                         };
                         var identity = new ClaimsIdentity(claims, Scheme.Name);
                         var principal = new ClaimsPrincipal(identity);

@@ -34,18 +34,18 @@ namespace Belrofen.Reserva.MediaAPI.Middleware
 
         public async Task InvokeAsync(HttpContext context)
         {
-            var headers = context.Request;
+            var request = context.Request;
 
-            var uptime = WebUtils.GetFirstHeaderValue(headers, "x-player-uptime");
-            var capabilitiesStr = WebUtils.GetFirstHeaderValue(headers, "x-player-capabilities");
-            var playerMedia = WebUtils.GetFirstHeaderValue(headers, "x-player-current-media");
-            var playerSerialNo = WebUtils.GetFirstHeaderValue(headers, "x-player-serial-number");
-            var timezone = WebUtils.GetFirstHeaderValue(headers, "x-player-timezone");
+            var uptime = WebUtils.GetFirstHeaderValue(request, "x-player-uptime");
+            var capabilitiesStr = WebUtils.GetFirstHeaderValue(request, "x-player-capabilities");
+            var playerMedia = WebUtils.GetFirstHeaderValue(request, "x-player-current-media");
+            var playerSerialNo = WebUtils.GetFirstHeaderValue(request, "x-player-serial-number");
+            var timezone = WebUtils.GetFirstHeaderValue(request, "x-player-timezone");
 
-            var userAgent = WebUtils.GetFirstHeaderValue(headers, HeaderNames.UserAgent);
-            var ipAddress = WebUtils.GetFirstHeaderValue(headers, "x-player-ip-address") ?? context.Connection.RemoteIpAddress.ToString();
-            var macAddress = WebUtils.GetFirstHeaderValue(headers, "x-player-mac-address");
-            var hardware = WebUtils.GetFirstHeaderValue(headers, "x-player-hardware");
+            var userAgent = WebUtils.GetFirstHeaderValue(request, HeaderNames.UserAgent);
+            var ipAddress = WebUtils.GetFirstHeaderValue(request, "x-player-ip-address") ?? context.Connection.RemoteIpAddress.ToString();
+            var macAddress = WebUtils.GetFirstHeaderValue(request, "x-player-mac-address");
+            var hardware = WebUtils.GetFirstHeaderValue(request, "x-player-hardware");
 
             string deviceType = "Other";
             string deviceVersion = null;

@@ -179,15 +179,15 @@ namespace Belrofen.Reserva.MediaAPI.Services
 
         public ResourceAccess GetRoomAccessLevel(Room room)
         {
-            var requireConfirmation = room.Access;
-            if (!requireConfirmation.HasValue)
+            var access = room.Access;
+            if (!access.HasValue)
             {
                 return IsRoomReadOnly(room)
                     ? ResourceAccess.ReadOnly
                     : ResourceAccess.ReadWrite;
             }
 
-            return requireConfirmation.GetValueOrDefault();
+            return access.GetValueOrDefault();
         }
 
         public async Task<CreateBookingResponse> CreateBooking(CreateBookingRequest request,

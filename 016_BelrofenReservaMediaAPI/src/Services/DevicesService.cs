@@ -165,12 +165,12 @@ namespace Belrofen.Reserva.MediaAPI.Services
         {
             // 32 random bytes encode to a 44-character Base64 string.
             var secret = Convert.ToBase64String(System.Security.Cryptography.RandomNumberGenerator.GetBytes(32));
-            var passhasher = CredentialsHelper.HashPassword(secret);
+            var passwordHash = CredentialsHelper.HashPassword(secret);
 
             // The returned value is the stored hash itself; the raw secret is not kept.
-            _credentialsData.AddCredentials(new Belrofen.Common.Credentials.UserHashCredentials { Username = device.Id, PasswordHash = passhasher });
+            _credentialsData.AddCredentials(new Belrofen.Common.Credentials.UserHashCredentials { Username = device.Id, PasswordHash = passwordHash });
 
-            return passhasher;
+            return passwordHash;
         }
 
         public async Task SetCurrentResource(string deviceId, string? roomListId, string? resourceId, CancellationToken token = default)

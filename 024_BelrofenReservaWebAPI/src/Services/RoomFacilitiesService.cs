@@ -630,9 +630,8 @@ namespace Belrofen.Reserva.WebAPI.Services
             var themeSettings = RoomFacilitiesData.GetThemeSettings(null);
             foreach (var setting in themeSettings)
             {
-                var dto = setting;
-                dto.IsDefault = false;
-                RoomFacilitiesData.UpdateThemeSettings(_mapper.Map<ThemeSettings>(dto));
+                setting.IsDefault = false;
+                RoomFacilitiesData.UpdateThemeSettings(_mapper.Map<ThemeSettings>(setting));
             }
         }
 

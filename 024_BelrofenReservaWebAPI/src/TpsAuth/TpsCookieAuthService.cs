@@ -57,7 +57,7 @@ namespace Belrofen.Reserva.WebAPI.TpsAuth
             }
             else
             {
-                var cacheExpireAction = DateTimeOffset.Now.AddMinutes(CacheExpireMinutes);
+                var cacheExpiresAt = DateTimeOffset.Now.AddMinutes(CacheExpireMinutes);
                 var key = "tpscookie-" + sessionId;
                 // Successful lookups are cached for ten minutes, keyed by session ID, so a portal
                 // logout can take up to that long to take effect here.
@@ -97,7 +97,7 @@ namespace Belrofen.Reserva.WebAPI.TpsAuth
                         }).ToDictionary(h => h.Key, h => h.Value);
                     }
                     return new Dictionary<string, IEnumerable<string>>();
-                }, cacheExpireAction);
+                }, cacheExpiresAt);
                 // Rejected sessions are evicted straight away so a later retry with the same ID
                 // asks the service again instead of reusing the failure.
                 if (result.Count == 0)

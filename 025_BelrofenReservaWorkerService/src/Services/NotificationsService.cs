@@ -669,7 +669,7 @@ namespace Belrofen.Reserva.WorkerService.Services
                     // The notified key is a hash of the issue id and the event uid. An organiser
                     // is therefore mailed once per issue per event. A later event for the same
                     // issue produces a new mail that lists only the events not seen before.
-                    var notInGroup = group
+                    var notYetNotified = group
                         .Select(e => new
                     {
                         e, 
@@ -677,7 +677,7 @@ namespace Belrofen.Reserva.WorkerService.Services
                         .Where(c => !_notificationsData.HaveNotified(organiser.Email, ContactType.Organiser, c.hash));
                     
                     // The events are listed in order of start time.
-                    var notifyEventDetails = notInGroup
+                    var notifyEventDetails = notYetNotified
                         .OrderBy(c => c.e.StartTime)
                         .Select(c => new
                     {

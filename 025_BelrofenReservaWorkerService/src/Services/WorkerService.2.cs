@@ -74,7 +74,7 @@ public class WorkerService : IDisposable
     /// counted but never refused.
     /// </summary>
     private readonly int _maxConcurrent;
-    private readonly System.Threading.Timer _nextDue;
+    private readonly System.Threading.Timer _nextDueTimer;
     private readonly TaskScheduler _scheduler;
     /// <summary>
     /// Read and written only while _lck is held, by DisableTimer and SetNextDueTimer. It lets
@@ -106,7 +106,7 @@ public class WorkerService : IDisposable
         _scheduler = TaskScheduler.Default;
 
         // next due timer is disabled until initial task is scheduled
-        _nextDue = new Timer(OnNextDueHandler, null, Timeout.Infinite, Timeout.Infinite);
+        _nextDueTimer = new Timer(OnNextDueHandler, null, Timeout.Infinite, Timeout.Infinite);
     }
 
     /// <summary>
@@ -832,7 +832,7 @@ public class WorkerService : IDisposable
         // if the new timer period is shorter than a pending period, polling will happen earlier
         // so we can always use this method, and callback can always poll; is quick and efficient
 
-        if (_nextDue.Change(delay, Timeout.InfiniteTimeSpan))
+        if (_nextDueTimer.Change(delay, Timeout.InfiniteTimeSpan))
         {
             // timer is now active
             _timerActive = true;
@@ -855,7 +855,7 @@ public class WorkerService : IDisposable
         Log.Debug("Disable next due timer");
 
         // Due time and period of -1 disable further executions
-        if (_nextDue.Change(-1, -1))
+        if (_nextDueTimer.Change(-1, -1))
         {
             // timer is now disabled
             _timerActive = false;
@@ -1019,7 +1019,7 @@ public class WorkerService : IDisposable
             {
                 // Disposing the timer stops further callbacks. Calls after disposal that reach
                 // Timer.Change will throw.
-                _nextDue.Dispose();
+                _nextDueTimer.Dispose();
             }
 
             disposedValue = true;

@@ -54,18 +54,18 @@ namespace Belrofen.Reserva.MediaAPI.Controllers.v1
 
             var defaultChecksum = false;
 
-            string modifiedSince;
+            string clientChecksum;
 
             if (Request.Headers.ContainsKey(Microsoft.Net.Http.Headers.HeaderNames.IfNoneMatch))
             {
                 // Only the first If-None-Match value is compared, and it is compared as a raw
                 // string. A quoted or weak tag never equals the checksum, so that client always
                 // gets the full body.
-                modifiedSince = Request.Headers[Microsoft.Net.Http.Headers.HeaderNames.IfNoneMatch].FirstOrDefault()!;
+                clientChecksum = Request.Headers[Microsoft.Net.Http.Headers.HeaderNames.IfNoneMatch].FirstOrDefault()!;
             }
             else
             { 
-                modifiedSince = checksum;
+                clientChecksum = checksum;
                 // Set when the comparison value came from the query string rather than a header.
                 defaultChecksum = true;
             }                       
@@ -81,7 +81,7 @@ namespace Belrofen.Reserva.MediaAPI.Controllers.v1
                 Response.Headers.Add("ETag", data.Checksum);
                 // A null or missing comparison value never matches, so the first request always
                 // gets the full data.
-                if (modifiedSince != data.Checksum)
+                if (clientChecksum != data.Checksum)
                 {
                     return data;
                 }

@@ -35,15 +35,15 @@ namespace Belrofen.Reserva.MediaAPI.Controllers.v1
         {
             var defaultChecksum = false;
 
-            string modifiedSince;
+            string clientChecksum;
 
             if (Request.Headers.ContainsKey(HeaderNames.IfNoneMatch))
             {
-                modifiedSince = Request.Headers[HeaderNames.IfNoneMatch].FirstOrDefault()!;
+                clientChecksum = Request.Headers[HeaderNames.IfNoneMatch].FirstOrDefault()!;
             }
             else
             {
-                modifiedSince = checksum;
+                clientChecksum = checksum;
                 defaultChecksum = true;
             }
             // Any version style is accepted. A string that cannot be parsed throws here rather
@@ -59,7 +59,7 @@ namespace Belrofen.Reserva.MediaAPI.Controllers.v1
             result.GenerateChecksum();
 
             Response.Headers.Add("ETag", result.Checksum);
-            if (modifiedSince != result.Checksum)
+            if (clientChecksum != result.Checksum)
             {
                 if (result != null && result.Images !=null)
                 {

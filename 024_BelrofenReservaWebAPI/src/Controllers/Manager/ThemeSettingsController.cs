@@ -32,13 +32,13 @@ namespace Belrofen.Reserva.WebAPI.Controllers.Manager
         public ActionResult<ResponseBody<System.Collections.Generic.IEnumerable<ThemeSettingsDTO>>> GetAllThemeSettings([FromQuery] string parentGroupId, [FromServices] RoomFacilitiesService roomFacilitiesService)
         {
             // Checks 'If-None-Match' header.
-            string checksum = null;
+            string ifNoneMatch = null;
 
-            // Only the first If-None-Match value is used; without the header the checksum stays
+            // Only the first If-None-Match value is used; without the header ifNoneMatch stays
             // null and never equals a computed tag.
             if (Request.Headers.ContainsKey(HeaderNames.IfNoneMatch))
             {
-                checksum = Request.Headers[HeaderNames.IfNoneMatch].FirstOrDefault();
+                ifNoneMatch = Request.Headers[HeaderNames.IfNoneMatch].FirstOrDefault();
             }
 
             var themeSettings = roomFacilitiesService.GetThemeSettings();
@@ -72,7 +72,7 @@ namespace Belrofen.Reserva.WebAPI.Controllers.Manager
 
                 // The checksum covers the whole response body, including Count and the group
                 // filter, so the same data filtered by another group gives a different tag.
-                return (chksum == checksum) ? StatusCode(304) : result;
+                return (chksum == ifNoneMatch) ? StatusCode(304) : result;
             }
             else
             {
@@ -92,11 +92,11 @@ namespace Belrofen.Reserva.WebAPI.Controllers.Manager
         public ActionResult<ResponseBody<ThemeSettingsDTO>> GetThemeSettings([FromRoute] string id, [FromServices] RoomFacilitiesService roomFacilitiesService)
         {
             // Checks 'If-None-Match' header.
-            string checksum = null;
+            string ifNoneMatch = null;
 
             if (Request.Headers.ContainsKey(HeaderNames.IfNoneMatch))
             {
-                checksum = Request.Headers[HeaderNames.IfNoneMatch].FirstOrDefault();
+                ifNoneMatch = Request.Headers[HeaderNames.IfNoneMatch].FirstOrDefault();
             }
 
             try
@@ -117,7 +117,7 @@ namespace Belrofen.Reserva.WebAPI.Controllers.Manager
 
                     // The tag is computed over the single-item body, so it differs from the tag of
                     // the same theme in the collection response.
-                    return (chksum == checksum) ? StatusCode(304) : result;
+                    return (chksum == ifNoneMatch) ? StatusCode(304) : result;
                 }
                 else
                 {
