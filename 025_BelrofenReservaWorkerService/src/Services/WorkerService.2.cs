@@ -446,7 +446,7 @@ public class WorkerService : IDisposable
             var nextDue = next.NextDue!.Value.Subtract(DateTime.UtcNow);
 
             // Default timer resolution is 15ms in .Net, always use at least 10ms
-            if (nextDue.TotalMilliseconds < 10.0)
+            if (nextDue < OverdueTimerBackoff)
                 nextDue = OverdueTimerBackoff;
 
             // update the timer
