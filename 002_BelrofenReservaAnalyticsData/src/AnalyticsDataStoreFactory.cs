@@ -11,8 +11,8 @@ namespace Belrofen.Reserva.Analytics.Data
             {
                 case DataStoreType.LiteDb:
                     return new AnalyticsDataStoreLiteDb(customerId, readOnly, name);
-                case DataStoreType.LiteDbShared:
-                    // Shared mode takes only the customer id. readOnly and name are not passed on.
+                case DataStoreType.Memory:
+                    // The in-memory store takes only the customer id. readOnly and name are not passed on.
                     return new AnalyticsDataStoreLiteDb(customerId);
             }
 

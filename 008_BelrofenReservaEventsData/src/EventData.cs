@@ -331,7 +331,7 @@ namespace Belrofen.Reserva.Events.Data
                 case DataStoreType.LiteDb:
                     return new EventDataStoreLiteDb(name, readOnly);
 
-                case DataStoreType.Sql:
+                case DataStoreType.Memory:
                     return new EventDataStoreLiteDb();
                 default:
                     // Any other value, including an undefined enum value cast from an integer,

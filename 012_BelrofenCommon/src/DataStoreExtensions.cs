@@ -5,7 +5,7 @@ namespace Belrofen.Common
     public static class DataStoreExtensions
     {
         /// <summary>
-        /// Expand the DataStoreName with AppDataPath for SQLite files
+        /// Expand the DataStoreName with AppDataPath for LiteDB files
         /// </summary>
         /// <param name="storeConfig">instance this config extends</param>
         /// <param name="appDataPath">Absolute LiteDB file path, expanded or :memory: or relative path using appDataPath for base
@@ -17,8 +17,8 @@ namespace Belrofen.Common
         {
             // Only the file and folder stores get their name expanded; other types pass through
             // unchanged. The given instance is changed and then returned for chaining.
-            // Sqlite and LiteDB name one value (a database file); FileStore is a folder of files.
-            if (storeConfig.DataStoreType == DataStoreType.LiteDB || storeConfig.DataStoreType == DataStoreType.FileStore)
+            // LiteDb is a database file; FileStore is a folder of files.
+            if (storeConfig.DataStoreType == DataStoreType.LiteDb || storeConfig.DataStoreType == DataStoreType.FileStore)
             {
                 storeConfig.DataStoreName = FileUtils.ExpandPath(appDataPath, storeConfig.DataStoreName);
             }

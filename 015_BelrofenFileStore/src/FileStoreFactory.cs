@@ -18,7 +18,7 @@ namespace Belrofen.FileStore
         public static IFileStore Create(DataStoreType dataStoreType, string name, bool readOnly= false) =>
             dataStoreType switch
             {
-                // FileStore is the folder store's own name (024 backup and snapshot); File is kept
+                // FileStore is the folder store's own name (web API backup and snapshot); File is kept
                 // for configurations that name it so.
                 DataStoreType.FileStore or DataStoreType.File => new FileStoreFileFolder(name),
                 _ => throw new ArgumentException("invalid data store type", nameof(dataStoreType))

@@ -35,7 +35,7 @@ namespace Belrofen.Reserva.Common
 
                 // File-based stores need their parent directory in place before first use, so it
                 // is created here.
-                if (storeConfig.DataStoreType == DataStoreType.LevelDb || storeConfig.DataStoreType == DataStoreType.LiteDb)
+                if (storeConfig.DataStoreType == DataStoreType.LiteDb)
                 {
                     var dir = Path.GetDirectoryName(storeConfig.DataStoreName);
                     if (!Directory.Exists(dir))

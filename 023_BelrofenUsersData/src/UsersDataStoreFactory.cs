@@ -16,7 +16,7 @@ internal static class UsersDataStoreFactory
         {
             case DataStoreType.LiteDb:
                 return new UsersDataStoreLiteDb(name, readOnly);
-            case DataStoreType.MongoDb:
+            case DataStoreType.Memory:
                 return new UsersDataStoreLiteDb();
             default:
                 throw new ArgumentException("invalid data store type", nameof(dataStoreType));

@@ -14,7 +14,7 @@ namespace Belrofen.Reserva.WebAPI.Services
 {
     /// <summary>
     /// Lazily creates one shared analytics reader, either from the licensed data store or from a
-    /// demo SQLite store.
+    /// demo LiteDB store.
     /// </summary>
     public class AnalyticsService : IDisposable
     {
@@ -95,7 +95,7 @@ namespace Belrofen.Reserva.WebAPI.Services
                     analyticsDataStore = new DataStore
                     {
                         DataStoreName = _analyticsConfig.UseDemoStore,
-                        DataStoreType = DataStoreType.SQLite
+                        DataStoreType = DataStoreType.LiteDb
                     };
                 }
                 else

@@ -218,9 +218,9 @@ namespace Belrofen.Reserva.WebAPI.Services
                 var expandedStore = localStore.Value.ExpandPaths(appDataPath);
                 switch (expandedStore.DataStoreType)
                 {
-                    case DataStoreType.SqliteDb:
+                    case DataStoreType.LiteDb:
                         var file = expandedStore.DataStoreName;
-                        // Only the file name is kept, so two SQLite stores with the same name in
+                        // Only the file name is kept, so two LiteDB stores with the same name in
                         // different folders collide in the archive.
                         backupFiles.Add((file, Path.Combine(dataStoreZipPath, Path.GetFileName(file))));
                         break;
