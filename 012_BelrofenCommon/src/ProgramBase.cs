@@ -111,7 +111,7 @@ namespace Belrofen.Common
                     .WriteTo.File(Path.Combine(logPath, appId + "-.log"), rollingInterval: RollingInterval.Day, retainedFileCountLimit: 14, shared: true);
                 if (httpLog)
                 {
-                    // The request log of UseSerilogRequestLogging (016, 024), also in its own file.
+                    // The request log of UseSerilogRequestLogging (media API, web API), also in its own file.
                     const string requestSource = "Serilog.AspNetCore.RequestLoggingMiddleware";
                     loggerConfiguration
                         .WriteTo.Logger(lc => lc
