@@ -207,6 +207,10 @@ namespace WebAPI.Tests
                 var groups = await _host.Send(HttpMethod.Get, "/api/analytics/rooms/groups", admin);
                 Assert.Equal(HttpStatusCode.OK, groups.StatusCode);
                 Assert.Contains("Floor 1", (await WebApiHost.Json(groups)).Select(g => (string)g["name"]));
+
+                // A start date with its own offset is read as that instant.
+                var faults = await _host.Send(HttpMethod.Post, "/api/analytics/rooms/faults", admin, new { startDate = "2024-01-01T00:00:00+02:00" });
+                Assert.Equal(HttpStatusCode.OK, faults.StatusCode);
             }
             finally
             {
