@@ -43,6 +43,7 @@ namespace DataStores.Tests
 
             Assert.Equal("h", store.FindUserHashCredentials("CAROL").Single().PasswordHash);
             Assert.Throws<CredentialsExistsException>(() => store.AddCredentials(new UserHashCredentials { Username = "carol", Context = "web-api" }));
+            Assert.Throws<CredentialsExistsException>(() => store.AddCredentials(new UserHashCredentials { Id = "given-id", Username = "carol", Context = "web-api" }));
         }
     }
 }
