@@ -247,13 +247,12 @@ internal class AnalyticsDataStoreLiteDb : IAnalyticsDataStore, IDisposable
             }
             catch (LiteException e)
             {
-                Database.Rollback();
                 throw new AnalyticsDataStoreException(e.Message, e);
             }
-            catch
+            finally
             {
+                // Undoes the open transaction after a failure; after Commit there is none to undo.
                 Database.Rollback();
-                throw;
             }
         }
     }
@@ -301,16 +300,12 @@ internal class AnalyticsDataStoreLiteDb : IAnalyticsDataStore, IDisposable
             }
             catch (LiteException e)
             {
-                Database.Rollback();
                 throw new AnalyticsDataStoreException(e.Message, e);
-            }
-            catch
-            {
-                Database.Rollback();
-                throw;
             }
             finally
             {
+                // Undoes the open transaction after a failure; after Commit there is none to undo.
+                Database.Rollback();
                 // Stamps RoomsLastModified only when at least one room was updated or inserted.
                 if (updatedRooms > 0 || insertedRooms > 0)
                 {
@@ -367,16 +362,12 @@ internal class AnalyticsDataStoreLiteDb : IAnalyticsDataStore, IDisposable
             }
             catch (LiteException e)
             {
-                Database.Rollback();
                 throw new AnalyticsDataStoreException(e.Message, e);
-            }
-            catch
-            {
-                Database.Rollback();
-                throw;
             }
             finally
             {
+                // Undoes the open transaction after a failure; after Commit there is none to undo.
+                Database.Rollback();
                 if (updatedGroups > 0 || deletedGroups > 0)
                 {
                     Log.Debug("Inserted or updated {Count} groups and removed {RemoveCount} old groups in Analytics database", updatedGroups, deletedGroups);
@@ -457,13 +448,12 @@ internal class AnalyticsDataStoreLiteDb : IAnalyticsDataStore, IDisposable
             }
             catch (LiteException e)
             {
-                Database.Rollback();
                 throw new AnalyticsDataStoreException(e.Message, e);
             }
-            catch
+            finally
             {
+                // Undoes the open transaction after a failure; after Commit there is none to undo.
                 Database.Rollback();
-                throw;
             }
         }
     }
