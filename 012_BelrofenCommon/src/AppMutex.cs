@@ -44,8 +44,9 @@ namespace Belrofen.Common
             }
             catch (AbandonedMutexException ex)
             {
-                // WaitOne throws this when the last owner ended without releasing; startup is then
-                // failed.
+                // WaitOne throws this when the last owner ended without releasing; this call then
+                // owns the mutex, so it releases it for the next start, and startup is failed.
+                mutex.ReleaseMutex();
                 Log.Error(ex, "Abandoned Mutex on application initialise. Please restart service.");
                 throw new ApplicationException("Abandoned Mutex on application initialise", ex);
             }

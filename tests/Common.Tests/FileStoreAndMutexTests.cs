@@ -55,6 +55,28 @@ namespace Belrofen.Common.Tests
             await Assert.ThrowsAsync<InvalidOperationException>(() => AppMutex.Initialise(id, () => throw new InvalidOperationException()));
             await AppMutex.Initialise(id, () => { ran++; return Task.CompletedTask; });
             Assert.Equal(3, ran);
+
+            // An earlier owner ends without releasing: the next start fails, the one after it runs.
+            Exception StartOnOwnThread()
+            {
+                Exception error = null;
+                var thread = new Thread(() =>
+                {
+                    try { AppMutex.Initialise(id, () => { ran++; return Task.CompletedTask; }).GetAwaiter().GetResult(); }
+                    catch (Exception ex) { error = ex; }
+                });
+                thread.Start();
+                thread.Join();
+                return error;
+            }
+            var owner = new Mutex(false, @"Global\" + id);
+            var ownerThread = new Thread(() => owner.WaitOne());
+            ownerThread.Start();
+            ownerThread.Join();
+            Assert.IsType<ApplicationException>(StartOnOwnThread());
+            Assert.Null(StartOnOwnThread());
+            Assert.Equal(4, ran);
+            GC.KeepAlive(owner);
         }
     }
 }
