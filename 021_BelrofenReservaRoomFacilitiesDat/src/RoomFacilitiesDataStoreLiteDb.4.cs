@@ -115,9 +115,8 @@ namespace Belrofen.Reserva.RoomFacilities.Data
         {
             var col = db.GetCollection<RoomFacility>(FacilityCollection);
             var query = col.Query();
-            // This uses the non-short-circuit &, so the Any call is part of the expression even
-            // when Issues is null.
-            query.Where(f => f.Issues != null & f.Issues.Any(i => i.Id == issueId));
+            // The ids are selected before Any, the form LiteDB can translate for a list of references.
+            query.Where(f => f.Issues != null & f.Issues.Select(i => i.Id).Any(id => id == issueId));
             return query.FirstOrDefault();
         }
 

@@ -362,9 +362,10 @@ internal partial class RoomFacilitiesDataStoreLiteDb : IRoomFacilitiesDataStore,
                     db.BeginTrans();
                     foreach (var issue in missingIssueFacility.ToList())
                     {
-                        // Assumes every issue without a FacilityId is still referenced by some
-                        // facility; an issue with no owning facility would fail here.
-                        var facility = FindFacilityForIssue(db, issue.Id)!;
+                        // An issue that no facility references any more is left as it is.
+                        var facility = FindFacilityForIssue(db, issue.Id);
+                        if (facility == null)
+                            continue;
                         issue.FacilityId = facility.Id;
                         UpdateIssue(db, issue);
                     }

@@ -99,6 +99,24 @@ public class RoomFacilitiesDataTests : IDisposable
 
         store.TidyIssues();
         Assert.Equal(recent.Id, Assert.Single(store.GetIssues("r1", includeResolved: true)).Id);
+
+        // Issues of an older release carry no facility id: CheckData takes it from the facility
+        // that lists the issue, and passes over an issue whose facility is gone.
+        var screen = store.AddFacility(new RoomFacility { RoomId = "r1", Type = RoomFacility.FacilityType.Screen });
+        var listed = store.AddIssue(new AssetIssue { FacilityId = screen.Id, Type = AssetIssue.IssueType.BlankScreen });
+        var orphan = store.AddIssue(new AssetIssue { FacilityId = facilityId, Type = AssetIssue.IssueType.Other });
+        using (var db = new LiteDatabase($"filename={file};Connection=shared"))
+        {
+            var issues = db.GetCollection("issues");
+            foreach (var doc in new[] { issues.FindById(listed.Id), issues.FindById(orphan.Id) })
+            {
+                doc["FacilityId"] = BsonValue.Null;
+                issues.Update(doc);
+            }
+            db.GetCollection("facilities").Delete(facilityId);
+        }
+        store.CheckData();
+        Assert.Equal(screen.Id, store.FindIssue(listed.Id).FacilityId);
     }
 
     [Fact]
