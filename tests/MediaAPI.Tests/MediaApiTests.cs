@@ -99,13 +99,13 @@ namespace MediaAPI.Tests
 
         internal static StringContent Body(object value) => new StringContent(Newtonsoft.Json.JsonConvert.SerializeObject(value), Encoding.UTF8, "application/json");
 
-        /// <summary>Pairs a device as the web API's configure does: room list plus credentials hashed from its MAC.</summary>
+        /// <summary>Pairs a device as the web API's configure does: room list plus credentials hashed from a random secret.</summary>
         private void Configure(string serial, string roomListId)
         {
             var device = _app.Get<IDeviceDataStore>().GetDevice(serial);
             device.RoomListId = roomListId;
             _app.Get<IDeviceDataStore>().Upsert(device);
-            _app.Get<ICredentialsDataStore>().AddCredentials(new UserHashCredentials { Username = serial, PasswordHash = CredentialsHelper.HashPassword(device.MacAddress) });
+            _app.Get<ICredentialsDataStore>().AddCredentials(new UserHashCredentials { Username = serial, PasswordHash = CredentialsHelper.HashPassword(Guid.NewGuid().ToString()) });
         }
 
         [Fact]

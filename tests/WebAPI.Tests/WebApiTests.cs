@@ -1,6 +1,7 @@
 using System.Net;
 using System.Reflection;
 using Microsoft.AspNetCore.Hosting;
+using Microsoft.AspNetCore.SignalR.Client;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Newtonsoft.Json.Linq;
@@ -111,6 +112,43 @@ namespace WebAPI.Tests
             _host.Services.GetRequiredService<Belrofen.Common.IUsersDataStore>().AddUser(new Belrofen.Model.User { SourceId = "tag-only", Email = "tag.only@example.test", FullName = "Tag Only", AuthTags = [new() { TagId = "04A1B2C3" }] });
 
             Assert.Equal(HttpStatusCode.OK, (await _host.Send(HttpMethod.Delete, "/api/manager/users/endpoint?confirm=CONFIRM", await AdminToken())).StatusCode);
+        }
+
+        [Fact]
+        public async Task PasswordOfNewUser_GoesToTheServersGroupOnly()
+        {
+            var admin = await AdminToken();
+            Assert.Equal(HttpStatusCode.Created, (await _host.Send(HttpMethod.Put, "/api/manager/notifications/settings", admin,
+                new { enabled = true, sender = new { email = "rooms@example.test" }, mailServer = new { host = "127.0.0.1", port = 8025 } })).StatusCode);
+
+            // The worker joins the servers group; any other client of the hub only listens.
+            await using var worker = new HubConnectionBuilder().WithUrl(_host.Url + "/updates").Build();
+            await using var listener = new HubConnectionBuilder().WithUrl(_host.Url + "/updates").Build();
+            var mailed = new TaskCompletionSource<string>();
+            var overheard = false;
+            worker.On<string, object>("SendResetPasswordNotification", (password, _) => mailed.TrySetResult(password));
+            listener.On<string, object>("SendResetPasswordNotification", (_, _) => overheard = true);
+            await worker.StartAsync();
+            await listener.StartAsync();
+            await worker.InvokeAsync("AddToGroup", "servers");
+
+            var created = await _host.Send(HttpMethod.Post, "/api/manager/users", admin, new { username = "mailed", email = "mailed@example.com", roles = new[] { "manager.user" }, credentials = new { username = "mailed" } });
+            Assert.Equal((string)(await WebApiHost.Json(created))["tempPassword"], await mailed.Task.WaitAsync(TimeSpan.FromSeconds(10)));
+            await Task.Delay(500);
+            Assert.False(overheard);
+        }
+
+        [Fact]
+        public async Task DeviceConfigure_LinksRoomListWithCredentialsNotFromTheMac()
+        {
+            var admin = await AdminToken();
+            _host.Services.GetRequiredService<Belrofen.Common.IDeviceDataStore>().Upsert(new Belrofen.Model.Device { Id = "PANEL-W", MacAddress = "00:11:22:33:44:55", Media = "InsideRoom/3.0/Dark" });
+            var tag = (string)(await WebApiHost.Json(await _host.Send(HttpMethod.Post, "/api/manager/tags", admin, new { name = "Configured" })))["data"];
+
+            Assert.Equal(HttpStatusCode.OK, (await _host.Send(HttpMethod.Post, "/api/manager/devices/configure", admin, new { id = "PANEL-W", roomListId = tag })).StatusCode);
+
+            var credentials = Assert.Single(_host.Services.GetRequiredService<Belrofen.Common.ICredentialsDataStore>().FindUserHashCredentials("PANEL-W"));
+            Assert.False(Belrofen.Common.Encryption.CredentialsHelper.VerifyHashedPassword(credentials.PasswordHash, "00:11:22:33:44:55"));
         }
 
         [Fact]

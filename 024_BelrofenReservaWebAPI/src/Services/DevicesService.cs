@@ -103,9 +103,9 @@ namespace Belrofen.Reserva.WebAPI.Services
 
         public void CreateCredentials(DeviceDTO device)
         {
-            // The password is the hash of the device's MAC address, so the device can log in with
-            // its Id and MAC.
-            var hashPassword = Belrofen.Common.Encryption.CredentialsHelper.HashPassword(device.MacAddress);
+            // The password is the hash of a random secret that is not kept; the device logs in with
+            // the AuthHash that the media API derives from the stored hash.
+            var hashPassword = Belrofen.Common.Encryption.CredentialsHelper.HashPassword(Convert.ToBase64String(System.Security.Cryptography.RandomNumberGenerator.GetBytes(32)));
 
             // Existing logins for this username are deleted first, so each device keeps exactly
             // one credentials entry.

@@ -71,7 +71,7 @@ namespace Belrofen.Reserva.WebAPI.Services
             if (_updateHub != null)
             {
                 Log.Information("SignalR - Sending SendResetPasswordNotification");
-                await _updateHub.Clients.All.SendAsync("SendResetPasswordNotification", newPassword, contact, cancellationToken).ConfigureAwait(false);
+                await _updateHub.Clients.Group(_groupsConfig.ServerGroup).SendAsync("SendResetPasswordNotification", newPassword, contact, cancellationToken).ConfigureAwait(false);
             }
         }
 
